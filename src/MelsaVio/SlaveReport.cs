@@ -1,0 +1,107 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+using System.Windows.Forms;
+using System.IO;
+using MelsaVio.Device;
+using MelsaVio.Device.Type;
+
+namespace MelsaVio
+{
+	public partial class SlaveReport : Form
+	{
+		public class Entry
+		{
+			public string model;
+			public ListView view;
+			public int sortedColumn;
+			public SortOrder order;
+		}
+		SlaveLibrary library;
+		List<Entry> listViews = new List<Entry>();
+
+		public SlaveReport(SlaveLibrary library)
+		{
+			InitializeComponent();
+			library.UpdateProfileList();
+			this.library = library;
+		}
+
+
+		public SlaveReport()
+		{
+			InitializeComponent();
+			this.library = new SlaveLibrary();
+		}
+
+		bool loaded = false;
+
+		protected override void OnLoad(EventArgs e)
+		{
+			// OnLoad can run more than once, so this flag keeps the button from being added twice.
+			if (loaded) return;
+			this.loaded = true;
+
+
+			SuspendLayout();
+			this.AutoScroll = true;
+			this.DoubleBuffered = true;
+
+			Button save = new Button()
+			{
+				Text = "Save as CSV",
+				Location = new System.Drawing.Point(10, 10),
+				AutoSize = true
+			};
+
+			save.Click += (object sender, EventArgs arg) =>
+			{
+				string file = "";
+				using (SaveFileDialog fileDlg = new SaveFileDialog())
+				{
+					fileDlg.Filter = "CSV(*.csv)|*.csv";
+					// Cancelling returns before anything is built or written, so no file is
+					// created.
+					if (fileDlg.ShowDialog() == DialogResult.Cancel)
+						return;
+					file = fileDlg.FileName;
+				}
+				var all = "";
+				foreach (var x in listViews)
+				{
+					// Entries without a view are skipped and leave no heading in the file.
+					if (x.view == null)
+						continue;
+					// Each table is preceded by a line with its model name and followed by a blank
+					// line, so several tables share one file.
+					all += x.model + "\n";
+					all += CSVHelper.ListViewToCSV(x.view, file, false) +"\n\n";
+				}
+				try
+				{
+					File.WriteAllText(file, all);
+				}
+				catch
+				{
+					// Any write exception ends here as a user notification instead of leaving the
+					// click handler.
+					IDE.NotifyUser(NotifyType.ERROR_MISC, "Failed to write file. Either invalid path, or cannot overwrite existing file.");
+				}
+			};
+
+			this.Controls.Add(save);
+
+
+			{
+				IEnumerable<string> profiles = library.MappedECAT.Select(x => x.Profile);
+				var n = new HashSet<string>(profiles);
+				var last = save.Bottom + 10;
+				// The form grows to fit its content, but never beyond 800 pixels.
+				this.Height = Math.Min(800, last);
+			}
+
+			ResumeLayout();
+		}
+	}
+}
