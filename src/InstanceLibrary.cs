@@ -607,57 +607,6 @@ public class XMLInterlock : IXMLFormat<Interlock>
     }
 }
 
-[StructLayout(LayoutKind.Sequential, Pack = 4)]
-public class InstanceConfig
-{
-    public byte binaryID;
-    public byte initParamCount;
-    [MarshalAs(UnmanagedType.ByValArray, SizeConst = 10)]
-    public LadderValue[] initParams = new LadderValue[10];
-    [MarshalAs(UnmanagedType.ByValArray, SizeConst = 16)]
-    public byte[] slaveMappings = new byte[16];
-}
-[StructLayout(LayoutKind.Sequential, Pack = 4)]
-public struct LadderValue
-{
-    public int value;
-    public byte index;
-    public FileType type;
-    public FileAttribute attribute;
-    public LadderValue(FileAddress address, double value)
-    {
-        index = address.Index;
-        type = address.Type;
-        attribute = address.Attribute;
-        int val = 0;
-        switch (address.Type)
-        {
-            case FileType.REG: // 16 bit int
-            case FileType.GREG:
-            case FileType.CW:
-                // The value is cast to an int, so the fraction is truncated: 3.9 becomes 3.
-                val = (int)value;
-                break;
-            case FileType.FLT: // 32 bit float
-                {
-                    // The float's bit pattern is stored in the int. For example, 1.0f is stored as
-                    // 0x3F800000.
-                    var valBytes = BitConverter.GetBytes((float)value);
-                    val = BitConverter.ToInt32(valBytes, 0);
-                }
-                break;
-            case FileType.BIN: // 1 bit bool
-            case FileType.GBIN:
-            case FileType.OUT:
-            case FileType.XLK:
-            case FileType.CB:
-                // Any non-zero value becomes 1. A type not listed here stores 0.
-                val = value != 0 ? 1 : 0;
-                break;
-        }
-        this.value = val;
-    }
-}
 public struct TCStatus
 {
     private readonly int statusBits;

@@ -10,33 +10,6 @@ namespace Device
 {
     #region Profiles
 
-    //ABSTRACT
-
-    //Protocol Specific Profile Base
-    [XmlInclude(typeof(ECATProfile))]
-    [XmlInclude(typeof(JALDANIXProfile))]
-    public abstract class ProtocolProfile : ICompilable
-    {
-
-        public abstract bool Compile(BinaryWriter writer);
-
-        /// <summary>
-        /// Resolves the communication address from the scope and memory address values
-        /// </summary>
-        /// <param name="scope"></param>
-        /// <param name="type"></param>
-        /// <param name="index"></param>
-        /// <param name="attribute"></param>
-        /// <returns>Returns the file address mapped to the local controller. Returns null if mapping is not possible or invalid</returns>
-        public abstract FileAddress? ResolveAddress(FileScope scope, FileType type, byte index, FileAttribute attribute);
-
-        public FileAddress? ResolveAddress(FileAddress address)
-        {
-            return ResolveAddress(address.Scope, address.Type, address.Index, address.Attribute);
-        }
-
-    }
-
     //Primary Profile
     public class SlaveProfile : ICompilable
     {

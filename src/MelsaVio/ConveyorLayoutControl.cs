@@ -1,5 +1,4 @@
 using System.ComponentModel;
-using static MelsaVio.Consts;
 
 namespace MelsaVio
 {

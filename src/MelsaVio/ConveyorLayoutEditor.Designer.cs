@@ -73,7 +73,7 @@ namespace MelsaVio
             // drawPanel1
             // 
             drawPanel1.AllowDrop = true;
-            drawPanel1.Canvas = (Bitmap)resources.GetObject("drawPanel1.Canvas");
+            drawPanel1.Canvas = (Bitmap)resources.GetObject("drawPanel1.Canvas") ?? new Bitmap(1, 1);
             drawPanel1.Location = new Point(0, 0);
             drawPanel1.Name = "drawPanel1";
             drawPanel1.Size = new Size(456, 349);

@@ -34,6 +34,15 @@ public readonly struct DebugLocation : IEquatable<DebugLocation>
         this.address = address;
     }
 
+    /// <summary>
+    /// For a problem with the whole program, such as a conflicting device map.
+    /// </summary>
+    [SetsRequiredMembers]
+    public DebugLocation(LadderProgram ladderProgram)
+    {
+        this.ladderProgram = ladderProgram;
+    }
+
     public required LadderProgram ladderProgram { get; init; }
     public Rung? rungData { get; init; }
     public Contact? contactData { get; init; }

@@ -2,7 +2,6 @@ using System;
 using System.ComponentModel;
 using System.Drawing;
 using System.Drawing.Imaging;
-using System.Text.Json;
 using System.Windows.Forms;
 
 namespace MelsaVio
@@ -52,7 +51,7 @@ namespace MelsaVio
                 ControlStyles.AllPaintingInWmPaint, true);
             // Uses the panel's size at construction; a zero width or height makes the Bitmap
             // constructor throw.
-            _canvas = new Bitmap(Size.Width, Size.Height, PixelFormat.Format16bppRgb555);
+            _canvas = new Bitmap(Size.Width, Size.Height, PixelFormat.Format32bppRgb);
             _canvasGraphics = Graphics.FromImage(_canvas);
             // The canvas is released on Disposed rather than in Dispose(bool).
             Disposed += OnDisposed;

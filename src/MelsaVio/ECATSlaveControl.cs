@@ -283,7 +283,7 @@ public partial class ECATSlaveControl : UserControl
 					UpdateStatusText();
 				}
 
-				if (update.Files[new FileScope(ScopeType.SLAVE, ScopeSubType.ECATSlave, SlaveID)] is { } files)
+				if (update.Files[new FileScope(ScopeType.ECAT, ScopeSubType.FirmwareSlot, SlaveID)] is { } files)
 				{
 					foreach (var file in files)
 					{
@@ -508,7 +508,7 @@ public partial class ECATSlaveControl : UserControl
 
 		if (Session.Get(out var session))
 		{
-			FileScope scope = new(ScopeType.SLAVE, ScopeSubType.ECATSlave, SlaveID);
+			FileScope scope = new(ScopeType.ECAT, ScopeSubType.FirmwareSlot, SlaveID);
 			BoolAddress address = new()
 			{
 				Scope = scope,

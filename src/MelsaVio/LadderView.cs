@@ -3,9 +3,9 @@ using System.Data;
 using System.Drawing.Design;
 using System.Drawing.Printing;
 using System.Drawing.Text;
+using System.Threading;
 using System.Xml.Serialization;
 
-using Prism.Events;
 
 using WeifenLuo.WinFormsUI.Docking;
 
@@ -1188,7 +1188,7 @@ namespace MelsaVio
 
         private void OnMouseDoubleClick(object sender, MouseEventArgs e)
         {
-            if (selectedContact?.contactData.ContactType is ContactType.Input or ContactType.Output)
+            if (selectedContact?.contactData.ContactType is ContactType.Short or ContactType.ShortOutput)
             {
                 var contextMenuStrip = new ContextMenuStrip();
                 // Position 6 offers only output-type commands; every other position offers only
@@ -1565,7 +1565,7 @@ namespace MelsaVio
                 // onto the existing canvas.
                 if (Redraw)
                 {
-                    canvasPanel.Canvas = new(CANVAS_WIDTH, CalculateProgramHeight(e.Graphics), System.Drawing.Imaging.PixelFormat.Format16bppRgb555);
+                    canvasPanel.Canvas = new(CANVAS_WIDTH, CalculateProgramHeight(e.Graphics), System.Drawing.Imaging.PixelFormat.Format32bppRgb);
                     UpdateViewableRungs(true);
                 }
                 Draw(canvasPanel.Canvas, canvasPanel.CanvasGraphics, Redraw, !Redraw);
@@ -2542,7 +2542,7 @@ namespace MelsaVio
             // canvasPanel
             // 
             canvasPanel.BackColor = Color.Black;
-            canvasPanel.Canvas = (Bitmap)resources.GetObject("canvasPanel.Canvas");
+            canvasPanel.Canvas = (Bitmap)resources.GetObject("canvasPanel.Canvas") ?? new Bitmap(1, 1);
             canvasPanel.Controls.Add(headerEditTextBox);
             canvasPanel.Controls.Add(headerEditTextBox2);
             canvasPanel.Controls.Add(headerEditTextBox3);

@@ -8,7 +8,6 @@ using System.Windows.Forms;
 using MelsaVio.Device;
 using MelsaVio.Ladder;
 using MelsaVio.Properties;
-using MelsaVio.UI.LadderEditorControls;
 using WeifenLuo.WinFormsUI.Docking;
 
 namespace MelsaVio

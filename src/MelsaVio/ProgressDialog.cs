@@ -1,3 +1,5 @@
+using System.Threading;
+
 namespace MelsaVio
 {
 	public partial class ProgressDialog : Form

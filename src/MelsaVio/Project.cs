@@ -1,6 +1,5 @@
 using System.Diagnostics.CodeAnalysis;
 using System.Xml.Serialization;
-using Utilities;
 using MelsaVio.Device;
 using MelsaVio.Ladder;
 using MelsaVio.Ladder.XML;

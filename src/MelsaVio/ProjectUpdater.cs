@@ -1,6 +1,5 @@
 using System.Diagnostics.CodeAnalysis;
 using System.Linq;
-using Utilities;
 using MelsaVio.Device;
 using MelsaVio.Ladder;
 

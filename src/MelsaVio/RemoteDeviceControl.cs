@@ -3,6 +3,7 @@ using System.CodeDom.Compiler;
 using System.ComponentModel;
 using System.Diagnostics.CodeAnalysis;
 using MelsaVio.ViewModel;
+using MelsaVio.Ladder;
 using MelsaVio.Properties;
 
 namespace MelsaVio

@@ -42,13 +42,13 @@ public class Smart3GIOControl : UserControl
         ID = id;
         Slot = slot;
 
-        FileScope fileScope = new FileScope(ScopeType.LOCAL, ScopeSubType.ANY, Slot);
+        FileScope fileScope = new FileScope(ScopeType.JALDANIX, ScopeSubType.FirmwareSlot, Slot);
         // LogicalToPhysical can return null; then that LED row is never refreshed and, for
         // outputs, clicks write nothing.
-        InputAddress = profile.LogicalToPhysical(project, fileScope, FileType.INPUT, 1, FileAttribute.Address, 0);
+        InputAddress = profile.LogicalToPhysical(project, fileScope, FileType.IN, 1, FileAttribute.FULL, 0);
         InputAddress = InputAddress ?? null;
 
-        OutputAddress = profile.LogicalToPhysical(project, fileScope, FileType.OUTPUT, 1, FileAttribute.Address,0);
+        OutputAddress = profile.LogicalToPhysical(project, fileScope, FileType.OUT, 1, FileAttribute.FULL,0);
         OutputAddress = OutputAddress ?? null;
     }
 

@@ -8,7 +8,8 @@ public partial class Toolbox : ToolWindow
 {
 	/// <summary>
 	/// Set by the constructor, so it always refers to the most recently built Toolbox; static
-	/// callers such as ProcessCmdKey reach the editor state through it.
+	/// callers such as ProcessCmdKey reach the editor state through it. Instance builds the first
+	/// one on first use.
 	/// </summary>
 	private static Toolbox instance = null;
 
@@ -16,9 +17,9 @@ public partial class Toolbox : ToolWindow
 
 	private LadderViewEventHandler editAction = null;
 
-	public ContactType selectedContactType = ContactType.NO_INPUT;
+	public ContactType selectedContactType = ContactType.NO;
 
-	public static Toolbox Instance => instance;
+	public static Toolbox Instance => instance ??= new();
 	public FunctionType ActionType { get; private set; } = FunctionType.NONE;
 
 	/// <summary>
@@ -340,7 +341,7 @@ public partial class Toolbox : ToolWindow
 		{
 			return;
 		}
-		ladderView.SelectedRung?.OverwriteContact(ladderView.SelectedContact, ContactType.NO_INPUT);
+		ladderView.SelectedRung?.OverwriteContact(ladderView.SelectedContact, ContactType.NO);
 	}
 
 	private void OnNodeSelected_NC(LadderView ladderView)
@@ -349,7 +350,7 @@ public partial class Toolbox : ToolWindow
 		{
 			return;
 		}
-		ladderView.SelectedRung?.OverwriteContact(ladderView.SelectedContact, ContactType.NC_INPUT);
+		ladderView.SelectedRung?.OverwriteContact(ladderView.SelectedContact, ContactType.NC);
 	}
 
 	private void OnNodeSelected_Compare(LadderView ladderView)
@@ -358,7 +359,7 @@ public partial class Toolbox : ToolWindow
 		{
 			return;
 		}
-		ladderView.SelectedRung?.OverwriteContact(ladderView.SelectedContact, ContactType.COMPARE_INPUT);
+		ladderView.SelectedRung?.OverwriteContact(ladderView.SelectedContact, ContactType.Compare);
 	}
 
 	private void OnNodeSelected_Output(LadderView ladderView)
@@ -367,7 +368,7 @@ public partial class Toolbox : ToolWindow
 		{
 			return;
 		}
-		ladderView.SelectedRung?.OverwriteContact(ladderView.SelectedContact, ContactType.OUTPUT);
+		ladderView.SelectedRung?.OverwriteContact(ladderView.SelectedContact, ContactType.Output);
 	}
 
 	private void OnNodeSelected_TimerCounter(LadderView ladderView)
@@ -376,7 +377,7 @@ public partial class Toolbox : ToolWindow
 		{
 			return;
 		}
-		ladderView.SelectedRung?.OverwriteContact(ladderView.SelectedContact, ContactType.TIMER_COUNTER);
+		ladderView.SelectedRung?.OverwriteContact(ladderView.SelectedContact, ContactType.TC);
 	}
 
 	private void OnNodeSelected_Move(LadderView ladderView)
@@ -385,7 +386,7 @@ public partial class Toolbox : ToolWindow
 		{
 			return;
 		}
-		ladderView.SelectedRung?.OverwriteContact(ladderView.SelectedContact, ContactType.MOVE);
+		ladderView.SelectedRung?.OverwriteContact(ladderView.SelectedContact, ContactType.Move);
 	}
 
 	private void OnNodeSelected_MoveRange(LadderView ladderView)
@@ -394,7 +395,7 @@ public partial class Toolbox : ToolWindow
 		{
 			return;
 		}
-		ladderView.SelectedRung?.OverwriteContact(ladderView.SelectedContact, ContactType.MOVE_RANGE);
+		ladderView.SelectedRung?.OverwriteContact(ladderView.SelectedContact, ContactType.MoveRange);
 	}
 
 	private void OnNodeSelected_SendMessage(LadderView ladderView)
@@ -403,7 +404,7 @@ public partial class Toolbox : ToolWindow
 		{
 			return;
 		}
-		ladderView.SelectedRung?.OverwriteContact(ladderView.SelectedContact, ContactType.SEND_MESSAGE);
+		ladderView.SelectedRung?.OverwriteContact(ladderView.SelectedContact, ContactType.SendMessage);
 	}
 
 	private void OnNodeSelected_Math(LadderView ladderView)
@@ -412,7 +413,7 @@ public partial class Toolbox : ToolWindow
 		{
 			return;
 		}
-		ladderView.SelectedRung?.OverwriteContact(ladderView.SelectedContact, ContactType.MATH);
+		ladderView.SelectedRung?.OverwriteContact(ladderView.SelectedContact, ContactType.Math);
 	}
 
 	private void OnNodeSelected_Reset(LadderView ladderView)
@@ -421,7 +422,7 @@ public partial class Toolbox : ToolWindow
 		{
 			return;
 		}
-		ladderView.SelectedRung?.OverwriteContact(ladderView.SelectedContact, ContactType.RESET_TIMER_COUNTER);
+		ladderView.SelectedRung?.OverwriteContact(ladderView.SelectedContact, ContactType.Reset);
 	}
 
 	/// <summary>

@@ -1,4 +1,4 @@
-namespace Studio
+namespace MelsaVio
 {
     /// <summary>
     /// Fixed palette picked by index.

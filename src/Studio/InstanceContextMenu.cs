@@ -1,8 +1,7 @@
-using OpenLogix;
-using Studio.Forms;
 using System.Diagnostics.CodeAnalysis;
+using MelsaVio.Ladder;
 
-namespace Studio
+namespace MelsaVio
 {
     /// <summary>
     /// Right-click menu for one ladder section. Which items show is fixed at construction; which
@@ -21,8 +20,8 @@ namespace Studio
         private ToolStripMenuItem menuHelp;
         private ToolStripSeparator toolStripSeparator3;
 
-        LadderInstance ladderInstance = new LadderInstance();
-        InstanceLibrary library = new InstanceLibrary();
+        LadderInstance ladderInstance;
+        Project project;
 
         public InstanceContextMenu()
         {
@@ -33,10 +32,10 @@ namespace Studio
         /// Main sections hide Rename and Delete. Read-only mode also hides the editors. Separator1
         /// sits just above Delete, so it is hidden whenever Delete is.
         /// </summary>
-        public InstanceContextMenu(InstanceLibrary library, LadderInstance instance, bool readOnly) : this()
+        public InstanceContextMenu(Project project, LadderInstance instance, bool readOnly) : this()
         {
             ladderInstance = instance;
-            this.library = library;
+            this.project = project;
 
             if (instance.Main)
             {
@@ -67,12 +66,12 @@ namespace Studio
             menuDelete.Enabled = !Device.Monitor.Monitoring;
             // The device must have a slot for this section's scope ID. Otherwise indexing
             // Instances below would go out of range.
-            menuMonitor.Enabled = Device.Session.Online && Device.Session.Instance.Instances.Length > ladderInstance.Scope.ID;
-            menuRunLadder.Enabled = Device.Session.Online && Device.Session.Instance.Instances.Length > ladderInstance.Scope.ID;
+            menuMonitor.Enabled = Device.Session.Online && Device.Session.Instance?.Device.Instances.Length > ladderInstance.Scope.ID;
+            menuRunLadder.Enabled = Device.Session.Online && Device.Session.Instance?.Device.Instances.Length > ladderInstance.Scope.ID;
             // If the session cannot be fetched, the caption stays as it was on the last open.
             if( menuRunLadder.Enabled && Device.Session.Get( out Device.Session session ) )
             {
-                menuRunLadder.Text = session.Instances[ ladderInstance.Scope.ID ].Running ? "Stop Ladder" : "Run Ladder";
+                menuRunLadder.Text = session.Device.Instances[ ladderInstance.Scope.ID ].Running ? "Stop Ladder" : "Run Ladder";
             }
         }
 
@@ -93,29 +92,32 @@ namespace Studio
             ulong instanceMask = 1UL << ladderInstance.Scope.ID;
             // This passes true only when the session reports this section as stopped. A running
             // section, or a null session instance, passes false.
-            Device.Session.RunPrograms(instanceMask, Device.Session.Instance?.Instances[ ladderInstance.Scope.ID ].Running == false);
+            Device.Session.RunPrograms(instanceMask, Device.Session.Instance?.Device.Instances[ ladderInstance.Scope.ID ].Running == false);
         }
 
         public void MonitorInstance(object sender, EventArgs e)
         {
-            LadderView.GetLadderEditor(ladderInstance, true);
+            LadderView.GetMonitorView(project, ladderInstance, true);
         }
 
         public void DeleteInstance(object sender, EventArgs e)
         {
-            // This uses the library given to the constructor, not ladderInstance.library.
-            library.RemoveInstance(ladderInstance);
+            // This uses the project given to the constructor, not ladderInstance.InstanceLibrary.
+            project.InstanceLibrary.RemoveInstance(ladderInstance);
         }
 
         public void RenameInstance(object sender, EventArgs e)
         {
             string name = TextDialog.Show("", "Enter a new Section Name:", ladderInstance.Name);
+            // A null name means the dialog was cancelled.
+            if (name == null)
+                return;
 
             // With an owning library the rename goes through it. Otherwise only the name field
             // changes.
-            if (ladderInstance.library != null)
+            if (ladderInstance.InstanceLibrary != null)
             {
-                ladderInstance.library.RenameInstance(ladderInstance, name);
+                ladderInstance.InstanceLibrary.RenameInstance(ladderInstance, name);
             }
             else
             {

@@ -1,9 +1,9 @@
-using Ladder;
+using MelsaVio.Ladder;
 using System;
 using System.Windows.Forms;
-using LadderObj = Ladder.LadderProgram;
+using LadderObj = MelsaVio.Ladder.LadderProgram;
 
-namespace Studio {
+namespace MelsaVio {
     /// <summary>
     /// Context menu for a ladder program node in the project explorer. Each action works on the
     /// explorer's selected node, not on a program passed in.
@@ -76,7 +76,7 @@ namespace Studio {
 
         public LadderContextMenu() {
             // With no active project, actions work on a fresh empty project rather than on null.
-            project = FileManager.ActiveProject ?? new Project();
+            project = FileManager.ActiveProject ?? Project.Create();
 
             menuCategoryView = new ToolStripMenuItem("View");
             Items.Add(menuCategoryView);
@@ -166,7 +166,7 @@ namespace Studio {
             }
 
             // Deletion is permanent, so the user must confirm first.
-            DialogResult result = IDE.NotifyUser(NotifyType.REQUEST_MISC, "Permanently delete " + program.Name + "?");
+            DialogResult result = (DialogResult)IDE.NotifyUser(NotifyType.REQUEST_MISC, "Permanently delete " + program.Name + "?");
             // Only an explicit No cancels, so any other dialog result goes ahead with the delete.
             if (result == DialogResult.No) {
                 return;
@@ -190,7 +190,7 @@ namespace Studio {
                 return;
             }
 
-            LadderView.GetLadderEditor(program, true);
+            LadderView.GetLadderEditor(project, program, true);
         }
 
         private void OnCompileClicked(object sender, EventArgs e) {

@@ -1,8 +1,8 @@
 using System.ComponentModel;
 
-using Ladder;
+using MelsaVio.Ladder;
 
-namespace Studio
+namespace MelsaVio
 {
     /// <summary>
     /// Menu for a ladder view. Both this menu and Compile start disabled and are enabled elsewhere.

@@ -1,4 +1,4 @@
-namespace Studio
+namespace MelsaVio
 {
 	internal static class NotificationManager
 	{

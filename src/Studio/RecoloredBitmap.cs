@@ -1,6 +1,6 @@
 using System.Drawing.Imaging;
 
-namespace Studio
+namespace MelsaVio
 {
     class RecoloredBitmap
     {

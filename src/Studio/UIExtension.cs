@@ -1,4 +1,4 @@
-namespace Studio
+namespace MelsaVio
 {
     /// <summary>
     /// Both helpers skip the action if the control is disposing or disposed. The check runs on the

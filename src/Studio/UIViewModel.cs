@@ -1,4 +1,6 @@
-namespace Studio
+using MelsaVio.ViewModel;
+
+namespace MelsaVio
 {
     /// <summary>
     /// Single shared instance. Changing the font notifies both properties, because FontSize is read

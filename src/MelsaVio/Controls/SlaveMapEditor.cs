@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Forms;
-using MelsaVio.DeviceMapping;
 using MelsaVio.Device;
 
 namespace MelsaVio.Controls

@@ -21,6 +21,8 @@ namespace MelsaVio.Device
     {
         GenuineCopy = 25,
         Redundancy = 30,
+        Code_Download = 35,
+        BVLad1_ECATGateway = 40,
         SlaveStart = 100,
         SlaveMax = 228,
     }
@@ -275,11 +277,17 @@ namespace MelsaVio.Device
     {
         int Size { get; }
 
-        /// <summary>
-        /// Static abstract, so it is called through the type, as T.Create(span, out obj); obj is
-        /// non-null only when it returns true.
-        /// </summary>
-        static abstract bool Create(ReadOnlySpan<byte> span, [NotNullWhen(true)] out T? obj);
+    }
+
+    /// <summary>
+    /// Each ISpanObject type has a static Create(span, out obj); obj is non-null only when it
+    /// returns true. Mono has no static abstract interface members, so generic code calls it
+    /// through SpanObject&lt;T&gt;.Create.
+    /// </summary>
+    public static class SpanObject<T> where T : ISpanObject<T>
+    {
+        public delegate bool CreateFunc(ReadOnlySpan<byte> span, [NotNullWhen(true)] out T? obj);
+        public static readonly CreateFunc Create = (CreateFunc)Delegate.CreateDelegate(typeof(CreateFunc), typeof(T), "Create");
     }
 
     public enum PDOFormat

@@ -239,7 +239,7 @@ namespace MelsaVio.Device
         /// <summary>
         /// IN and OUT map to a single bit in the profile's own input or output word. The extended
         /// types map to the plain IN or OUT type: as a bit mask when bitmask is nonzero, as a
-        /// single bit when the attribute is BIT_0..BIT_31, otherwise as a whole word. Other types
+        /// single bit when the attribute is BIT0..BIT31, otherwise as a whole word. Other types
         /// give null.
         /// </summary>
         public override PhysicalAddress? LogicalToPhysical(Project project, FileScope scope, FileType type, byte index, FileAttribute attribute, uint bitmask)
@@ -273,7 +273,7 @@ namespace MelsaVio.Device
                         BitMask = bitmask,
                     },
 
-                FileType.INEX or FileType.OUTEX when (byte)attribute <= (byte)FileAttribute.BIT_31
+                FileType.INEX or FileType.OUTEX when (byte)attribute <= (byte)FileAttribute.BIT31
                     => new BoolAddress()
                     {
                         Scope = scope,

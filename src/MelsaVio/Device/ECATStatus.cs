@@ -65,7 +65,7 @@ public readonly struct ECATStatus : ISpanObject<ECATStatus>, IEquatable<ECATStat
     public bool Equals(ECATStatus other)
     {
         // The arrays are compared element by element; Reserved does not take part.
-        return ((ReadOnlySpan<uint>)ECATOnline).SequenceEqual(other.ECATOnline) && ((ReadOnlySpan<ECATState>)ECATSlaveState).SequenceEqual(other.ECATSlaveState) && ModeOfOperation == other.ModeOfOperation && OverlapDetected == other.OverlapDetected;
+        return ((ReadOnlySpan<uint>)ECATOnline).SequenceEqual(other.ECATOnline) && ECATSlaveState.SequenceEqual(other.ECATSlaveState) && ModeOfOperation == other.ModeOfOperation && OverlapDetected == other.OverlapDetected;
     }
 
     /// <inheritdoc/>
@@ -107,7 +107,7 @@ public readonly struct ECATStatus : ISpanObject<ECATStatus>, IEquatable<ECATStat
             // 64 bytes of 4-bit states fill exactly 128 slots, one per slave covered by the four
             // online words.
             var ecatSlaveState = new ECATState[128];
-            var states = spanReader.ReadBytes(64);
+            var states = spanReader.ReadBytes(64).ToArray();
             for (int i = 0; i < states.Length; i++)
             {
                 // The low nibble holds the even slave and the high nibble the odd one. For

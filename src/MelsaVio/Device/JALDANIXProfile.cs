@@ -55,7 +55,7 @@ namespace MelsaVio.Device
                 // Bit attributes split the index into a 32-bit word and a bit. Any other attribute
                 // uses the index itself as the word number, not divided by 32.
                 case FileType.STAT:
-                    return (byte)attribute <= (byte)FileAttribute.BIT_31 ? new BoolAddress { Scope = scope, Type = FileType.STAT, Index = unchecked((byte)(index / 32)), BitIndex = unchecked((byte)(index % 32)) }
+                    return (byte)attribute <= (byte)FileAttribute.BIT31 ? new BoolAddress { Scope = scope, Type = FileType.STAT, Index = unchecked((byte)(index / 32)), BitIndex = unchecked((byte)(index % 32)) }
                                      : new IntAddress { Scope = scope, Type = FileType.STAT, Index = unchecked((byte)(index)) };
                 case FileType.IN:
                 case FileType.OUT:

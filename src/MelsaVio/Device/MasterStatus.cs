@@ -9,6 +9,8 @@ namespace MelsaVio.Device;
 /// </summary>
 public readonly struct MasterStatus : ISpanObject<MasterStatus>, IEquatable<MasterStatus>
 {
+    public MasterStatus() { }
+
     /// <summary>
     /// Supported sections in the protocol.
     /// </summary>

@@ -123,6 +123,11 @@ public static class Monitor
 
         public bool Compile(BinaryWriter writer)
         {
+            writer.Write(monitoredInstances);
+            foreach (var slaves in monitoredSlaves)
+                writer.Write(slaves);
+            writer.Write(statusID);
+            writer.Write(controlBits);
             return true;
         }
     }

@@ -4,17 +4,6 @@ using MelsaVio.Ladder;
 namespace MelsaVio.Device;
 
 /// <summary>
-/// Fixed-size record parsed from device bytes. Create reports failure through its return value
-/// instead of throwing.
-/// </summary>
-public interface ISpanObject<T>
-{
-    public int Size { get; }
-
-    public static abstract bool Create(ReadOnlySpan<byte> span, [NotNullWhen(true)] out T? obj);
-}
-
-/// <summary>
 /// 36-byte signature: a 24-byte name, then version, revision and a reserved word.
 /// </summary>
 public class PlatformSignature : ISpanObject<PlatformSignature>
@@ -234,14 +223,14 @@ public class Platform
                     AddressMappingFunc = IntellECAT.MapLadderAddress,
                     AddressTags =
                     [
-                        new() { SearchText = "TMR", Type = FileType.Timer },
-                        new() { SearchText = "CNT", Type = FileType.Counter },
+                        new() { SearchText = "TMR", Type = FileType.TC },
+                        new() { SearchText = "CNT", Type = FileType.TC },
                     ],
                     Scopes = new()
                     {
-                        [ScopeType.MelsaVio] = new(0, 63),
-                        [ScopeType.ECAT1] = new(64, 73),
-                        [ScopeType.Slot09] = new(74, 201),
+                        [ScopeType.Instance] = new(0, 63),
+                        [ScopeType.JALDANIX] = new(64, 73),
+                        [ScopeType.ECAT] = new(74, 201),
                     },
                     ControlWords = new()
                     {

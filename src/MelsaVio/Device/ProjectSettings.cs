@@ -27,7 +27,7 @@ public class ProjectSettings : ViewModel.BaseVM<ProjectSettings>, IDownloadable,
         // falls back to Platform.Default, so the constructor always assigns Platform.
         if (platformName == null || !Device.Platform.Create(new() { Name = platformName, Reserved = 0, Revision = 0, Version = 0 }, out platform))
         {
-            System.Windows.MessageBox.Show($"The Platform or Configuration '{platformName}' specified in the project file does not exist. Please update MelsaVio to the latest version at: software-downloads.example");
+            MessageBox.Show($"The Platform or Configuration '{platformName}' specified in the project file does not exist. Please update MelsaVio to the latest version at: software-downloads.example");
         }
 
         Platform = platform ?? Device.Platform.Default;
@@ -78,7 +78,7 @@ public class ProjectSettings : ViewModel.BaseVM<ProjectSettings>, IDownloadable,
     {
         get => PlatformConfigType == PlatformConfigType.Gateway;
         // Setting false leaves a non-gateway config unchanged. Setting false on a gateway config
-        // switches it to Native.
+        // switches it to PLC.
         set
         {
             if (GatewayMode == value)
@@ -86,7 +86,7 @@ public class ProjectSettings : ViewModel.BaseVM<ProjectSettings>, IDownloadable,
                 return;
             }
 
-            PlatformConfigType = value ? PlatformConfigType.Gateway : PlatformConfigType.Native;
+            PlatformConfigType = value ? PlatformConfigType.Gateway : PlatformConfigType.PLC;
         }
     }
 	public DownloadType DownloadType => DownloadType.MSTR;

@@ -1,6 +1,5 @@
 using System.Linq;
 using MelsaVio.Ladder;
-using MelsaVio.Services;
 
 namespace MelsaVio.Device
 {

@@ -1,11 +1,6 @@
 using System.Diagnostics.CodeAnalysis;
-using System.Text.Json;
-using System.Text.Json.Serialization;
-using System.Text.Json.Serialization.Metadata;
 using System.Xml.Serialization;
-using System.Reflection.PortableExecutable;
 using MelsaVio.Ladder;
-using MelsaVio.Ladder.Execution;
 
 namespace MelsaVio.Device
 {

@@ -29,186 +29,186 @@ namespace MelsaVio.Device
                 new AddressTag
                 {
                     // Several search texts are aliases for one slot. MTR1, M1 and MOT1 all resolve
-                    // to TARGET_POSITION index 0, and MTR2, M2 and MOT2 resolve to index 1. Any
+                    // to OUT index 0, and MTR2, M2 and MOT2 resolve to index 1. Any
                     // new alias must copy the Type, Index and Attribute of its group, or the two
                     // names will address different data.
                     SearchText = "MTR1",
-                    Type = FileType.TARGET_POSITION,
+                    Type = FileType.OUT,
                     Index = 0,
-                    Attribute = FileAttribute.READ_WRITE,
+                    Attribute = FileAttribute.None,
                 },
                 new AddressTag
                 {
                     SearchText = "M1",
-                    Type = FileType.TARGET_POSITION,
+                    Type = FileType.OUT,
                     Index = 0,
-                    Attribute = FileAttribute.READ_WRITE,
+                    Attribute = FileAttribute.None,
                 },
                 new AddressTag
                 {
                     SearchText = "MOT1",
-                    Type = FileType.TARGET_POSITION,
+                    Type = FileType.OUT,
                     Index = 0,
-                    Attribute = FileAttribute.READ_WRITE,
+                    Attribute = FileAttribute.None,
                 },
                 new AddressTag
                 {
                     SearchText = "MTR2",
-                    Type = FileType.TARGET_POSITION,
+                    Type = FileType.OUT,
                     Index = 1,
-                    Attribute = FileAttribute.READ_WRITE,
+                    Attribute = FileAttribute.None,
                 },
                 new AddressTag
                 {
                     SearchText = "M2",
-                    Type = FileType.TARGET_POSITION,
+                    Type = FileType.OUT,
                     Index = 1,
-                    Attribute = FileAttribute.READ_WRITE,
+                    Attribute = FileAttribute.None,
                 },
                 new AddressTag
                 {
                     SearchText = "MOT2",
-                    Type = FileType.TARGET_POSITION,
+                    Type = FileType.OUT,
                     Index = 1,
-                    Attribute = FileAttribute.READ_WRITE,
+                    Attribute = FileAttribute.None,
                 },
                 new AddressTag
                 {
                     SearchText = "DIR1",
-                    Type = FileType.DIGTAL_BIT,
+                    Type = FileType.OUTEX,
                     Index = 0,
-                    Attribute = FileAttribute.READ_ONLY,
+                    Attribute = FileAttribute.BIT2,
                 },
                 new AddressTag
                 {
                     SearchText = "DIR2",
-                    Type = FileType.DIGTAL_BIT,
+                    Type = FileType.OUTEX,
                     Index = 0,
-                    Attribute = FileAttribute.READ_ONLY,
+                    Attribute = FileAttribute.BIT3,
                 },
                 new AddressTag
                 {
                     SearchText = "DIR",
-                    Type = FileType.DIGTAL_BIT,
+                    Type = FileType.OUTEX,
                     Index = 0,
-                    Attribute = FileAttribute.READ_WRITE,
+                    Attribute = FileAttribute.None,
                     Bitmask = 0b1100
                 },
                 new AddressTag
                 {
                     SearchText = "IN1",
-                    Type = FileType.DIGTAL_INPUT,
+                    Type = FileType.IN,
                     Index = 0,
-                    Attribute = FileAttribute.READ_WRITE,
+                    Attribute = FileAttribute.None,
                 },
                 new AddressTag
                 {
                     SearchText = "S1",
-                    Type = FileType.DIGTAL_INPUT,
+                    Type = FileType.IN,
                     Index = 0,
-                    Attribute = FileAttribute.READ_WRITE,
+                    Attribute = FileAttribute.None,
                 },
                 new AddressTag
                 {
                     SearchText = "IN2",
-                    Type = FileType.DIGTAL_INPUT,
+                    Type = FileType.IN,
                     Index = 1,
-                    Attribute = FileAttribute.READ_WRITE,
+                    Attribute = FileAttribute.None,
                 },
                 new AddressTag
                 {
                     SearchText = "S2",
-                    Type = FileType.DIGTAL_INPUT,
+                    Type = FileType.IN,
                     Index = 1,
-                    Attribute = FileAttribute.READ_WRITE,
+                    Attribute = FileAttribute.None,
                 },
                 new AddressTag
                 {
                     SearchText = "FAULT1",
-                    Type = FileType.DIGTAL_INPUT,
+                    Type = FileType.IN,
                     Index = 2,
-                    Attribute = FileAttribute.READ_WRITE,
+                    Attribute = FileAttribute.None,
                 },
                 new AddressTag
                 {
                     SearchText = "FAULT2",
-                    Type = FileType.DIGTAL_INPUT,
+                    Type = FileType.IN,
                     Index = 3,
-                    Attribute = FileAttribute.READ_WRITE,
+                    Attribute = FileAttribute.None,
                 },
                 new AddressTag
                 {
                     SearchText = "SPEED",
-                    Type = FileType.DIGTAL_BIT,
+                    Type = FileType.OUTEX,
                     Index = 1,
                 },
                 new AddressTag
                 {
                     SearchText = "SPEED1",
-                    Type = FileType.DIGTAL_BIT,
+                    Type = FileType.OUTEX,
                     Index = 1,
                 },
                 new AddressTag
                 {
                     SearchText = "SPEED2",
-                    Type = FileType.DIGTAL_BIT,
+                    Type = FileType.OUTEX,
                     Index = 2,
                 },
                 new AddressTag
                 {
                     SearchText = "Q1",
-                    Type = FileType.SOLENOID_BIT,
+                    Type = FileType.OUT,
                     Index = 0,
-                    Attribute = FileAttribute.READ_WRITE
+                    Attribute = FileAttribute.None
                 },
                 new AddressTag
                 {
                     SearchText = "OUTPUT1",
-                    Type = FileType.SOLENOID_BIT,
+                    Type = FileType.OUT,
                     Index = 0,
-                    Attribute = FileAttribute.READ_WRITE
+                    Attribute = FileAttribute.None
                 },
                 new AddressTag
                 {
                     SearchText = "Q2",
-                    Type = FileType.SOLENOID_BIT,
+                    Type = FileType.OUT,
                     Index = 1,
-                    Attribute = FileAttribute.READ_WRITE
+                    Attribute = FileAttribute.None
                 },
                 new AddressTag
                 {
                     SearchText = "OUTPUT2",
-                    Type = FileType.SOLENOID_BIT,
+                    Type = FileType.OUT,
                     Index = 1,
-                    Attribute = FileAttribute.READ_WRITE
+                    Attribute = FileAttribute.None
                 },
                 new AddressTag
                 {
                     SearchText = "Q3",
-                    Type = FileType.SOLENOID_BIT,
+                    Type = FileType.OUT,
                     Index = 2,
-                    Attribute = FileAttribute.READ_WRITE
+                    Attribute = FileAttribute.None
                 },
                 new AddressTag
                 {
                     SearchText = "OUTPUT3",
-                    Type = FileType.SOLENOID_BIT,
+                    Type = FileType.OUT,
                     Index = 2,
-                    Attribute = FileAttribute.READ_WRITE
+                    Attribute = FileAttribute.None
                 },
                 new AddressTag
                 {
                     SearchText = "Q4",
-                    Type = FileType.SOLENOID_BIT,
+                    Type = FileType.OUT,
                     Index = 3,
-                    Attribute = FileAttribute.READ_WRITE
+                    Attribute = FileAttribute.None
                 },
                 new AddressTag
                 {
                     SearchText = "OUTPUT4",
-                    Type = FileType.SOLENOID_BIT,
+                    Type = FileType.OUT,
                     Index = 3,
-                    Attribute = FileAttribute.READ_WRITE
+                    Attribute = FileAttribute.None
                 }
             },
 
@@ -223,7 +223,7 @@ namespace MelsaVio.Device
                     Name = "Version",
                     Index = 0xB000,
                     SubIndex = 9,
-                    Triggers = SlaveDataTrigger.Connect,
+                    Triggers = [SlaveDataTrigger.Connect],
                     RetryLimit = 1
                 },
                 new SlaveSDOEvent
@@ -231,7 +231,7 @@ namespace MelsaVio.Device
                     Name = "FirmwareMode",
                     Index = 0xB001,
                     SubIndex = 0,
-                    Triggers = SlaveDataTrigger.Connect,
+                    Triggers = [SlaveDataTrigger.Connect],
                     RetryLimit = 1,
                     Condition = status => status.Dictionary.TryGetValue("Version", out ulong version) && version >= 0x0110,
                 },
@@ -503,238 +503,238 @@ namespace MelsaVio.Device
                     // The first 26 tags repeat the GX20 table exactly. Changes meant for both
                     // profiles must be made in both places.
                     SearchText = "MTR1",
-                    Type = FileType.TARGET_POSITION,
+                    Type = FileType.OUT,
                     Index = 0,
-                    Attribute = FileAttribute.READ_WRITE,
+                    Attribute = FileAttribute.None,
                 },
                 new AddressTag
                 {
                     SearchText = "M1",
-                    Type = FileType.TARGET_POSITION,
+                    Type = FileType.OUT,
                     Index = 0,
-                    Attribute = FileAttribute.READ_WRITE,
+                    Attribute = FileAttribute.None,
                 },
                 new AddressTag
                 {
                     SearchText = "MOT1",
-                    Type = FileType.TARGET_POSITION,
+                    Type = FileType.OUT,
                     Index = 0,
-                    Attribute = FileAttribute.READ_WRITE,
+                    Attribute = FileAttribute.None,
                 },
                 new AddressTag
                 {
                     SearchText = "MTR2",
-                    Type = FileType.TARGET_POSITION,
+                    Type = FileType.OUT,
                     Index = 1,
-                    Attribute = FileAttribute.READ_WRITE,
+                    Attribute = FileAttribute.None,
                 },
                 new AddressTag
                 {
                     SearchText = "M2",
-                    Type = FileType.TARGET_POSITION,
+                    Type = FileType.OUT,
                     Index = 1,
-                    Attribute = FileAttribute.READ_WRITE,
+                    Attribute = FileAttribute.None,
                 },
                 new AddressTag
                 {
                     SearchText = "MOT2",
-                    Type = FileType.TARGET_POSITION,
+                    Type = FileType.OUT,
                     Index = 1,
-                    Attribute = FileAttribute.READ_WRITE,
+                    Attribute = FileAttribute.None,
                 },
                 new AddressTag
                 {
                     SearchText = "DIR1",
-                    Type = FileType.DIGTAL_BIT,
+                    Type = FileType.OUTEX,
                     Index = 0,
-                    Attribute = FileAttribute.READ_ONLY,
+                    Attribute = FileAttribute.BIT2,
                 },
                 new AddressTag
                 {
                     SearchText = "DIR2",
-                    Type = FileType.DIGTAL_BIT,
+                    Type = FileType.OUTEX,
                     Index = 0,
-                    Attribute = FileAttribute.READ_ONLY,
+                    Attribute = FileAttribute.BIT3,
                 },
                 new AddressTag
                 {
                     SearchText = "DIR",
-                    Type = FileType.DIGTAL_BIT,
+                    Type = FileType.OUTEX,
                     Index = 0,
-                    Attribute = FileAttribute.READ_WRITE,
+                    Attribute = FileAttribute.None,
                     Bitmask = 0b1100
                 },
                 new AddressTag
                 {
                     SearchText = "IN1",
-                    Type = FileType.DIGTAL_INPUT,
+                    Type = FileType.IN,
                     Index = 0,
-                    Attribute = FileAttribute.READ_WRITE,
+                    Attribute = FileAttribute.None,
                 },
                 new AddressTag
                 {
                     SearchText = "S1",
-                    Type = FileType.DIGTAL_INPUT,
+                    Type = FileType.IN,
                     Index = 0,
-                    Attribute = FileAttribute.READ_WRITE,
+                    Attribute = FileAttribute.None,
                 },
                 new AddressTag
                 {
                     SearchText = "IN2",
-                    Type = FileType.DIGTAL_INPUT,
+                    Type = FileType.IN,
                     Index = 1,
-                    Attribute = FileAttribute.READ_WRITE,
+                    Attribute = FileAttribute.None,
                 },
                 new AddressTag
                 {
                     SearchText = "S2",
-                    Type = FileType.DIGTAL_INPUT,
+                    Type = FileType.IN,
                     Index = 1,
-                    Attribute = FileAttribute.READ_WRITE,
+                    Attribute = FileAttribute.None,
                 },
                 new AddressTag
                 {
                     SearchText = "FAULT1",
-                    Type = FileType.DIGTAL_INPUT,
+                    Type = FileType.IN,
                     Index = 2,
-                    Attribute = FileAttribute.READ_WRITE,
+                    Attribute = FileAttribute.None,
                 },
                 new AddressTag
                 {
                     SearchText = "FAULT2",
-                    Type = FileType.DIGTAL_INPUT,
+                    Type = FileType.IN,
                     Index = 3,
-                    Attribute = FileAttribute.READ_WRITE,
+                    Attribute = FileAttribute.None,
                 },
                 new AddressTag
                 {
                     SearchText = "SPEED",
-                    Type = FileType.DIGTAL_BIT,
+                    Type = FileType.OUTEX,
                     Index = 1,
                 },
                 new AddressTag
                 {
                     SearchText = "SPEED1",
-                    Type = FileType.DIGTAL_BIT,
+                    Type = FileType.OUTEX,
                     Index = 1,
                 },
                 new AddressTag
                 {
                     SearchText = "SPEED2",
-                    Type = FileType.DIGTAL_BIT,
+                    Type = FileType.OUTEX,
                     Index = 2,
                 },
                 new AddressTag
                 {
                     SearchText = "Q1",
-                    Type = FileType.SOLENOID_BIT,
+                    Type = FileType.OUT,
                     Index = 0,
-                    Attribute = FileAttribute.READ_WRITE
+                    Attribute = FileAttribute.None
                 },
                 new AddressTag
                 {
                     SearchText = "OUTPUT1",
-                    Type = FileType.SOLENOID_BIT,
+                    Type = FileType.OUT,
                     Index = 0,
-                    Attribute = FileAttribute.READ_WRITE
+                    Attribute = FileAttribute.None
                 },
                 new AddressTag
                 {
                     SearchText = "Q2",
-                    Type = FileType.SOLENOID_BIT,
+                    Type = FileType.OUT,
                     Index = 1,
-                    Attribute = FileAttribute.READ_WRITE
+                    Attribute = FileAttribute.None
                 },
                 new AddressTag
                 {
                     SearchText = "OUTPUT2",
-                    Type = FileType.SOLENOID_BIT,
+                    Type = FileType.OUT,
                     Index = 1,
-                    Attribute = FileAttribute.READ_WRITE
+                    Attribute = FileAttribute.None
                 },
                 new AddressTag
                 {
                     SearchText = "Q3",
-                    Type = FileType.SOLENOID_BIT,
+                    Type = FileType.OUT,
                     Index = 2,
-                    Attribute = FileAttribute.READ_WRITE
+                    Attribute = FileAttribute.None
                 },
                 new AddressTag
                 {
                     SearchText = "OUTPUT3",
-                    Type = FileType.SOLENOID_BIT,
+                    Type = FileType.OUT,
                     Index = 2,
-                    Attribute = FileAttribute.READ_WRITE
+                    Attribute = FileAttribute.None
                 },
                 new AddressTag
                 {
                     SearchText = "Q4",
-                    Type = FileType.SOLENOID_BIT,
+                    Type = FileType.OUT,
                     Index = 3,
-                    Attribute = FileAttribute.READ_WRITE
+                    Attribute = FileAttribute.None
                 },
                 new AddressTag
                 {
                     SearchText = "OUTPUT4",
-                    Type = FileType.SOLENOID_BIT,
+                    Type = FileType.OUT,
                     Index = 3,
-                    Attribute = FileAttribute.READ_WRITE
+                    Attribute = FileAttribute.None
                 },
                 new AddressTag
                 {
                     SearchText = "UBX",
-                    Type = FileType.DIGTAL_INPUT,
+                    Type = FileType.IN,
                     Index = 4,
-                    Attribute = FileAttribute.READ_WRITE
+                    Attribute = FileAttribute.None
                 },
                 new AddressTag
                 {
                     SearchText = "DSRDY",
-                    Type = FileType.DIGTAL_INPUT,
+                    Type = FileType.IN,
                     Index = 5,
-                    Attribute = FileAttribute.READ_WRITE
+                    Attribute = FileAttribute.None
                 },
                 new AddressTag
                 {
                     SearchText = "USRDY",
-                    Type = FileType.SOLENOID_BIT,
+                    Type = FileType.OUT,
                     Index = 4,
-                    Attribute = FileAttribute.READ_WRITE
+                    Attribute = FileAttribute.None
                 },
                 new AddressTag
                 {
                     SearchText = "DBX",
-                    Type = FileType.SOLENOID_BIT,
+                    Type = FileType.OUT,
                     Index = 5,
-                    Attribute = FileAttribute.READ_WRITE
+                    Attribute = FileAttribute.None
                 },
                 new AddressTag
                 {
                     SearchText = "UPIN",
-                    Type = FileType.DIGTAL_INPUT,
+                    Type = FileType.IN,
                     Index = 4,
-                    Attribute = FileAttribute.READ_WRITE
+                    Attribute = FileAttribute.None
                 },
                 new AddressTag
                 {
                     SearchText = "DNIN",
-                    Type = FileType.DIGTAL_INPUT,
+                    Type = FileType.IN,
                     Index = 5,
-                    Attribute = FileAttribute.READ_WRITE
+                    Attribute = FileAttribute.None
                 },
                 new AddressTag
                 {
                     SearchText = "UPOUT",
-                    Type = FileType.SOLENOID_BIT,
+                    Type = FileType.OUT,
                     Index = 4,
-                    Attribute = FileAttribute.READ_WRITE
+                    Attribute = FileAttribute.None
                 },
                 new AddressTag
                 {
                     SearchText = "DNOUT",
-                    Type = FileType.SOLENOID_BIT,
+                    Type = FileType.OUT,
                     Index = 5,
-                    Attribute = FileAttribute.READ_WRITE
+                    Attribute = FileAttribute.None
                 }
             },
 
@@ -747,7 +747,7 @@ namespace MelsaVio.Device
                     Name = "Version",
                     Index = 0xB000,
                     SubIndex = 9,
-                    Triggers = SlaveDataTrigger.Connect,
+                    Triggers = [SlaveDataTrigger.Connect],
                     RetryLimit = 1
                 },
                 new SlaveSDOEvent
@@ -755,7 +755,7 @@ namespace MelsaVio.Device
                     Name = "FirmwareMode",
                     Index = 0xB001,
                     SubIndex = 0,
-                    Triggers = SlaveDataTrigger.Connect,
+                    Triggers = [SlaveDataTrigger.Connect],
                     RetryLimit = 1,
                     Condition = null,
                 },
@@ -1018,121 +1018,121 @@ namespace MelsaVio.Device
                     // IN and S names alias the same input index. PWR uses input index 4, which
                     // lies beyond InputCount 4 and UtilizedBits 4.
                     SearchText = "IN1",
-                    Type = FileType.DIGTAL_INPUT,
+                    Type = FileType.IN,
                     Index = 0,
-                    Attribute = FileAttribute.READ_WRITE,
+                    Attribute = FileAttribute.None,
                 },
                 new AddressTag
                 {
                     SearchText = "S1",
-                    Type = FileType.DIGTAL_INPUT,
+                    Type = FileType.IN,
                     Index = 0,
-                    Attribute = FileAttribute.READ_WRITE,
+                    Attribute = FileAttribute.None,
                 },
                 new AddressTag
                 {
                     SearchText = "IN2",
-                    Type = FileType.DIGTAL_INPUT,
+                    Type = FileType.IN,
                     Index = 1,
-                    Attribute = FileAttribute.READ_WRITE,
+                    Attribute = FileAttribute.None,
                 },
                 new AddressTag
                 {
                     SearchText = "S2",
-                    Type = FileType.DIGTAL_INPUT,
+                    Type = FileType.IN,
                     Index = 1,
-                    Attribute = FileAttribute.READ_WRITE,
+                    Attribute = FileAttribute.None,
                 },
                 new AddressTag
                 {
                     SearchText = "IN3",
-                    Type = FileType.DIGTAL_INPUT,
+                    Type = FileType.IN,
                     Index = 2,
-                    Attribute = FileAttribute.READ_WRITE,
+                    Attribute = FileAttribute.None,
                 },
                 new AddressTag
                 {
                     SearchText = "S3",
-                    Type = FileType.DIGTAL_INPUT,
+                    Type = FileType.IN,
                     Index = 2,
-                    Attribute = FileAttribute.READ_WRITE,
+                    Attribute = FileAttribute.None,
                 },
                 new AddressTag
                 {
                     SearchText = "IN4",
-                    Type = FileType.DIGTAL_INPUT,
+                    Type = FileType.IN,
                     Index = 3,
-                    Attribute = FileAttribute.READ_WRITE,
+                    Attribute = FileAttribute.None,
                 },
                 new AddressTag
                 {
                     SearchText = "S4",
-                    Type = FileType.DIGTAL_INPUT,
+                    Type = FileType.IN,
                     Index = 3,
-                    Attribute = FileAttribute.READ_WRITE,
+                    Attribute = FileAttribute.None,
                 },
                 new AddressTag
                 {
                     SearchText = "PWR",
-                    Type = FileType.DIGTAL_INPUT,
+                    Type = FileType.IN,
                     Index = 4,
-                    Attribute = FileAttribute.READ_WRITE,
+                    Attribute = FileAttribute.None,
                 },
                 new AddressTag
                 {
                     SearchText = "Q1",
-                    Type = FileType.SOLENOID_BIT,
+                    Type = FileType.OUT,
                     Index = 0,
-                    Attribute = FileAttribute.READ_WRITE
+                    Attribute = FileAttribute.None
                 },
                 new AddressTag
                 {
                     SearchText = "OUTPUT1",
-                    Type = FileType.SOLENOID_BIT,
+                    Type = FileType.OUT,
                     Index = 0,
-                    Attribute = FileAttribute.READ_WRITE
+                    Attribute = FileAttribute.None
                 },
                 new AddressTag
                 {
                     SearchText = "Q2",
-                    Type = FileType.SOLENOID_BIT,
+                    Type = FileType.OUT,
                     Index = 1,
-                    Attribute = FileAttribute.READ_WRITE
+                    Attribute = FileAttribute.None
                 },
                 new AddressTag
                 {
                     SearchText = "OUTPUT2",
-                    Type = FileType.SOLENOID_BIT,
+                    Type = FileType.OUT,
                     Index = 1,
-                    Attribute = FileAttribute.READ_WRITE
+                    Attribute = FileAttribute.None
                 },
                 new AddressTag
                 {
                     SearchText = "Q3",
-                    Type = FileType.SOLENOID_BIT,
+                    Type = FileType.OUT,
                     Index = 2,
-                    Attribute = FileAttribute.READ_WRITE
+                    Attribute = FileAttribute.None
                 },
                 new AddressTag
                 {
                     SearchText = "OUTPUT3",
-                    Type = FileType.SOLENOID_BIT,
+                    Type = FileType.OUT,
                     Index = 2,
-                    Attribute = FileAttribute.READ_WRITE
+                    Attribute = FileAttribute.None
                 },
                 new AddressTag
                 {
                     SearchText = "Q4",
-                    Type = FileType.SOLENOID_BIT,
+                    Type = FileType.OUT,
                     Index = 3,
-                    Attribute = FileAttribute.READ_WRITE
+                    Attribute = FileAttribute.None
                 },
                 new AddressTag
                 {
                     SearchText = "OUTPUT4",
-                    Type = FileType.SOLENOID_BIT,
+                    Type = FileType.OUT,
                     Index = 3,
-                    Attribute = FileAttribute.READ_WRITE
+                    Attribute = FileAttribute.None
                 },
             },
 
@@ -1144,7 +1144,7 @@ namespace MelsaVio.Device
                             Eep_man = 1421,
                             Eep_id = 60484,
                             Eep_rev = 1,
-                            Settings = ECATSettings.Aliasing,
+                            Settings = ECATSettings.ZeroAliasing,
                             InputIndex = 0,
                             InputCount = 4,
                             OutputIndex = 0,
@@ -1222,114 +1222,114 @@ namespace MelsaVio.Device
                 {
                     // Same IN/S and Q/OUTPUT alias scheme as ECIO 4x4, covering indices 0 to 3.
                     SearchText = "IN1",
-                    Type = FileType.DIGTAL_INPUT,
+                    Type = FileType.IN,
                     Index = 0,
-                    Attribute = FileAttribute.READ_WRITE,
+                    Attribute = FileAttribute.None,
                 },
                 new AddressTag
                 {
                     SearchText = "S1",
-                    Type = FileType.DIGTAL_INPUT,
+                    Type = FileType.IN,
                     Index = 0,
-                    Attribute = FileAttribute.READ_WRITE,
+                    Attribute = FileAttribute.None,
                 },
                 new AddressTag
                 {
                     SearchText = "IN2",
-                    Type = FileType.DIGTAL_INPUT,
+                    Type = FileType.IN,
                     Index = 1,
-                    Attribute = FileAttribute.READ_WRITE,
+                    Attribute = FileAttribute.None,
                 },
                 new AddressTag
                 {
                     SearchText = "S2",
-                    Type = FileType.DIGTAL_INPUT,
+                    Type = FileType.IN,
                     Index = 1,
-                    Attribute = FileAttribute.READ_WRITE,
+                    Attribute = FileAttribute.None,
                 },
                 new AddressTag
                 {
                     SearchText = "IN3",
-                    Type = FileType.DIGTAL_INPUT,
+                    Type = FileType.IN,
                     Index = 2,
-                    Attribute = FileAttribute.READ_WRITE,
+                    Attribute = FileAttribute.None,
                 },
                 new AddressTag
                 {
                     SearchText = "S3",
-                    Type = FileType.DIGTAL_INPUT,
+                    Type = FileType.IN,
                     Index = 2,
-                    Attribute = FileAttribute.READ_WRITE,
+                    Attribute = FileAttribute.None,
                 },
                 new AddressTag
                 {
                     SearchText = "IN4",
-                    Type = FileType.DIGTAL_INPUT,
+                    Type = FileType.IN,
                     Index = 3,
-                    Attribute = FileAttribute.READ_WRITE,
+                    Attribute = FileAttribute.None,
                 },
                 new AddressTag
                 {
                     SearchText = "S4",
-                    Type = FileType.DIGTAL_INPUT,
+                    Type = FileType.IN,
                     Index = 3,
-                    Attribute = FileAttribute.READ_WRITE,
+                    Attribute = FileAttribute.None,
                 },
                 new AddressTag
                 {
                     SearchText = "Q1",
-                    Type = FileType.SOLENOID_BIT,
+                    Type = FileType.OUT,
                     Index = 0,
-                    Attribute = FileAttribute.READ_WRITE
+                    Attribute = FileAttribute.None
                 },
                 new AddressTag
                 {
                     SearchText = "OUTPUT1",
-                    Type = FileType.SOLENOID_BIT,
+                    Type = FileType.OUT,
                     Index = 0,
-                    Attribute = FileAttribute.READ_WRITE
+                    Attribute = FileAttribute.None
                 },
                 new AddressTag
                 {
                     SearchText = "Q2",
-                    Type = FileType.SOLENOID_BIT,
+                    Type = FileType.OUT,
                     Index = 1,
-                    Attribute = FileAttribute.READ_WRITE
+                    Attribute = FileAttribute.None
                 },
                 new AddressTag
                 {
                     SearchText = "OUTPUT2",
-                    Type = FileType.SOLENOID_BIT,
+                    Type = FileType.OUT,
                     Index = 1,
-                    Attribute = FileAttribute.READ_WRITE
+                    Attribute = FileAttribute.None
                 },
                 new AddressTag
                 {
                     SearchText = "Q3",
-                    Type = FileType.SOLENOID_BIT,
+                    Type = FileType.OUT,
                     Index = 2,
-                    Attribute = FileAttribute.READ_WRITE
+                    Attribute = FileAttribute.None
                 },
                 new AddressTag
                 {
                     SearchText = "OUTPUT3",
-                    Type = FileType.SOLENOID_BIT,
+                    Type = FileType.OUT,
                     Index = 2,
-                    Attribute = FileAttribute.READ_WRITE
+                    Attribute = FileAttribute.None
                 },
                 new AddressTag
                 {
                     SearchText = "Q4",
-                    Type = FileType.SOLENOID_BIT,
+                    Type = FileType.OUT,
                     Index = 3,
-                    Attribute = FileAttribute.READ_WRITE
+                    Attribute = FileAttribute.None
                 },
                 new AddressTag
                 {
                     SearchText = "OUTPUT4",
-                    Type = FileType.SOLENOID_BIT,
+                    Type = FileType.OUT,
                     Index = 3,
-                    Attribute = FileAttribute.READ_WRITE
+                    Attribute = FileAttribute.None
                 },
             },
 
@@ -1341,7 +1341,7 @@ namespace MelsaVio.Device
                             Eep_man = 1421,
                             Eep_id = 60512,
                             Eep_rev = 1,
-                            Settings = ECATSettings.Aliasing,
+                            Settings = ECATSettings.ZeroAliasing,
                             InputIndex = 0,
                             InputCount = 8,
                             OutputIndex = 0,

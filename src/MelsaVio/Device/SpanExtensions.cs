@@ -78,8 +78,9 @@ namespace MelsaVio.Device{
 		}
 		public byte ReadByte()
 		{
-			// Post-increment returns the current byte and then advances by one.
-			return Span[Index++];
+			// Post-increment reads the current byte and then advances by one. (Mono's span indexer
+			// cannot be called from C#, so the byte is read through its reference.)
+			return System.Runtime.InteropServices.MemoryMarshal.GetReference(Span.Slice(Index++, 1));
 		}
 		public ReadOnlySpan<byte> ReadBytes(int count)
 		{
@@ -145,6 +146,31 @@ namespace MelsaVio.Device{
 				return result;
 			}
 			throw new InvalidCastException();
+		}
+		/// <summary>
+		/// Builds T with its own Create from the current position and advances by the object's
+		/// Size. Throws, leaving Index where it was, when Create fails.
+		/// </summary>
+		public T ReadSpanObject<T>() where T : ISpanObject<T>
+		{
+			if (SpanObject<T>.Create(Span[Index..], out var result))
+			{
+				Index += result.Size;
+				return result;
+			}
+			throw new InvalidCastException();
+		}
+		/// <summary>
+		/// Reads count objects one after another, each stepping by its own Size.
+		/// </summary>
+		public T[] ReadSpanObjects<T>(int count) where T : ISpanObject<T>
+		{
+			var result = new T[count];
+			for (int i = 0; i < count; i++)
+			{
+				result[i] = ReadSpanObject<T>();
+			}
+			return result;
 		}
 		public ReadOnlySpan<T> ReadStructs<T>(int count) where T : struct
 		{

@@ -19,7 +19,7 @@ namespace MelsaVio.Device
         /// Only Protocol decides emptiness; the ID is ignored.
         /// </summary>
         public bool Empty => Protocol == SlaveProtocol.Invalid;
-        public FileScope Scope => new FileScope(Protocol, ScopeSubType.Slave, ID);
+        public FileScope Scope => new FileScope(Protocol, ScopeSubType.Absolute, ID);
 
         public override bool Equals([NotNullWhen(true)] object? obj)
         {

@@ -121,14 +121,14 @@ namespace MelsaVio.Device
             {
                 if (this.Profiles is null || library.Profiles is null)
                     return false;
-                if (!this.Profiles.AsSpan().SequenceEqual(library.Profiles.AsSpan()))
+                if (!this.Profiles.SequenceEqual(library.Profiles))
                     return false;
             }
             if (this.ProfileConfigs is not null || library.ProfileConfigs is not null)
             {
                 if (this.ProfileConfigs is null || library.ProfileConfigs is null)
                     return false;
-                if (!this.ProfileConfigs.AsSpan().SequenceEqual(library.ProfileConfigs.AsSpan()))
+                if (!this.ProfileConfigs.SequenceEqual(library.ProfileConfigs))
                     return false;
             }
             if (this.MappedJALDANIX is not null || library.MappedJALDANIX is not null)
@@ -142,14 +142,14 @@ namespace MelsaVio.Device
             {
                 if (this.MappedASI is null || library.MappedASI is null)
                     return false;
-                if (!this.MappedASI.AsSpan().SequenceEqual(library.MappedASI.AsSpan()))
+                if (!this.MappedASI.SequenceEqual(library.MappedASI))
                     return false;
             }
             if (this.MappedECAT is not null || library.MappedECAT is not null)
             {
                 if (this.MappedECAT is null || library.MappedECAT is null)
                     return false;
-                if (!this.MappedECAT.AsSpan().SequenceEqual(library.MappedECAT.AsSpan()))
+                if (!this.MappedECAT.SequenceEqual(library.MappedECAT))
                     return false;
             }
 

@@ -3,9 +3,6 @@ using System.Linq;
 using System.Collections.Generic;
 using System.Diagnostics.CodeAnalysis;
 using System.Xml.Serialization;
-using MelsaVio.PLC;
-using static MelsaVio.Misc.ByteAlignedData;
-using MelsaVio.Comms;
 
 namespace MelsaVio.Device
 {

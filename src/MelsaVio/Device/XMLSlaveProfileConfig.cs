@@ -69,5 +69,15 @@ namespace MelsaVio.Device
 
             return true;
         }
+
+        /// <summary>
+        /// Equal when the name and the default values, in order, are equal.
+        /// </summary>
+        public override bool Equals(object? obj)
+        {
+            return obj is XMLSlaveProfileConfig config &&
+                Name == config.Name &&
+                DefaultValues.Select(x => (x.address, x.value)).SequenceEqual(config.DefaultValues.Select(x => (x.address, x.value)));
+        }
     }
 }

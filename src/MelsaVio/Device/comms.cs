@@ -13,7 +13,6 @@ using System.Threading;
 using System.Threading.Tasks;
 using MelsaVio;
 using MelsaVio.Device;
-using MelsaVio.PLCForms;
 
 namespace MelsaVio.Device
 {
@@ -133,6 +132,10 @@ namespace MelsaVio.Device
 
 		private static IPAddress GetBroadcastIP(IPAddress adapterIP)
 		{
+			// The RemoteIP\BroadcastIP setting can point discovery and auto-assign elsewhere, e.g.
+			// at 127.0.0.1; without it the limited broadcast address is used.
+			if (IPAddress.TryParse(RegistryHelper.GetSetting(TelvoTixRegistryFolder.RemoteIP, "BroadcastIP", ""), out var address))
+				return address;
 			return new IPAddress(0xFFFFFFFF);
 		}
 
@@ -155,7 +158,7 @@ namespace MelsaVio.Device
 
 			// One receive buffer is reused for every datagram, so each reply must be parsed before
 			// the next ReceiveFrom overwrites it.
-			Memory<byte> buffer = new Memory<byte>(new byte[MAX_MSG_SIZE]);
+			byte[] buffer = new byte[MAX_MSG_SIZE];
 			EndPoint DevAddr = new IPEndPoint(0, 0);
 			actionProgress = 0f;
 
@@ -186,7 +189,7 @@ namespace MelsaVio.Device
 					}
 				}
 
-				Span<byte> span = buffer.Span;
+				Span<byte> span = buffer;
 				// The loop polls in 20 ms steps until the time runs out. With timePeriod = 1000 it
 				// makes 50 passes and adds 0.02 to the progress each time, so the progress ends
 				// near 1.0.
@@ -201,7 +204,7 @@ namespace MelsaVio.Device
 						{
 							try
 							{
-								pSocket.ReceiveFrom(span, SocketFlags.None, ref DevAddr);
+								pSocket.ReceiveFrom(buffer, SocketFlags.None, ref DevAddr);
 							}
 							catch (SocketException e)
 							{
@@ -609,7 +612,7 @@ namespace MelsaVio.Device
 							{
 								// If a matching reply fails to parse as T, it is dropped and the
 								// wait continues until the timeout.
-								if (T.Create(RxBytes.AsSpan(8), out T result))
+								if (SpanObject<T>.Create(RxBytes.AsSpan(8), out T result))
 									return (true, errorCode, result);
 							}
 
@@ -653,14 +656,15 @@ namespace MelsaVio.Device
 					{
 						// The reply is received into the caller's buffer, so the returned T must
 						// not rely on that buffer staying unchanged afterwards.
-						await pSocket.ReceiveFromAsync(buffer, DevAddr);
+						MemoryMarshal.TryGetArray<byte>(buffer, out var segment);
+						await pSocket.ReceiveFromAsync(segment, SocketFlags.None, DevAddr);
 						uint MsgSign = BitConverter.ToUInt32(buffer.Span.Slice(0, 4));
 						uint MsgType = BitConverter.ToUInt32(buffer.Span.Slice(4, 4));
 						if (MsgSign == SmartASI_MSG_SIGN)
 						{
 							if (MsgType == (REPLY_MSG_TYPE | MsgCode))
 							{
-								if (T.Create(buffer.Span.Slice(8), out T result))
+								if (SpanObject<T>.Create(buffer.Span.Slice(8), out T result))
 									return (true, errorCode, result);
 							}
 
@@ -1151,9 +1155,9 @@ namespace MelsaVio.Device
 				writer.Write(PhysicalAddress);
 
 				// The name is ASCII, zero-padded to 32 bytes. If the name needs more than 32
-				// bytes, TryGetBytes writes nothing and the field stays all zeros.
+				// bytes, nothing is written and the field stays all zeros.
 				var asciiFileName = new byte[32];
-				Encoding.ASCII.TryGetBytes(FileName, asciiFileName, out int bytesWritten);
+				if (Encoding.ASCII.GetByteCount(FileName) <= 32) Encoding.ASCII.GetBytes(FileName, 0, FileName.Length, asciiFileName, 0);
 				writer.Write(asciiFileName);
 
 				writer.Write(Password);
@@ -1280,7 +1284,7 @@ namespace MelsaVio.Device
 				{
 					if (pSocket.Available > 0)
 					{
-						await pSocket.ReceiveFromAsync(RxBytes, DevAddr);
+						await pSocket.ReceiveFromAsync(new ArraySegment<byte>(RxBytes), SocketFlags.None, DevAddr);
 						uint MsgSign = BitConverter.ToUInt32(RxBytes, 0);
 						uint MsgType = BitConverter.ToUInt32(RxBytes, 4);
 						// The full MAX_MSG_SIZE buffer is written each time, whatever the datagram
@@ -1304,6 +1308,57 @@ namespace MelsaVio.Device
 				if (timeout <= 0)
 					return (false);
 
+				if (CurrDelay < 20)
+					CurrDelay += 2;
+			}
+		}
+
+		/// <summary>
+		/// Collects every reply to MsgCode queued on the socket into responses, waiting up to
+		/// timeout ms for the first one (0 takes only what is already queued). Other datagrams and
+		/// replies that fail to parse as T are discarded. A NAK sets errorCode; with no reply at
+		/// all errorCode is ERROR_NO_RESPONSE. Returns true when at least one reply was collected.
+		/// </summary>
+		public static bool GetAllResponses<T>(Socket pSocket, byte[] buffer, out List<T> responses, uint MsgCode, int timeout, out int errorCode) where T : ISpanObject<T>
+		{
+			EndPoint DevAddr = new IPEndPoint(0, 0);
+			responses = new List<T>();
+			errorCode = 0;
+			int CurrDelay = 0;
+			while (true)
+			{
+				try
+				{
+					while (pSocket.Available > 0)
+					{
+						pSocket.ReceiveFrom(buffer, SocketFlags.None, ref DevAddr);
+						uint MsgSign = BitConverter.ToUInt32(buffer, 0);
+						uint MsgType = BitConverter.ToUInt32(buffer, 4);
+						if (MsgSign != SmartASI_MSG_SIGN)
+							continue;
+
+						if (MsgType == (REPLY_MSG_TYPE | MsgCode))
+						{
+							if (SpanObject<T>.Create(buffer.AsSpan(8), out T result))
+								responses.Add(result);
+						}
+						else if (MsgType == (REPLY_MSG_TYPE | ERROR_MSG_TYPE | MsgCode))
+							errorCode = BitConverter.ToInt32(buffer, 8);
+					}
+				}
+				catch { }
+
+				if (responses.Count > 0 || errorCode != 0)
+					return responses.Count > 0;
+
+				if (timeout <= 0)
+				{
+					errorCode = ERROR_NO_RESPONSE;
+					return false;
+				}
+
+				Thread.Sleep(CurrDelay);
+				timeout -= CurrDelay;
 				if (CurrDelay < 20)
 					CurrDelay += 2;
 			}

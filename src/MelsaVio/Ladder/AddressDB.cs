@@ -56,7 +56,7 @@ namespace MelsaVio.Ladder
                 {
                     // The tag text is upper-cased before comparing, so this only matches when the
                     // address text pieces are already upper case.
-                    if (addressText.Contains(tag.SearchText.ToUpper()))
+                    if (addressText.IndexOf(tag.SearchText.ToUpper()) >= 0)
                     {
                         // Tested before the ??= assignments so a part set by an earlier tag counts
                         // as a conflict. A later tag that only fills empty parts does not.
@@ -146,44 +146,44 @@ namespace MelsaVio.Ladder
         /// </summary>
         public Dictionary<FileType, SortedSet<LogicalAddress>> AddressTracker { get; } = new()
         {
-            { FileType.BIT,         [] },
-            { FileType.BIT_ARRAY,   [] },
-            { FileType.LOCAL,       [] },
-            { FileType.FLOAT,       [] },
-            { FileType.UINT8,       [] },
-            { FileType.UINT16,      [] },
-            { FileType.INT32,       [] },
-            { FileType.UINT64,      [] },
-            { FileType.INT64,       [] },
-            { FileType.INT128,      [] },
-            { FileType.INT8,        [] },
-            { FileType.INT16,       [] },
-            { FileType.LATCH,       [] },
-            { FileType.UDINT,       [] },
-            { FileType.CHARACTER,   [] }
+            { FileType.BIN,         [] },
+            { FileType.REG,         [] },
+            { FileType.FLT,         [] },
+            { FileType.TC,          [] },
+            { FileType.TC_PR,       [] },
+            { FileType.TC_AC,       [] },
+            { FileType.XLK,         [] },
+            { FileType.GBIN,        [] },
+            { FileType.GREG,        [] },
+            { FileType.CB,          [] },
+            { FileType.CW,          [] },
+            { FileType.IN,          [] },
+            { FileType.OUT,         [] },
+            { FileType.INEX,        [] },
+            { FileType.OUTEX,       [] }
         };
 
         /// <summary>
-        /// Comments are keyed per FileType like AddressTracker. BIT, BIT_ARRAY and LATCH comments
-        /// are all stored under BIT through GetCommentMapping.
+        /// Comments are keyed per FileType like AddressTracker. TC, TC_PR and TC_AC comments
+        /// are all stored under TC through GetCommentMapping.
         /// </summary>
         public Dictionary<FileType, SortedList<LogicalAddress, string>> CommentTracker { get; } = new()
         {
-            { FileType.BIT,         [] },
-            { FileType.BIT_ARRAY,   [] },
-            { FileType.LOCAL,       [] },
-            { FileType.FLOAT,       [] },
-            { FileType.UINT8,       [] },
-            { FileType.UINT16,      [] },
-            { FileType.INT32,       [] },
-            { FileType.UINT64,      [] },
-            { FileType.INT64,       [] },
-            { FileType.INT128,      [] },
-            { FileType.INT8,        [] },
-            { FileType.INT16,       [] },
-            { FileType.LATCH,       [] },
-            { FileType.UDINT,       [] },
-            { FileType.CHARACTER,   [] }
+            { FileType.BIN,         [] },
+            { FileType.REG,         [] },
+            { FileType.FLT,         [] },
+            { FileType.TC,          [] },
+            { FileType.TC_PR,       [] },
+            { FileType.TC_AC,       [] },
+            { FileType.XLK,         [] },
+            { FileType.GBIN,        [] },
+            { FileType.GREG,        [] },
+            { FileType.CB,          [] },
+            { FileType.CW,          [] },
+            { FileType.IN,          [] },
+            { FileType.OUT,         [] },
+            { FileType.INEX,        [] },
+            { FileType.OUTEX,       [] }
         };
 
         public bool AddScope(FileScope scope) => ScopeTracker.Add(scope);
@@ -226,8 +226,8 @@ namespace MelsaVio.Ladder
 
         public string? GetComment(LogicalAddress address)
         {
-            // Uses the same mapping as SetComment, so a comment set through a LATCH address is
-            // read back through the BIT or BIT_ARRAY address with the same scope and index.
+            // Uses the same mapping as SetComment, so a comment set through a TC_AC address is
+            // read back through the TC or TC_PR address with the same scope and index.
             address = GetCommentMapping(address);
 
             if (CommentTracker.TryGetValue(address.Type, out var list) && list.TryGetValue(address, out var comment))
@@ -260,18 +260,18 @@ namespace MelsaVio.Ladder
         }
 
         /// <summary>
-        /// BIT, BIT_ARRAY and LATCH share one comment slot. They become a BIT address with the
-        /// COMMENT attribute and bitmask 0, so they compare equal by scope and index. All other
+        /// TC, TC_PR and TC_AC share one comment slot. They become a TC address with the
+        /// None attribute and bitmask 0, so they compare equal by scope and index. All other
         /// types keep their own address.
         /// </summary>
         public static LogicalAddress GetCommentMapping(LogicalAddress address)
         {
             switch (address.Type)
             {
-                case FileType.BIT:
-                case FileType.BIT_ARRAY:
-                case FileType.LATCH:
-                    var mapping = new LogicalAddress(address.RawAddress, address.Scope, FileType.BIT, address.Index, FileAttribute.COMMENT, 0);
+                case FileType.TC:
+                case FileType.TC_PR:
+                case FileType.TC_AC:
+                    var mapping = new LogicalAddress(address.RawAddress, address.Scope, FileType.TC, address.Index, FileAttribute.None, 0);
                     return mapping;
                 default:
                     return address;

@@ -1,6 +1,5 @@
 using System;
 using System.Diagnostics.CodeAnalysis;
-using System.Reflection.Metadata.Ecma335;
 
 namespace MelsaVio.Ladder
 {
@@ -43,7 +42,7 @@ namespace MelsaVio.Ladder
         {
             // Unset parts print as a single space. A set bitmask takes precedence over the
             // attribute and prints in binary.
-            string attr = Bitmask != null ? $"b{Bitmask:b}" : Attribute?.ToString() ?? " ";
+            string attr = Bitmask != null ? $"b{Convert.ToString(Bitmask.Value, 2)}" : Attribute?.ToString() ?? " ";
             return $"{SearchText} => {Type?.ToString() ?? " "}:{Index?.ToString() ?? " "}.{attr}";
         }
         public override bool Equals(object? obj)

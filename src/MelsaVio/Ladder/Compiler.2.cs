@@ -4,7 +4,6 @@ using System.Drawing;
 using System.Globalization;
 using System.Linq;
 using System.Runtime.CompilerServices;
-using System.Text.Json.Serialization;
 using static MelsaVio.Ladder.LadderCommand;
 
 namespace MelsaVio.Ladder
@@ -469,68 +468,68 @@ namespace MelsaVio.Ladder
         /// <summary>
         /// File types that contain instance values
         /// </summary>
-        public static HashSet<FileType> InstanceFiles { get; } = [FileType.Int,
-            FileType.Real,
-            FileType.Node2Node,
-            FileType.Input,
-            FileType.Output,
-            FileType.Binary,
-            FileType.Bool
+        public static HashSet<FileType> InstanceFiles { get; } = [FileType.REG,
+            FileType.FLT,
+            FileType.XLK,
+            FileType.TC_PR,
+            FileType.TC_AC,
+            FileType.BIN,
+            FileType.TC
         ];
 
         /// <summary>
         /// File types that contain values from slave devices
         /// </summary>
-        public static HashSet<FileType> SlaveFiles { get; } = [FileType.Extended, 
-            FileType.ExtendedBool, 
-            FileType.ExtendedUnsignedInt, 
-            FileType.ExtendedReal];
+        public static HashSet<FileType> SlaveFiles { get; } = [FileType.IN, 
+            FileType.OUT, 
+            FileType.INEX, 
+            FileType.OUTEX];
 
         /// <summary>
         /// File types that contain instance values from network
         /// </summary>
         public static HashSet<FileType> GlobalFiles { get; } = [
-            FileType.GlobalUnsignedInt,
-            FileType.GlobalReal,
-            FileType.GlobalInt,
-            FileType.GlobalBool];
+            FileType.CW,
+            FileType.CB,
+            FileType.GREG,
+            FileType.GBIN];
         /// <summary>
         /// File types that are Outputs
         /// </summary>
         public static HashSet<FileType> OutputFiles { get; } = [
-            FileType.GlobalUnsignedInt,
-            FileType.GlobalReal,
-            FileType.GlobalInt,
-            FileType.GlobalBool,
-            FileType.Int,
-            FileType.Real,
-            FileType.Node2Node,
-            FileType.Binary,
-            FileType.ExtendedBool,
-            FileType.Bool,
-            FileType.Output,
-            FileType.ExtendedReal,
-            FileType.Input
+            FileType.CW,
+            FileType.CB,
+            FileType.GREG,
+            FileType.GBIN,
+            FileType.REG,
+            FileType.FLT,
+            FileType.XLK,
+            FileType.BIN,
+            FileType.OUT,
+            FileType.TC,
+            FileType.TC_AC,
+            FileType.OUTEX,
+            FileType.TC_PR
         ];
         /// <summary>
         /// File types that are Inputs
         /// </summary>
         public static HashSet<FileType> InputFiles { get; } = [
-            FileType.GlobalUnsignedInt,
-            FileType.GlobalReal,
-            FileType.GlobalInt,
-            FileType.GlobalBool,
-            FileType.Extended,
-            FileType.ExtendedBool,
-            FileType.ExtendedUnsignedInt,
-            FileType.ExtendedReal,
-            FileType.Int,
-            FileType.Real,
-            FileType.Input,
-            FileType.Output,
-            FileType.Node2Node,
-            FileType.Binary,
-            FileType.Bool
+            FileType.CW,
+            FileType.CB,
+            FileType.GREG,
+            FileType.GBIN,
+            FileType.IN,
+            FileType.OUT,
+            FileType.INEX,
+            FileType.OUTEX,
+            FileType.REG,
+            FileType.FLT,
+            FileType.TC_PR,
+            FileType.TC_AC,
+            FileType.XLK,
+            FileType.BIN,
+            FileType.TC
         ];
     }
 

@@ -1,9 +1,7 @@
-using FileManagement;
 using System.Diagnostics;
 using System.Text;
 using System.Diagnostics.CodeAnalysis;
 using MelsaVio.Ladder;
-using MelsaVio.MessageProtocols;
 
 namespace MelsaVio.Ladder;
 
@@ -128,15 +126,16 @@ public class Compiler
         bool success = true;
         var slns = new List<string>();
 
-        if (!project.Validate(out string Error))
-        {
-            IDE.NotifyUser(NotifyType.COMPILE_FAILED, new Exception(Error));
-            return false;
-        }
-
         try
         {
             CompileStart(project);
+
+            // Validated after CompileStart has saved the open editors, so it checks their edits.
+            if (!project.Validate(out string Error))
+            {
+                IDE.NotifyUser(NotifyType.COMPILE_FAILED, new Exception(Error));
+                return false;
+            }
 
             foreach (var metaLadder in project.LadderLibrary.Select((x, i) => (i, x)))
             {
@@ -272,7 +271,7 @@ public class Compiler
                             continue;
                     }
 
-                    if (type == FileType.BOOL)
+                    if (type == FileType.BIN)
                         binaryConfig.fileCounts[start] = (byte)((fileCount + 31) / 32);
                     else
                         binaryConfig.fileCounts[start + (byte)type] = fileCount;
@@ -1127,7 +1126,7 @@ public class Compiler
         {
             var physAddr = source as PhysicalAddress;
             if (physAddr == null || destAddress == null ||
-                !ladderProgram.IndexMap.TryGetValue(FileType.SPE, out var destAddrToChanIndexLookup) ||
+                !ladderProgram.IndexMap.TryGetValue(FileType.XLK, out var destAddrToChanIndexLookup) ||
                 !destAddrToChanIndexLookup.TryGetValue(destAddress.Index, out byte channel))
             {
                 debugMessage = ERROR("Address Invalid");
@@ -1639,7 +1638,7 @@ public class Compiler
             if (CompileError)
                 return "";
 
-            foreach (var (index, path) in pathList.Index())
+            foreach (var (index, path) in pathList.Select((path, index) => (index, path)))
             {
                 bool isShort = true;
 

@@ -120,18 +120,18 @@ namespace MelsaVio.Ladder
         /// </summary>
         public static Dictionary<ContactType, HashSet<AddressSource>> AddressSources { get; } = new()
         {
-            [ContactType.Open] = new(),
-            [ContactType.Closed] = new(),
-            [ContactType.Short] = [ AddressSource.Source1 ],
-            [ContactType.ShortOutput] = [ AddressSource.Source1 ],
-            [ContactType.LongOutput] = [ AddressSource.Source1, AddressSource.Source2 ],
-            [ContactType.Invert] = [ AddressSource.Destination ],
-            [ContactType.LongOn] = [ AddressSource.Destination ],
-            [ContactType.LongOff] = [ AddressSource.Destination ],
-            [ContactType.Data] = [ AddressSource.Source1, AddressSource.Destination ],
-            [ContactType.Copy] = [ AddressSource.Source1, AddressSource.Destination ],
-            [ContactType.Set] = [ AddressSource.Source1, AddressSource.Destination ],
-            [ContactType.Relative] = [ AddressSource.Source1, AddressSource.Source2, AddressSource.Destination ],
+            [ContactType.Short] = new(),
+            [ContactType.ShortOutput] = new(),
+            [ContactType.NO] = [ AddressSource.Source1 ],
+            [ContactType.NC] = [ AddressSource.Source1 ],
+            [ContactType.Compare] = [ AddressSource.Source1, AddressSource.Source2 ],
+            [ContactType.Output] = [ AddressSource.Destination ],
+            [ContactType.Reset] = [ AddressSource.Destination ],
+            [ContactType.TC] = [ AddressSource.Destination ],
+            [ContactType.Move] = [ AddressSource.Source1, AddressSource.Destination ],
+            [ContactType.MoveRange] = [ AddressSource.Source1, AddressSource.Destination ],
+            [ContactType.SendMessage] = [ AddressSource.Source1, AddressSource.Destination ],
+            [ContactType.Math] = [ AddressSource.Source1, AddressSource.Source2, AddressSource.Destination ],
         };
 
         #endregion
@@ -242,9 +242,9 @@ namespace MelsaVio.Ladder
             if (this.Source1 is LogicalAddress laddr)
             {
                 prog.AddressDB.AddAddress(laddr);
-                // Only short and short-output contacts push their comment onto the source address.
+                // Only NO and NC contacts push their comment onto the source address.
                 // An empty comment never overwrites a comment already in the database.
-                if ((this.ContactType == ContactType.ShortOutput || this.ContactType == ContactType.Short) && !string.IsNullOrEmpty(this.Comment))
+                if ((this.ContactType == ContactType.NO || this.ContactType == ContactType.NC) && !string.IsNullOrEmpty(this.Comment))
                     prog.AddressDB.SetComment(laddr, this.Comment);
             }
             if (this.Source2 is LogicalAddress laddr2)
@@ -254,9 +254,9 @@ namespace MelsaVio.Ladder
             if (this.Dest is LogicalAddress laddr3)
             {
                 prog.AddressDB.AddAddress(laddr3);
-                // Invert, LongOff and Reset contacts attach the comment to the destination address
+                // Output, TC and Reset contacts attach the comment to the destination address
                 // instead of the source.
-                if ((this.ContactType == ContactType.Invert || this.ContactType == ContactType.LongOff || this.ContactType == ContactType.Reset) && !string.IsNullOrEmpty(this.Comment))
+                if ((this.ContactType == ContactType.Output || this.ContactType == ContactType.TC || this.ContactType == ContactType.Reset) && !string.IsNullOrEmpty(this.Comment))
                     prog.AddressDB.SetComment(laddr3, this.Comment);
             }
             // Only Source1 and Dest are extended into a vector; Source2 is never expanded.

@@ -54,9 +54,8 @@ namespace MelsaVio.Ladder
                 array[index] = main;
                 index++;
 
-                var instSpan = CollectionsMarshal.AsSpan(instances);
-                instSpan.CopyTo(array.AsSpan(index, instSpan.Length));
-                index += instSpan.Length;
+                instances.CopyTo(array, index);
+                index += instances.Count;
 
                 return array;
             }

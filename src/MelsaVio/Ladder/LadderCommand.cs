@@ -5,7 +5,6 @@ using System.Drawing.Design;
 using System.Xml.Serialization;
 using MelsaVio.Device;
 using MelsaVio.Ladder.XML;
-using MelsaVio.UserInterface;
 
 namespace MelsaVio.Ladder
 {
@@ -827,7 +826,7 @@ namespace MelsaVio.Ladder
         /// <summary>
         /// Update addresses, invalidate parent form
         /// </summary>
-        public void ValuesChanged(bool updateReferences)
+        public void ValuesChanged(bool updateReferences = true)
         {
             Redraw = true;
 

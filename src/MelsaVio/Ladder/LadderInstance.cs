@@ -47,7 +47,7 @@ namespace MelsaVio.Ladder
         /// access. Reordering or removing instances changes it. An instance missing from the
         /// library gets -1, which the byte cast turns into 255.
         /// </summary>
-        public FileScope Scope => new(ScopeType.Instance, ScopeSubType.Instance, (byte)Array.IndexOf(InstanceLibrary.AllInstances, this));
+        public FileScope Scope => new(ScopeType.Instance, ScopeSubType.Absolute, (byte)Array.IndexOf(InstanceLibrary.AllInstances, this));
 
         public required LadderProgram Ladder { get; set; }
 
@@ -280,7 +280,7 @@ namespace MelsaVio.Ladder
             // GetID returning byte.MaxValue is treated as ladder not found.
             if (instanceConfig.binaryID == byte.MaxValue)
             {
-                System.Windows.MessageBox.Show($"Ladder Program {Ladder.Name} not found for conveyor section {Name}.\nTry reassigning the ladder in the Conveyor Layout window.");
+                MessageBox.Show($"Ladder Program {Ladder.Name} not found for conveyor section {Name}.\nTry reassigning the ladder in the Conveyor Layout window.");
                 return false;
             }
 
@@ -306,7 +306,7 @@ namespace MelsaVio.Ladder
                 }
                 else
                 {
-                    System.Windows.MessageBox.Show("Failed to parse initparam " + param.Value + " as a valid number");
+                    MessageBox.Show("Failed to parse initparam " + param.Value + " as a valid number");
                     return false;
                 }
             }
@@ -449,9 +449,9 @@ namespace MelsaVio.Ladder
             writer.Write(project.Platform.LadderSpecs.ResolveScope(LadderInstance.Scope));
             // Device indices above 255 wrap in the byte cast.
             writer.Write((byte)remoteIndex);
-            // The local channel is translated through the ladder's TAPE index map. A channel that
+            // The local channel is translated through the ladder's XLK index map. A channel that
             // is not mapped is written as byte.MaxValue.
-            if (!LadderInstance.Ladder.IndexMap.TryGetValue(FileType.TAPE, out var cmap) || !cmap.TryGetValue(ChannelLocal, out byte newChannel))
+            if (!LadderInstance.Ladder.IndexMap.TryGetValue(FileType.XLK, out var cmap) || !cmap.TryGetValue(ChannelLocal, out byte newChannel))
             {
                 writer.Write(byte.MaxValue);
             }
@@ -525,14 +525,14 @@ namespace MelsaVio.Ladder
 
         /// <summary>
         /// The record holds the two instance scopes, then each channel translated through its own
-        /// ladder's TAPE map. Untranslated channels become byte.MaxValue. This always returns true.
+        /// ladder's XLK map. Untranslated channels become byte.MaxValue. This always returns true.
         /// </summary>
         public bool Compile(Project project, BinaryWriter writer)
         {
             writer.Write(project.Platform.LadderSpecs.ResolveScope(Instance1.Scope));
             writer.Write(project.Platform.LadderSpecs.ResolveScope(Instance2.Scope));
 
-            if (!Instance1.Ladder.IndexMap.TryGetValue(FileType.TAPE, out var cmap1) || !cmap1.TryGetValue(Channel1, out var newch1))
+            if (!Instance1.Ladder.IndexMap.TryGetValue(FileType.XLK, out var cmap1) || !cmap1.TryGetValue(Channel1, out var newch1))
             {
                 writer.Write(byte.MaxValue);
             }
@@ -541,7 +541,7 @@ namespace MelsaVio.Ladder
                 writer.Write(newch1);
             }
 
-            if (!Instance2.Ladder.IndexMap.TryGetValue(FileType.TAPE, out var cmap2) || !cmap2.TryGetValue(Channel2, out var newch2))
+            if (!Instance2.Ladder.IndexMap.TryGetValue(FileType.XLK, out var cmap2) || !cmap2.TryGetValue(Channel2, out var newch2))
             {
                 writer.Write(byte.MaxValue);
             }

@@ -5,7 +5,6 @@ using System.Drawing;
 using System.Linq;
 using MelsaVio.Device;
 using MelsaVio.Ladder.XML;
-using ViewModel;
 
 namespace MelsaVio.Ladder
 {
@@ -91,9 +90,9 @@ namespace MelsaVio.Ladder
             // Addresses are walked from the highest rung and contact down, unlike the scope pass
             // above, which keeps program order. The order comes from the Rung and contact
             // comparers.
-            foreach (var rung in Rungs.OrderDescending())
+            foreach (var rung in Rungs.OrderByDescending(x => x))
                 if (rung.Enabled)
-                    foreach (var contact in rung.Contacts.OrderDescending())
+                    foreach (var contact in rung.Contacts.OrderByDescending(x => x))
                         if (contact.Enabled)
                             contact.UpdateAddresses(this);
             UpdateAddressMaps(project, this, SlaveProfiles, PlaceholderCounts, IndexMap, LogicalToPhysicalMap, DebugMessages);
@@ -150,7 +149,7 @@ namespace MelsaVio.Ladder
                 string profile = null;
                 switch (scope.SubType)
                 {
-                    case ScopeSubType.None:
+                    case ScopeSubType.Absolute:
                         switch (scope.SlaveProtocol)
                         {
                             case SlaveProtocol.JALDANIX:
@@ -279,7 +278,7 @@ namespace MelsaVio.Ladder
                             SlaveProfile device = null;
                             switch (address.Scope.SubType)
                             {
-                                case ScopeSubType.None:
+                                case ScopeSubType.Absolute:
                                     device = project.SlaveLibrary.GetProfile(address.Scope.SlaveProtocol, new SlaveAddress(address.Scope.ID));
                                     break;
                                 case ScopeSubType.LadderPlaceholder:
@@ -316,10 +315,10 @@ namespace MelsaVio.Ladder
                 {
                     // A comment is only overwritten when the address DB has one, so existing
                     // contact comments otherwise survive.
-                    if (contact.ContactType is ContactType.NormallyOpen or ContactType.NormallyClosed)
+                    if (contact.ContactType is ContactType.NO or ContactType.NC)
                         if (contact.Source1 is LogicalAddress source && addressDB.GetComment(source) is string sourceComment)
                             contact.Comment = sourceComment;
-                    if (contact.ContactType is ContactType.Coil or ContactType.Set or ContactType.Reset)
+                    if (contact.ContactType is ContactType.Output or ContactType.TC or ContactType.Reset)
                         if (contact.Dest is LogicalAddress dest && addressDB.GetComment(dest) is string destComment)
                             contact.Comment = destComment;
                 }

@@ -818,4 +818,12 @@ namespace MelsaVio.Ladder
             FullUpdate = true;
         }
     }
+
+    /// <summary>
+    /// Column of a contact in a rung: inputs take positions 1 to 5 and the output block sits at 6.
+    /// </summary>
+    public enum LadderPosition
+    {
+        Output = Compiler.OUTPUT_CONTACT_POS,
+    }
 }

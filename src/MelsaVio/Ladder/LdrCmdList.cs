@@ -59,7 +59,7 @@ namespace MelsaVio.Ladder
                 ladderRung.ladderProgramView.SaveRequired = true;
                 // In an edit mode, the rung is saved at once. This reads the view through
                 // value.Rung, not through ladderRung.
-                if (value.Rung.ladderProgramView.EditMode != SSEditMode.None)
+                if (value.Rung.ladderProgramView.EditMode != EditMode.Loading)
                 {
                     ladderRung.Save();
                 }
@@ -77,7 +77,7 @@ namespace MelsaVio.Ladder
             if (ladderRung.ladderProgramView != null)
             {
                 ladderRung.ladderProgramView.SaveRequired = true;
-                if (value.Rung.ladderProgramView.EditMode != SSEditMode.None)
+                if (value.Rung.ladderProgramView.EditMode != EditMode.Loading)
                 {
                     ladderRung.Save();
                 }

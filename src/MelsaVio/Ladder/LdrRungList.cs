@@ -40,7 +40,7 @@ namespace MelsaVio.Ladder
             value.rungData.RungNumber = rungList.Count + 1;
             rungList.Add(value);
             this.ladderView.SaveRequired = true;
-            if (ladderView.EditMode != SSEditMode.None)
+            if (ladderView.EditMode != EditMode.Loading)
             {
                 ladderView.LadderProgram.AddRung(value.rungData);
                 CrossRefWindow.Instance?.SearchReferences();
@@ -56,7 +56,7 @@ namespace MelsaVio.Ladder
         public void Insert(int index, LadderRung value)
         {
             rungList.Insert(index, value);
-            if (ladderView.EditMode != SSEditMode.None)
+            if (ladderView.EditMode != EditMode.Loading)
             {
                 // The rung is attached to the view only in an edit mode.
                 value.ladderProgramView = ladderView;
@@ -74,7 +74,7 @@ namespace MelsaVio.Ladder
                 return;
 
             rungList.Remove(value);
-            if (ladderView.EditMode != SSEditMode.None)
+            if (ladderView.EditMode != EditMode.Loading)
             {
                 ladderView.LadderProgram.RemoveRung(value.rungData);
                 ladderView.RefreshAddresses();

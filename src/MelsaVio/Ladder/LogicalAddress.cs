@@ -255,7 +255,7 @@ namespace MelsaVio.Ladder
                     switch (bitType)
                     {
                         case 'b':
-                            uint.TryParse(tokens[3].AsSpan(1), NumberStyles.BinaryNumber, CultureInfo.InvariantCulture, out _bitmask);
+                            try { _bitmask = Convert.ToUInt32(tokens[3].Substring(1), 2); } catch (Exception) { _bitmask = 0; }
                             break;
                         case 'h':
                             uint.TryParse(tokens[3].AsSpan(1), NumberStyles.HexNumber, CultureInfo.InvariantCulture, out _bitmask);
@@ -327,7 +327,7 @@ namespace MelsaVio.Ladder
                 case FileType.TC:
                     switch (Attribute)
                     {
-                        case >= FileAttribute.EN and <= FileAttribute.DN:
+                        case >= FileAttribute.DN and <= FileAttribute.EN:
                             return typeof(bool);
                         case FileAttribute.AC or FileAttribute.PR:
                             return typeof(int);
@@ -499,15 +499,15 @@ namespace MelsaVio.Ladder
         }
 
         /// <summary>
-        /// Local and Instance scopes get no prefix. A bitmask takes precedence over an attribute
+        /// Implicit and Instance scopes get no prefix. A bitmask takes precedence over an attribute
         /// and is written in binary, and the index is written as a number. Example: a scope
         /// printing as E1, REG, index 3 and bitmask 5 give "E1-REG:3.b101", which TryParse reads
         /// back as the same bitmask.
         /// </summary>
         public string ReconstructAddress()
         {
-            string scopeRemote = Scope.Type == ScopeType.Local || Scope.Type == ScopeType.Instance ? "" : $"{Scope}-";
-            string attr = Bitmask != 0 ? $".b{Bitmask:b}" : (Attribute != FileAttribute.None ? "." + Attribute.ToString() : "");
+            string scopeRemote = Scope.Type == ScopeType.Implicit || Scope.Type == ScopeType.Instance ? "" : $"{Scope}-";
+            string attr = Bitmask != 0 ? $".b{Convert.ToString(Bitmask, 2)}" : (Attribute != FileAttribute.None ? "." + Attribute.ToString() : "");
             return $"{scopeRemote}{Type}:{Index}{attr}";
         }
         public override string ToString()

@@ -72,7 +72,7 @@ public class NCCmd : LadderCommand
   {
     // The address survives only for NO/NC contacts; any other type gets an empty source.
     var stateHolder = "";
-    if (contactData.ContactType == ContactType.NOC || contactData.ContactType == ContactType.NC)
+    if (contactData.ContactType == ContactType.NO || contactData.ContactType == ContactType.NC)
       stateHolder = contactData.RawSource1;
     base.ClearParameters();
     // The address is put back after the base clear and then resolved again against the program.

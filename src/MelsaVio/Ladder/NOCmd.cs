@@ -71,7 +71,7 @@ public class NOCmd : LadderCommand
   {
     // Only the address is kept through the base clear, then resolved again.
     var stateHolder = "";
-    if (contactData.ContactType == ContactType.NOC || contactData.ContactType == ContactType.NC)
+    if (contactData.ContactType == ContactType.NO || contactData.ContactType == ContactType.NC)
       stateHolder = contactData.RawSource1;
     base.ClearParameters();
     contactData.RawSource1 = stateHolder;

@@ -20,7 +20,7 @@ public static class NumericTypeExtension
     /// <returns> true, if is a numeric type </returns>
     public static bool IsNumeric(this Type dataType)
     {
-        ArgumentNullException.ThrowIfNull(dataType, nameof(dataType));
+        if (dataType is null) throw new ArgumentNullException(nameof(dataType));
         // Several types are listed twice; decimal, ulong's counterpart checks aside, decimal and
         // char are not counted as numeric.
         return dataType == typeof(int)

@@ -15,18 +15,18 @@ namespace MelsaVio.Ladder
         /// </summary>
         public static Dictionary<MathBinOp, string> operators = new Dictionary<MathBinOp, string>
         {
-            {MathBinOp.None, " " },
+            {MathBinOp.NoBOP, " " },
             {MathBinOp.Add, "+"},
-            {MathBinOp.Subtract, "-" },
-            {MathBinOp.Multiply, "*" },
-            {MathBinOp.Divide, "/" },
-            {MathBinOp.Power, "pw" },
+            {MathBinOp.Sub, "-" },
+            {MathBinOp.Mul, "*" },
+            {MathBinOp.Div, "/" },
+            {MathBinOp.Pow, "pw" },
             {MathBinOp.Mod, "%" },
-            {MathBinOp.And, "&" },
-            {MathBinOp.Or, "|" },
-            {MathBinOp.Xor, "^" },
-            {MathBinOp.ShLeft, "<<" },
-            {MathBinOp.ShRight, ">>" },
+            {MathBinOp.BitAND, "&" },
+            {MathBinOp.BitOR, "|" },
+            {MathBinOp.BitXOR, "^" },
+            {MathBinOp.BitShiftLeft, "<<" },
+            {MathBinOp.BitShiftRight, ">>" },
 
         };
 
@@ -48,7 +48,7 @@ namespace MelsaVio.Ladder
 
         public override StandardValuesCollection GetStandardValues(ITypeDescriptorContext? context)
         {
-            return new StandardValuesCollection(operators.Values);
+            return new StandardValuesCollection(operators);
         }
     }
     /// <summary>
@@ -63,20 +63,20 @@ namespace MelsaVio.Ladder
         /// </summary>
         public static Dictionary<MathUnOp, string> operators = new Dictionary<MathUnOp, string>
         {
-            {MathUnOp.None, " " },
+            {MathUnOp.NoUOP, " " },
             {MathUnOp.Negative, "-" },
-            {MathUnOp.Not, "~" },
-            {MathUnOp.Abs, "abs" },
-            {MathUnOp.Sqrt, "sqrt" },
-            {MathUnOp.Sin, "sin" },
-            {MathUnOp.Cos, "cos" },
-            {MathUnOp.Tan, "tan" },
-            {MathUnOp.Csc, "csc" },
-            {MathUnOp.Sec, "sec" },
-            {MathUnOp.Cot, "cot" },
-            {MathUnOp.Ln, "ln" },
-            {MathUnOp.Log, "lg" },
-            {MathUnOp.Rand, "rand" },
+            {MathUnOp.BitInv, "~" },
+            {MathUnOp.AbsoluteValue, "abs" },
+            {MathUnOp.SquareRoot, "sqrt" },
+            {MathUnOp.Sine, "sin" },
+            {MathUnOp.Cosine, "cos" },
+            {MathUnOp.Tangent, "tan" },
+            {MathUnOp.Cosecant, "csc" },
+            {MathUnOp.Secant, "sec" },
+            {MathUnOp.Cotangent, "cot" },
+            {MathUnOp.NaturalLog, "ln" },
+            {MathUnOp.CommonLog, "lg" },
+            {MathUnOp.Random, "rand" },
         };
 
         public override bool GetStandardValuesSupported(ITypeDescriptorContext? context)
@@ -91,7 +91,7 @@ namespace MelsaVio.Ladder
 
         public override StandardValuesCollection GetStandardValues(ITypeDescriptorContext? context)
         {
-            return new StandardValuesCollection(operators.Values);
+            return new StandardValuesCollection(operators);
         }
     }
     

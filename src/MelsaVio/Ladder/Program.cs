@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using System.Runtime.Versioning;
 using System.Windows.Forms;
-using MelsaVio.Ladder.UI;
 
 namespace MelsaVio.Ladder;
 

@@ -60,7 +60,7 @@ namespace MelsaVio.Ladder
             {
                 // Stores the channel as an implicit-scope interlock register address whose index
                 // is the enum value; the getter reads that index back.
-                LogicalAddress channel = new(FileScope.Implicit, Ladder.FileType.IlReg, (byte)value, FileAttribute.Decimal, 0);
+                LogicalAddress channel = new(FileScope.Implicit, Ladder.FileType.XLK, (byte)value, FileAttribute.None, 0);
                 contactData.RawDestination = channel.ToString();
                 ValuesChanged();
             }

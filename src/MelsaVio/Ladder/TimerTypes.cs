@@ -14,10 +14,10 @@ namespace MelsaVio.Ladder
         /// </summary>
         public static Dictionary<EnumTCType, string> tcTypes = new Dictionary<EnumTCType, string>
         {
-            {EnumTCType.ONDELAYTIMER, "ON Delay Timer"},
-            {EnumTCType.OFFDELAYTIMER, "OFF Delay Timer"},
-            {EnumTCType.UPCOUNTER, "UP Counter"},
-            {EnumTCType.DOWNCOUNTER, "DN Counter"},
+            {EnumTCType.TON, "ON Delay Timer"},
+            {EnumTCType.TOFF, "OFF Delay Timer"},
+            {EnumTCType.UP_CNT, "UP Counter"},
+            {EnumTCType.DN_CNT, "DN Counter"},
         };
 
         public override bool GetStandardValuesExclusive(ITypeDescriptorContext? context)

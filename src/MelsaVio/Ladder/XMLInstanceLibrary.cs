@@ -1,7 +1,6 @@
 using System.Diagnostics.CodeAnalysis;
 using System.Xml;
 using System.Xml.Serialization;
-using MelsaVio.Device.Config;
 
 namespace MelsaVio.Ladder
 {

@@ -2,7 +2,6 @@ using System.ComponentModel;
 using System.Diagnostics.CodeAnalysis;
 using System.Xml.Serialization;
 using MelsaVio.Device;
-using MelsaVio.Interop.JALDANIXMaster;
 using MelsaVio.Ladder.XML;
 
 namespace MelsaVio.Ladder

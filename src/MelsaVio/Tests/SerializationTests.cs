@@ -3,7 +3,7 @@ using MelsaVio.Ladder;
 
 namespace MelsaVio.Tests;
 
-using MelsaVio.Device.IntellECAT;
+using static MelsaVio.Device.IntellECAT;
 using Xunit;
 
 public class SerializationTests

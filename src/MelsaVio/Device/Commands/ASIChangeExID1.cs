@@ -1,4 +1,4 @@
-using MelsaVio.Comms;
+using static MelsaVio.Device.Comms;
 
 namespace MelsaVio.Device.Commands
 {

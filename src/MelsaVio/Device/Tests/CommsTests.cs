@@ -1,6 +1,6 @@
 using System;
 using Xunit;
-using MelsaVio.Comms;
+using static MelsaVio.Device.Comms;
 
 namespace MelsaVio.Device.Tests
 {

@@ -112,10 +112,11 @@ namespace MelsaVio.Ladder.XML
 					LevelCount = oldRung.LevelCount,
 					ContactCount = oldRung.ContactCount,
 					RungNumber = oldRung.RungNumber,
-					Text = oldRung.Text
+					// The serializer leaves an array null when the file has no such items.
+					Text = oldRung.Text ?? []
 				};
 				var contacts = new List<Contact>();
-				foreach (var oldContact in oldRung.Contacts) {
+				foreach (var oldContact in oldRung.Contacts ?? []) {
 					contacts.Add(ConvertContact(oldContact, data));
 				}
 				rung.Contacts = contacts.ToArray();
@@ -134,7 +135,9 @@ namespace MelsaVio.Ladder.XML
 					Position = oldContact.Position,
 					TCIndex = (short)(oldContact.TCIndex - 1),
 					TCPreset = oldContact.TCPreset,
-					TCType = oldContact.TCType
+					TCType = oldContact.TCType,
+					// The project file keeps comments on the contacts, not in the address database.
+					Comment = oldContact.Comment
 				};
 
 				switch (contact.ContactType) {
@@ -194,7 +197,7 @@ namespace MelsaVio.Ladder.XML
 						if(data.ladder is not null) {
 							// The AddressDB entry uses the 0-based legacy index truncated to a
 							// byte, not the remapped index.
-							var c_tc = new LogicalAddress(FileScope.Implicit, FileType.TC, (byte)(oldContact.TCIndex - 1), FileAttribute.RA, 0);
+							var c_tc = new LogicalAddress(FileScope.Implicit, FileType.TC, (byte)(oldContact.TCIndex - 1), FileAttribute.None, 0);
 							data.ladder.AddressDB.AddAddress(c_tc);
 							data.ladder.AddressDB.SetComment(c_tc, oldContact.Comment);
 						}

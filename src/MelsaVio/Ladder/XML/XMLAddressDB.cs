@@ -71,7 +71,7 @@ public class XMLAddressDB : IXMLFormat<AddressDB>
             return false;
         }
 
-        return XMLEntries.AsSpan().SequenceEqual(instance.XMLEntries.AsSpan());
+        return XMLEntries.SequenceEqual(instance.XMLEntries);
     }
 
     public class XMLEntry

@@ -67,7 +67,7 @@ public class XMLLadderLibrary : IXMLFormat<LadderLibrary>
             {
                 return false;
             }
-            if (!Ladders.AsSpan().SequenceEqual(instance.Ladders.AsSpan()))
+            if (!Ladders.SequenceEqual(instance.Ladders))
             {
                 return false;
             }

@@ -125,7 +125,7 @@ namespace MelsaVio.Ladder.XML
                 {
                     return false;
                 }
-                if (!Rungs.AsSpan().SequenceEqual(prog.Rungs.AsSpan()))
+                if (!Rungs.SequenceEqual(prog.Rungs))
                 {
                     return false;
                 }

@@ -91,7 +91,7 @@ namespace MelsaVio.Ladder.XML
                 {
                     return false;
                 }
-                if (!Contacts.AsSpan().SequenceEqual(rung.Contacts.AsSpan()))
+                if (!Contacts.SequenceEqual(rung.Contacts))
                 {
                     return false;
                 }

@@ -8,8 +8,7 @@ namespace MelsaVio.Studio.Windows
     {
         public string ProjectPath { get; private set; } = "";
         /// <summary>
-        /// The handler is attached after the initial selection is set, so this value stays until
-        /// the user picks another item.
+        /// Follows the platform list's selection from the time the form is loaded.
         /// </summary>
         public string PlatformName { get; private set; } = IntellECAT.IntellECATDef.Name;
 
@@ -23,13 +22,13 @@ namespace MelsaVio.Studio.Windows
             //Go through all of our platorm definitions and add them into the combo box
             platformComboBox.DisplayMember = "Name";
             platformComboBox.DataSource = PlatformDefinition.All;
-            platformComboBox.SelectedItem = IntellECAT.IntellECAT256Def;
 
             platformComboBox.SelectedValueChanged += (obj, evt) =>
             {
                 if (obj is ComboBox comboBox)
                     PlatformName = comboBox.Text;
             };
+            platformComboBox.SelectedItem = IntellECAT.IntellECAT256Def;
         }
 
         private void button1_Click(object sender, EventArgs e)

@@ -1,0 +1,39 @@
+using WeifenLuo.WinFormsUI.Docking;
+
+namespace MelsaVio
+{
+    /// <summary>
+    /// Base of the document windows that edit part of the project (ladder editor, conveyor
+    /// layout). Save writes the window's edits back into the project model.
+    /// </summary>
+    public class EditorWindow : DockContent
+    {
+        private bool saveRequired;
+
+        /// <summary>
+        /// True while the window holds edits that are not in the project yet. Setting it marks the
+        /// project as changed, and a pending change shows as a trailing '*' on the window text.
+        /// </summary>
+        public virtual bool SaveRequired
+        {
+            get => saveRequired;
+            set
+            {
+                saveRequired = value;
+                if (value)
+                    FileManager.SaveRequired = true;
+
+                this.SafeInvoke(() =>
+                {
+                    var text = Text.TrimEnd('*');
+                    Text = value ? text + "*" : text;
+                });
+            }
+        }
+
+        public virtual void Save()
+        {
+            SaveRequired = false;
+        }
+    }
+}
