@@ -50,10 +50,10 @@ namespace MelsaVio
         }
 
         protected override void OnPaintBackground(PaintEventArgs e)
-        {
+        {Console.Error.WriteLine("T7DBG opb");
             // The grid and interlocks are rebuilt only while Redraw is set. The elements and the
             // overlays are drawn on every paint.
-            Draw();
+            Draw(); Console.Error.WriteLine("T7DBG draw " + Redraw + " " + drawPanel1.Canvas.Size);
         }
         /// <summary>
         /// Redraws the grid when <see cref="Redraw"/> is set, then draws the interlocks and all elements
@@ -61,7 +61,7 @@ namespace MelsaVio
         /// </summary>
         public void Draw()
         {
-            if (Redraw)
+            Console.Error.WriteLine("T7DBG pre " + Redraw); if (Redraw)
             {
                 // The canvas is sized to the furthest element origin plus the client size. That
                 // leaves a full view of room past the last element for dragging and scrolling.
@@ -188,6 +188,7 @@ namespace MelsaVio
             // Cleared last, because DrawInterlocks and the Redraw checks above must see it still
             // set during this pass.
             Redraw = false;
+            drawPanel1.Invalidate();
         }
 
         /// <summary>

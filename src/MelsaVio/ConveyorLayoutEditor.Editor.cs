@@ -103,7 +103,7 @@ namespace MelsaVio
             get => redraw;
             set
             {
-                if (redraw == value) return;
+                Console.Error.WriteLine("T7DBG redraw " + value + " " + IsHandleCreated + Visible);if (redraw == value && !value) return;
                 if (value)
                 {
                     foreach (ConveyorLayoutControl component in AllControls)
@@ -340,7 +340,7 @@ namespace MelsaVio
         {
             // No key works without a selection, Escape included. Keys then go to normal
             // processing.
-            if (SelectedControl == null) return false;
+            Console.Error.WriteLine("T7DBG key " + keyData + " " + SelectedControl);if (SelectedControl == null) return false;
             if (keyData == Keys.Escape)
                 this.LayoutEditMode = LayoutMode.Default;
             if (!Monitor.Monitoring)
@@ -427,6 +427,7 @@ namespace MelsaVio
                     {
                         InterlockEnd(keyChannel);
                     }
+                    return true;
                 }
                 else if (keyData == Keys.Escape && _interlockSelection != null)
                 {
@@ -745,6 +746,7 @@ namespace MelsaVio
         private void drawPanel1_MouseDown(object sender, MouseEventArgs e)
         {
             Activate();
+            Focus();
             mouseDownPosition = e.Location;
             lastMousePosition = MousePosition;
 

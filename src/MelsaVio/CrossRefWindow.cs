@@ -179,13 +179,13 @@ namespace MelsaVio
 
                             if (string.IsNullOrEmpty(address) || tags.Contains(address)) continue;
 
-                            LogicalAddress logicalAddress;
-
                             // Only the operands allowed for this contact type in
                             // Contact.AddressSources are counted.
                             if (!validSources.Contains(sources.AddressSource)) continue;
 
-                            if (!LogicalAddress.TryParse(address, ladderProgram.TagDB, out logicalAddress, out _)) continue;
+                            // Parsed the way the contact parses it, so a constant operand is
+                            // not taken for an address.
+                            if (!LadderSymbol.TryParse(address, ladderProgram.TagDB, out var symbol, out _) || symbol is not LogicalAddress logicalAddress) continue;
 
                             var fileType = logicalAddress.Type;
                             var fileIndex = logicalAddress.Index;
@@ -318,8 +318,9 @@ namespace MelsaVio
         {
             LadderProgram selectedLadderProgram = ladderProgramCombobox.SelectedItem as LadderProgram;
 
-            // Only a LadderProgram item that differs from the current one triggers a rescan.
-            if (selectedLadderProgram is not null && selectedLadderProgram != this.selectedLadderProgram)
+            // Only an item that differs from the current one triggers a rescan. "[All Sources]" is
+            // not a LadderProgram, so it gives null, which scans every ladder.
+            if (selectedLadderProgram != this.selectedLadderProgram)
             {
                 this.selectedLadderProgram = selectedLadderProgram;
                 SearchReferences();

@@ -31,6 +31,16 @@ namespace MelsaVio
             }
         }
 
+        /// <summary>
+        /// A docked window is no top-level form, and under Mono it is never sent Activated: focus
+        /// entering it stands for that.
+        /// </summary>
+        protected override void OnEnter(EventArgs e)
+        {
+            base.OnEnter(e);
+            OnActivated(e);
+        }
+
         public virtual void Save()
         {
             SaveRequired = false;

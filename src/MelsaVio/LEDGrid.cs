@@ -210,6 +210,8 @@ namespace MelsaVio
                 values[i].Size = LEDSize;
                 values[i].ActiveColor = LEDActiveColor;
                 values[i].InactiveColor = LEDInactiveColor;
+                // The canvas is new, so every lamp has to be drawn on it again.
+                values[i].updated = true;
             }
             Draw();
         }

@@ -447,7 +447,8 @@ namespace MelsaVio
                 // A read-only view never marks the program dirty or closes other views.
                 if (EditMode == EditMode.ReadOnly) return;
                 LadderProgram.Compiled = false;
-                FileManager.SaveRequired = value;
+                // The base marks the project changed; saving the view into the program does not
+                // save the project, so the project's flag is never cleared here.
                 base.SaveRequired = LadderProgram.saveRequired = value;
                 // Editing a program makes its running instances out of date. Every monitor view of
                 // this program is closed and monitoring is stopped.
@@ -758,16 +759,19 @@ namespace MelsaVio
                 {
                     // On commit, all three header texts are written, trimmed, even if their boxes
                     // were not shown. A cancel skips writing entirely and only hides the boxes.
+                    // The target is read once, because a header write ends the quick edit through
+                    // ValuesChanged and clears QuickEditTarget before the comment is written.
+                    var target = QuickEditTarget;
                     if (!cancel)
                     {
-                        if (QuickEditTarget is LadderCommand command)
+                        if (target is LadderCommand command)
                         {
                             command.HeaderText1 = headerEditTextBox.Text.Trim();
                             command.HeaderText2 = headerEditTextBox2.Text.Trim();
                             command.HeaderText3 = headerEditTextBox3.Text.Trim();
                             Toolbox.Instance?.SetSelectedObject(command, EditMode != EditMode.Monitoring);
                         }
-                        if (QuickEditTarget is LadderControl control)
+                        if (target is LadderControl control)
                         {
                             control.Comment = commentEditTextBox.Text.Trim();
                             Toolbox.Instance?.SetSelectedObject(control, EditMode != EditMode.Monitoring);
@@ -1313,7 +1317,7 @@ namespace MelsaVio
             }
             // Rerunning the move logic refreshes selectedBranch and the connector under the
             // pointer before a drag starts.
-            OnMouseMove(e);
+            OnMouseMove(sender, e);
 
             if (SelectedRung is not null)
             {
@@ -1560,9 +1564,9 @@ namespace MelsaVio
             try
             {
                 canvasPanel.Invalidate();
-                // A full redraw rebuilds the canvas at the whole program height in 16-bit colour
-                // and recomputes the visible rungs. Otherwise only the visible rungs are drawn
-                // onto the existing canvas.
+                // A full redraw rebuilds the canvas at the whole program height and recomputes
+                // the visible rungs. Otherwise only the visible rungs are drawn onto the existing
+                // canvas.
                 if (Redraw)
                 {
                     canvasPanel.Canvas = new(CANVAS_WIDTH, CalculateProgramHeight(e.Graphics), System.Drawing.Imaging.PixelFormat.Format32bppRgb);
@@ -1805,12 +1809,11 @@ namespace MelsaVio
             if (SelectedRung is not null)
             {
                 contextMenuType = ContextMenuType.Rung;
-                var objiComp = Clipboard.GetDataObject();
-                if (objiComp is not null)
-                {
-                    pasteContactToolStripMenuItem.Enabled = objiComp.GetDataPresent(typeof(Contact).FullName);
-                    pasteRungToolStripMenuItem.Enabled = pasteRungAboveToolStrip.Enabled = pasteRungBelowToolStrip.Enabled = objiComp.GetDataPresent(typeof(Rung).FullName);
-                }
+                // Copy puts the XML text of a contact or a rung on the clipboard, so the text
+                // decides which paste is offered.
+                var clipboardText = Clipboard.GetText();
+                pasteContactToolStripMenuItem.Enabled = FileManager.XMLToObj<Ladder.XML.XMLContact>(clipboardText, out _) is not null;
+                pasteRungToolStripMenuItem.Enabled = pasteRungAboveToolStrip.Enabled = pasteRungBelowToolStrip.Enabled = FileManager.XMLToObj<Ladder.XML.XMLRung>(clipboardText, out _) is not null;
 
                 if (selectedBranch is not null)
                 {
@@ -1936,7 +1939,7 @@ namespace MelsaVio
 
         private void rungCommentToolStripMenuItem_Click(object sender, EventArgs e)
         {
-            commentEditTextBox.Tag = ladderHeader;
+            QuickEditTarget = ladderHeader;
             commentEditTextBox.Text = ladderHeader.Comment ?? "";
             commentEditTextBox.Enabled = commentEditTextBox.Visible = true;
             commentEditTextBox.SetBounds(

@@ -83,6 +83,17 @@ namespace MelsaVio
                 content.Show(dockPanel);
         }
 
+        /// <summary>
+        /// Shows a tool window; an auto-hidden one is also slid out, which Show alone does not do
+        /// under Mono.
+        /// </summary>
+        private void ShowToolWindow(DockContent content)
+        {
+            content.Show(dockPanel);
+            if (DockHelper.IsDockStateAutoHide(content.DockState))
+                dockPanel.ActiveAutoHideContent = content;
+        }
+
         #region Project files
         /// <summary>
         /// Saves the project to its file, first asking for a file when saveAs is set or the
@@ -331,8 +342,8 @@ namespace MelsaVio
                 MenuItem("&Device List...", OnShowDeviceList),
                 new ToolStripSeparator(),
                 MenuItem("&Toolbox", (s, e) => (Toolbox.Instance ?? new Toolbox()).Show(dockPanel, DockState.DockRight)),
-                MenuItem("&Output", (s, e) => OutputWindow.Instance.Show(dockPanel)),
-                MenuItem("De&bug", (s, e) => DebugWindow.Instance.Show(dockPanel)),
+                MenuItem("&Output", (s, e) => ShowToolWindow(OutputWindow.Instance)),
+                MenuItem("De&bug", (s, e) => ShowToolWindow(DebugWindow.Instance)),
                 MenuItem("Device &Status", (s, e) => IDE.GetStatusView()),
             });
 

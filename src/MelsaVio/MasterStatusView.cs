@@ -152,6 +152,7 @@ namespace MelsaVio
             // This brings the labels in line with the current session immediately. A null session
             // takes the offline path.
             OnConnectionChanged(Session.Instance);
+            OnProjectStatusUpdated(Session.Instance?.Device);
         }
 
         protected override void OnClosing(CancelEventArgs e)

@@ -199,6 +199,8 @@ public partial class Toolbox : ToolWindow
 		};
 
 		propertyGrid.CommandsVisibleIfAvailable = true;
+		// Categorized without the alphabetical sort keeps the PropertyOrder order of PropertySorter.
+		propertyGrid.PropertySort = PropertySort.Categorized;
 
 		DoubleBuffered = true;
 		toolTreeView.ExpandAll();

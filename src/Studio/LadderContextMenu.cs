@@ -130,13 +130,10 @@ namespace MelsaVio {
         }
 
         /// <summary>
-        /// This disables Compile whenever a ladder program is selected, and nothing in this class
-        /// enables it again.
+        /// Compile is enabled only while a ladder program is selected.
         /// </summary>
         protected override void OnVisibleChanged(EventArgs e) {
-            if (GetSelectedLadderProgram() != null) {
-                menuItemCompile.Enabled = false;
-            }
+            menuItemCompile.Enabled = GetSelectedLadderProgram() != null;
         }
 
         private void OnRenameClicked(object sender, EventArgs e) {

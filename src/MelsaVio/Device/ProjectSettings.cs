@@ -97,7 +97,7 @@ public class ProjectSettings : ViewModel.BaseVM<ProjectSettings>, IDownloadable,
 		var bits = new System.Collections.BitArray(32);
 		bits[0] = GatewayMode;
         bits[1] = PhysicalAddressing;
-		uint[] uints = new uint[1];
+		int[] uints = new int[1];
 		bits.CopyTo(uints, 0);
 
 		writer.Write(uints[0]);

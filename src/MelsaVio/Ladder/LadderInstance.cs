@@ -37,7 +37,6 @@ namespace MelsaVio.Ladder
         {
             this.name = name;
             Ladder = ladder;
-            InstanceLibrary = library;
             // Registration happens here so that Scope is usable right after construction.
             library.AddInstance(this);
         }
