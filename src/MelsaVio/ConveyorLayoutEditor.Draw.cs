@@ -50,10 +50,10 @@ namespace MelsaVio
         }
 
         protected override void OnPaintBackground(PaintEventArgs e)
-        {Console.Error.WriteLine("T7DBG opb");
+        {
             // The grid and interlocks are rebuilt only while Redraw is set. The elements and the
             // overlays are drawn on every paint.
-            Draw(); Console.Error.WriteLine("T7DBG draw " + Redraw + " " + drawPanel1.Canvas.Size);
+            Draw();
         }
         /// <summary>
         /// Redraws the grid when <see cref="Redraw"/> is set, then draws the interlocks and all elements
@@ -61,7 +61,7 @@ namespace MelsaVio
         /// </summary>
         public void Draw()
         {
-            Console.Error.WriteLine("T7DBG pre " + Redraw); if (Redraw)
+            if (Redraw)
             {
                 // The canvas is sized to the furthest element origin plus the client size. That
                 // leaves a full view of room past the last element for dragging and scrolling.

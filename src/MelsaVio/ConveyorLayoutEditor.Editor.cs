@@ -103,7 +103,7 @@ namespace MelsaVio
             get => redraw;
             set
             {
-                Console.Error.WriteLine("T7DBG redraw " + value + " " + IsHandleCreated + Visible);if (redraw == value && !value) return;
+                if (redraw == value && !value) return;
                 if (value)
                 {
                     foreach (ConveyorLayoutControl component in AllControls)
@@ -340,7 +340,7 @@ namespace MelsaVio
         {
             // No key works without a selection, Escape included. Keys then go to normal
             // processing.
-            Console.Error.WriteLine("T7DBG key " + keyData + " " + SelectedControl);if (SelectedControl == null) return false;
+            if (SelectedControl == null) return false;
             if (keyData == Keys.Escape)
                 this.LayoutEditMode = LayoutMode.Default;
             if (!Monitor.Monitoring)

@@ -66,7 +66,7 @@ namespace MelsaVio
         }
 
         private void dataGridView_CellValidated(object sender, DataGridViewCellEventArgs e)
-        {Console.Error.WriteLine("T7DBG cv " + e.ColumnIndex + " " + e.RowIndex+ " [" + (sender as DataGridView)?[e.ColumnIndex, e.RowIndex].Value + "] [" + (sender as DataGridView)?[e.ColumnIndex, e.RowIndex].EditedFormattedValue+"]");
+        {
             if (sender is DataGridView g)
             {
                 if (e.ColumnIndex == columnAddress.Index)
@@ -114,7 +114,7 @@ namespace MelsaVio
             dataGridView.Name = "dataGridView";
             dataGridView.Size = new System.Drawing.Size(518, 440);
             dataGridView.TabIndex = 0;
-            dataGridView.CellValidated += dataGridView_CellValidated;dataGridView.CellEndEdit += (s,e)=>Console.Error.WriteLine("T7DBG ee " + e.ColumnIndex + " " + e.RowIndex+ " [" + dataGridView[e.ColumnIndex, e.RowIndex].Value + "]");dataGridView.CellValueChanged += (s,e)=>Console.Error.WriteLine("T7DBG vc " + e.ColumnIndex + " " + e.RowIndex+ " [" + dataGridView[e.ColumnIndex, e.RowIndex].Value + "]");
+            dataGridView.CellEndEdit += dataGridView_CellValidated;
             dataGridView.CurrentCellDirtyStateChanged += dataGridView_CurrentCellDirtyStateChanged;
             // 
             // columnAddress

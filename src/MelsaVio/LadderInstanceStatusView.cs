@@ -171,6 +171,14 @@ namespace MelsaVio
                 return;
             }
 
+            // Updates come from the poll loop; the grids draw on the UI thread, where they are
+            // also rebuilt.
+            if (InvokeRequired)
+            {
+                this.SafeBeginInvoke(() => OnPLCUpdate(update));
+                return;
+            }
+
             // Values are keyed by monitor address for this instance's scope; an empty update
             // leaves the grids unchanged.
             Dictionary<MonitorAddress, int> values = update.Files[Instance.Scope];

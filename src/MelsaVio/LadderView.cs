@@ -550,6 +550,8 @@ namespace MelsaVio
                     statusView.Dock = DockStyle.Top;
                     Controls.Add(statusView);
                     statusView.BringToFront();
+                    // The ladder panel fills what the status view leaves, so it docks last.
+                    panel1.BringToFront();
                 }
             }
 

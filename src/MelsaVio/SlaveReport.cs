@@ -96,6 +96,40 @@ namespace MelsaVio
 				IEnumerable<string> profiles = library.MappedECAT.Select(x => x.Profile);
 				var n = new HashSet<string>(profiles);
 				var last = save.Bottom + 10;
+				// One table per device model: its devices, their descriptions and the sections
+				// mapped to them. A column click sorts the table by that column, and a second
+				// click on the same column reverses the order.
+				foreach (var model in n)
+				{
+					Label title = new Label() { Text = model, Location = new System.Drawing.Point(10, last), AutoSize = true };
+					this.Controls.Add(title);
+					ListView view = new ListView()
+					{
+						View = View.Details,
+						FullRowSelect = true,
+						GridLines = true,
+						Location = new System.Drawing.Point(10, title.Bottom + 5),
+						Width = this.ClientSize.Width - 20
+					};
+					view.Columns.Add("Address", 80);
+					view.Columns.Add("Description", 250);
+					view.Columns.Add("Sections", view.Width - 340);
+					foreach (var slave in library.MappedECAT.Where(x => x.Profile == model))
+					{
+						view.Items.Add(new ListViewItem(new[] { slave.SlaveIndex.ToECATAddress(), slave.Description, string.Join(", ", slave.MappedSections.Select(x => x.Name)) }));
+					}
+					view.Height = (view.Items.Count + 2) * 20;
+					Entry entry = new Entry() { model = model, view = view, sortedColumn = -1, order = SortOrder.None };
+					view.ColumnClick += (object sender, ColumnClickEventArgs arg) =>
+					{
+						entry.order = entry.sortedColumn == arg.Column && entry.order == SortOrder.Ascending ? SortOrder.Descending : SortOrder.Ascending;
+						entry.sortedColumn = arg.Column;
+						view.ListViewItemSorter = new ListViewItemComparer(entry.sortedColumn, entry.order);
+					};
+					this.Controls.Add(view);
+					listViews.Add(entry);
+					last = view.Bottom + 10;
+				}
 				// The form grows to fit its content, but never beyond 800 pixels.
 				this.Height = Math.Min(800, last);
 			}

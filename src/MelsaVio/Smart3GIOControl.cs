@@ -65,6 +65,11 @@ public class Smart3GIOControl : UserControl
 
 
         ledGridOutputs.ViewValueChanged += OnOutputLEDChanged;
+
+        // The current status is pushed once here, because the update events only fire on later
+        // changes.
+        if (Session.Get(out var session) && session.Device.Status is MasterStatus status)
+            OnStatusUpdate(status);
     }
 
     #endregion
@@ -313,6 +318,7 @@ public class Smart3GIOControl : UserControl
         // 
         BackColor = Color.FromArgb(10, 64, 84);
         BorderStyle = BorderStyle.Fixed3D;
+        ContextMenuStrip = contextMenuStrip1;
         Controls.Add(deviceIDLabel);
         Controls.Add(ledGridOutputs);
         Controls.Add(ledGridInputs);

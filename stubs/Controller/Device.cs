@@ -292,7 +292,9 @@ public class Device
         ulong instanceMask = request.Length >= 8 ? U64(request, 0) : ulong.MaxValue;
         ulong[] slaveMasks = request.Length >= 32 ? [U64(request, 8), U64(request, 16), U64(request, 24)] : [ulong.MaxValue, ulong.MaxValue, ulong.MaxValue];
         if (request.Length >= 34) monitorCursor = U16(request, 32);
-        bool withCW = request.Length < 35 || (request[34] & 1) != 0;
+        // The control words go out with the other global files: nothing in the IDE sets bit 0
+        // (Monitor.MonitorCW), yet its status window shows them.
+        bool withCW = true;
         if (request.Length >= 35) monitoring = (request[34] & 2) != 0;
 
         var now = DateTime.UtcNow;
@@ -344,8 +346,10 @@ public class Device
             return withCW || key.Type != FT_CW;
         if (key.Scope < INSTANCES)
             return monitoring && (instanceMask >> key.Scope & 1) != 0;
+        // JALDANIX slot I/O always goes out: nothing in the IDE sets the JALDANIX bits of the
+        // mask (Monitor.MonitoredJALDANIXSlaves), yet its 3G/OCTO view shows the slots' I/O.
         if (key.Scope < SCOPE_ECAT)
-            return (slaveMasks[0] >> (key.Scope - SCOPE_JALDANIX) & 1) != 0;
+            return true;
         int slot = key.Scope - SCOPE_ECAT;
         return slot < ECAT_SLOTS && (slaveMasks[1 + slot / 64] >> (slot % 64) & 1) != 0;
     }

@@ -144,7 +144,9 @@ namespace MelsaVio.Controls
                 indexes[new PlaceholderIndex(scope.ID)] = new MelsaVio.Device.SlaveIndex();
                 return;
             }
-            if (row.Cells[0].Value is XMLSlaveConfig slave)
+            // The picked config is also read from the open picker, for grids that keep the
+            // shown text as the cell value.
+            if ((row.Cells[0].Value as XMLSlaveConfig ?? (slaveMapGrid.EditingControl as ComboBox)?.SelectedItem) is XMLSlaveConfig slave)
             {
                 // Initialize reads this index back as a position in the config array, so a
                 // config's id must equal its position.

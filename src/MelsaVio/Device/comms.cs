@@ -603,7 +603,7 @@ namespace MelsaVio.Device
 				{
 					if (pSocket.Available > 0)
 					{
-						pSocket.ReceiveFrom(RxBytes, ref DevAddr);
+						int received = pSocket.ReceiveFrom(RxBytes, ref DevAddr);
 						uint MsgSign = BitConverter.ToUInt32(RxBytes, 0);
 						uint MsgType = BitConverter.ToUInt32(RxBytes, 4);
 						if (MsgSign == SmartASI_MSG_SIGN)
@@ -612,7 +612,7 @@ namespace MelsaVio.Device
 							{
 								// If a matching reply fails to parse as T, it is dropped and the
 								// wait continues until the timeout.
-								if (SpanObject<T>.Create(RxBytes.AsSpan(8), out T result))
+								if (SpanObject<T>.Create(RxBytes.AsSpan(8, received - 8), out T result))
 									return (true, errorCode, result);
 							}
 
@@ -1331,7 +1331,7 @@ namespace MelsaVio.Device
 				{
 					while (pSocket.Available > 0)
 					{
-						pSocket.ReceiveFrom(buffer, SocketFlags.None, ref DevAddr);
+						int received = pSocket.ReceiveFrom(buffer, SocketFlags.None, ref DevAddr);
 						uint MsgSign = BitConverter.ToUInt32(buffer, 0);
 						uint MsgType = BitConverter.ToUInt32(buffer, 4);
 						if (MsgSign != SmartASI_MSG_SIGN)
@@ -1339,7 +1339,7 @@ namespace MelsaVio.Device
 
 						if (MsgType == (REPLY_MSG_TYPE | MsgCode))
 						{
-							if (SpanObject<T>.Create(buffer.AsSpan(8), out T result))
+							if (SpanObject<T>.Create(buffer.AsSpan(8, received - 8), out T result))
 								responses.Add(result);
 						}
 						else if (MsgType == (REPLY_MSG_TYPE | ERROR_MSG_TYPE | MsgCode))

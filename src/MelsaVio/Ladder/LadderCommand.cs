@@ -525,9 +525,9 @@ namespace MelsaVio.Ladder
             // redraw requested during Draw is lost.
             if (!redraw && !fullDrawOverride) return false;
 
-            // While monitoring, the layout is frozen, and only the state shading and text are
-            // repainted.
-            if (Rung.ladderProgramView.EditMode != EditMode.Monitoring)
+            // While monitoring, the layout is frozen unless the whole rung is redrawn, and only the
+            // state shading and text are repainted.
+            if (Rung.Redraw || Rung.ladderProgramView.EditMode != EditMode.Monitoring)
             {
                 UpdateBound(drawLocationY);
             }
