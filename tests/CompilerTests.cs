@@ -3,6 +3,7 @@ using System.Reflection;
 using System.Windows.Forms;
 using MelsaVio.Ladder;
 using Xunit;
+using static MelsaVio.Tests.TestSupport;
 
 namespace MelsaVio.Tests;
 
@@ -13,15 +14,14 @@ namespace MelsaVio.Tests;
 /// </summary>
 public class CompilerTests : IDisposable
 {
+    readonly Modals modals = new();
+
     public CompilerTests()
     {
         FileManager.CloseProject();
-        // A main window closed by another test in this process takes the debug window with it and
-        // leaves the output window without a place to show; fresh ones take their place.
-        if (MainForm.Instance is null && OutputWindow.Instance.IsHandleCreated)
-            new OutputWindow();
-        if (DebugWindow.Instance.IsDisposed)
-            new DebugWindow();
+        // A main window closed by another test in this process takes the tool windows with it;
+        // fresh ones take their place.
+        ResetWindows();
         // Shown as the main window shows it at start.
         DebugWindow.Instance.Show();
     }
@@ -30,6 +30,7 @@ public class CompilerTests : IDisposable
     {
         // Closing the project closes its editors too.
         FileManager.CloseProject();
+        modals.Dispose();
         // The windows are shared by the tests in this process.
         OutputWindow.Instance.Clear();
         DebugWindow.Instance.Clear();
@@ -66,34 +67,6 @@ public class CompilerTests : IDisposable
         if (texts.Length > 2)
             command.HeaderText3 = texts[2];
         return command;
-    }
-
-    /// <summary>
-    /// Runs the action and closes the message boxes it shows, as a user pressing their button
-    /// would, from a thread of its own; returns their texts.
-    /// </summary>
-    static List<string> ClosingMessageBoxes(Action action)
-    {
-        var texts = new List<string>();
-        using (new System.Threading.Timer(_ =>
-        {
-            // The form list is read off its thread; a read that meets a change is retried.
-            try
-            {
-                foreach (var box in Application.OpenForms.Cast<Form>().Where(f => f.GetType().Name == "MessageBoxForm").ToArray())
-                    box.BeginInvoke(() =>
-                    {
-                        if (!box.Visible)
-                            return;
-                        // Mono's message box form keeps its message in this field.
-                        texts.Add((string)box.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance)!.GetValue(box));
-                        box.Close();
-                    });
-            }
-            catch (Exception) { }
-        }, null, 50, 50))
-            action();
-        return texts;
     }
 
     /// <summary>
@@ -187,14 +160,14 @@ public class CompilerTests : IDisposable
             Edit(project, section, 1, 6, ContactType.MoveRange, "REG:0", "FLT:0", "255");
         Edit(project, "Sorter", 1, 6, ContactType.MoveRange, "REG:0", "FLT:0", "3");
         File.Delete(WorkingFile("Sorter.c"));
-        Assert.Empty(ClosingMessageBoxes(() => CompileToC(project)));
+        Assert.Empty(modals.During(() => CompileToC(project)));
         Assert.True(File.Exists(WorkingFile("Sorter.c")));
 
         // One more float, on a new rung.
         Edit(project, "Sorter", 2, 6, ContactType.Output, "FLT:5");
         File.Delete(WorkingFile("Sorter.c"));
         var compiled = true;
-        var shown = ClosingMessageBoxes(() => compiled = Compiler.Instance.CompileLadders(project));
+        var shown = modals.During(() => compiled = Compiler.Instance.CompileLadders(project)).Select(x => x.Text);
 
         Assert.False(compiled);
         Assert.Equal("Build Error\n\nTotal RAM limit between all instances exceeded.\nTry reducing file indexes used within the Ladders.", Assert.Single(shown));

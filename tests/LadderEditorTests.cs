@@ -4,6 +4,7 @@ using System.Reflection;
 using System.Windows.Forms;
 using MelsaVio.Ladder;
 using Xunit;
+using static MelsaVio.Tests.TestSupport;
 
 namespace MelsaVio.Tests;
 
@@ -14,18 +15,13 @@ namespace MelsaVio.Tests;
 public class LadderEditorTests : IDisposable
 {
 	readonly MainForm main;
+	readonly Modals modals = new();
 
 	public LadderEditorTests()
 	{
 		// The tool windows are made once and die with the main window that showed them; a window
 		// disposed by an earlier test is dropped so this main window makes a new one.
-		if (IDE.ApplicationForm?.IsDisposed == true)
-			IDE.ApplicationForm = null;
-		foreach (var field in typeof(MainForm).Assembly.GetTypes().Where(t => typeof(Control).IsAssignableFrom(t) && !t.ContainsGenericParameters).SelectMany(t => t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic)))
-		{
-			if (!field.IsInitOnly && !field.IsLiteral && field.GetValue(null) is Control { IsDisposed: true })
-				field.SetValue(null, null);
-		}
+		ResetWindows();
 		main = new MainForm(null);
 		main.Show();
 	}
@@ -35,6 +31,7 @@ public class LadderEditorTests : IDisposable
 		FileManager.CloseProject();
 		main.Close();
 		main.Dispose();
+		modals.Dispose();
 	}
 
 	static LadderView OpenEditor(out Project project)
@@ -78,34 +75,6 @@ public class LadderEditorTests : IDisposable
 		foreach (var text in path.Skip(1))
 			item = item.DropDownItems.OfType<ToolStripMenuItem>().Single(i => i.Text == text);
 		return item;
-	}
-
-	static T Find<T>(Control parent, string name) where T : Control => parent.Controls.Find(name, true).OfType<T>().Single();
-
-	/// <summary>
-	/// Runs the action and answers each modal dialog it opens with the given result. Returns the
-	/// dialogs' captions; a print preview is closed and its document kept.
-	/// </summary>
-	static List<string> AnswerDialogs(Action action, DialogResult answer = DialogResult.OK, List<System.Drawing.Printing.PrintDocument> previews = null)
-	{
-		var captions = new List<string>();
-		using var timer = new Timer { Interval = 200 };
-		timer.Tick += (_, _) =>
-		{
-			foreach (var form in System.Windows.Forms.Application.OpenForms.Cast<Form>().Where(f => f.Modal).ToArray())
-			{
-				captions.Add(form.Text);
-				if (form is PrintPreviewDialog preview)
-				{
-					if (previews?.Contains(preview.Document) == false) previews.Add(preview.Document);
-					preview.Close();
-				}
-				else form.DialogResult = answer;
-			}
-		};
-		timer.Start();
-		action();
-		return captions;
 	}
 
 	static LadderCommand At(LadderRung rung, int position, int level = 1) =>
@@ -231,7 +200,7 @@ public class LadderEditorTests : IDisposable
 		Assert.True(At(view.rungList[0], 2).IsShort);
 		view.SelectedContact = null;
 		view.SelectedRung = view.rungList[2];
-		Assert.Single(AnswerDialogs(() => Key(view, Keys.Delete), DialogResult.Yes));
+		Assert.Single(modals.During(() => Key(view, Keys.Delete), DialogResult.Yes));
 		Assert.Equal(2, program.Rungs.Length);
 
 		// Enter edits the selected contact in place; Enter in the box commits address and comment.
@@ -330,11 +299,11 @@ public class LadderEditorTests : IDisposable
 			Assert.Same(At(view.rungList[1], 6), view.SelectedContact);
 
 			Find<ComboBox>(dialog, "replaceComboBox").Text = "REG:7";
-			AnswerDialogs(() => Find<Button>(dialog, "replaceAllButton").PerformClick());
+			modals.During(() => Find<Button>(dialog, "replaceAllButton").PerformClick(), DialogResult.OK);
 			var program = project.LadderLibrary.Main;
 			view.Save();
 			Assert.Equal(("REG:7", "REG:7"), (program.Rungs[1].Contacts.Single(c => c.Position == 1).RawSource1, program.Rungs[1].Contacts.Single(c => c.Position == 6).RawSource1));
-			Assert.True(AnswerDialogs(() => Find<Button>(dialog, "findNextButton").PerformClick()).Any(c => c.StartsWith("Find")));
+			Assert.True(modals.During(() => Find<Button>(dialog, "findNextButton").PerformClick(), DialogResult.OK).Any(x => x.Caption.StartsWith("Find")));
 		}
 		finally
 		{
@@ -346,9 +315,8 @@ public class LadderEditorTests : IDisposable
 	public void PrintPreviewRendersTheRungs()
 	{
 		var view = TwoRungLadder(out _);
-		var previews = new List<System.Drawing.Printing.PrintDocument>();
-		AnswerDialogs(() => MenuItem(view.ContextMenuStrip, "Print &Preview").PerformClick(), DialogResult.OK, previews);
-		var document = Assert.Single(previews);
+		modals.During(() => MenuItem(view.ContextMenuStrip, "Print &Preview").PerformClick(), DialogResult.OK);
+		var document = Assert.Single(modals.Previews);
 
 		// No printer here: the page is drawn the way the preview draws it, onto an image.
 		using var page = new Bitmap(850, 1100);

@@ -1,7 +1,7 @@
-using System.Reflection;
 using System.Windows.Forms;
 using MelsaVio.Ladder;
 using Xunit;
+using static MelsaVio.Tests.TestSupport;
 
 namespace MelsaVio.Tests;
 
@@ -12,47 +12,21 @@ namespace MelsaVio.Tests;
 public class MainWindowTests : IDisposable
 {
     readonly string dir = Path.Combine(Path.GetTempPath(), "melsavio-tests-" + Guid.NewGuid().ToString("N"));
-    readonly System.Threading.Timer dialogCloser;
+    // A message box waits forever under Xvfb; one that comes up anyway is closed, and the test
+    // then fails on what the window shows.
+    readonly Modals modals = new();
 
     public MainWindowTests()
     {
         Directory.CreateDirectory(dir);
-        // A message box waits forever under Xvfb; one that comes up anyway is closed, and the
-        // test then fails on what the window shows.
-        dialogCloser = new(_ =>
-        {
-            try
-            {
-                foreach (var box in Application.OpenForms.Cast<Form>().Where(f => f.GetType().Name == "MessageBoxForm").ToArray())
-                    box.BeginInvoke(() => box.Close());
-            }
-            catch (Exception) { }
-        }, null, 100, 100);
+        ResetWindows();
     }
 
     public void Dispose()
     {
-        dialogCloser.Dispose();
+        modals.Dispose();
         FileManager.CloseProject();
         Directory.Delete(dir, true);
-    }
-
-    /// <summary>
-    /// The windows the program makes once (the main window, the tool windows) are disposed with a
-    /// main window that closes; the next test in this process gets new ones.
-    /// </summary>
-    static void DropClosedWindows()
-    {
-        if (IDE.ApplicationForm?.IsDisposed == true)
-            IDE.ApplicationForm = null;
-        foreach (var type in typeof(MainForm).Assembly.GetTypes().Where(type => typeof(Control).IsAssignableFrom(type) && !type.ContainsGenericParameters))
-        {
-            foreach (var field in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
-            {
-                if (!field.IsInitOnly && !field.IsLiteral && field.GetValue(null) is Control { IsDisposed: true })
-                    field.SetValue(null, null);
-            }
-        }
     }
 
     [Fact]
@@ -65,7 +39,6 @@ public class MainWindowTests : IDisposable
         var path = Path.Combine(dir, "line.vslgx");
         Assert.True(FileManager.NewProject(project, path));
         FileManager.CloseProject();
-        DropClosedWindows();
 
         var form = new MainForm(path);
         try
@@ -78,10 +51,7 @@ public class MainWindowTests : IDisposable
 
             // The project is opened in OnShown, which comes through the message loop.
             form.Show();
-            var until = DateTime.Now.AddSeconds(10);
-            while (FileManager.ActiveProject == null && DateTime.Now < until)
-                Application.DoEvents();
-            Application.DoEvents();
+            Pump(() => FileManager.ActiveProject != null);
 
             Assert.Equal(path, FileManager.ActiveProjectPath);
             Assert.Same(form.dockPanel, ProjectExplorer.Instance.DockPanel);
@@ -99,7 +69,6 @@ public class MainWindowTests : IDisposable
             FileManager.SaveRequired = false;
             form.Close();
             form.Dispose();
-            DropClosedWindows();
         }
     }
 }

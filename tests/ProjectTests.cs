@@ -4,6 +4,7 @@ using MelsaVio.Device;
 using MelsaVio.Ladder;
 using MelsaVio.Studio.Windows;
 using Xunit;
+using static MelsaVio.Tests.TestSupport;
 
 namespace MelsaVio.Tests;
 
@@ -15,18 +16,21 @@ namespace MelsaVio.Tests;
 public class ProjectTests : IDisposable
 {
     readonly string dir = Path.Combine(Path.GetTempPath(), "melsavio-tests-" + Guid.NewGuid().ToString("N"));
-    readonly DialogCatcher dialogs = new();
+    readonly Modals modals = new();
 
     public ProjectTests()
     {
         Directory.CreateDirectory(dir);
+        // The errors are shown without an owner, so no main window closed by another test stands
+        // in the way.
+        ResetWindows();
         FileManager.CloseProject();
     }
 
     public void Dispose()
     {
         FileManager.CloseProject();
-        dialogs.Dispose();
+        modals.Dispose();
         Directory.Delete(dir, true);
     }
 
@@ -229,7 +233,7 @@ public class ProjectTests : IDisposable
 
         Assert.False(job == "open" ? FileManager.OpenProject(path) : FileManager.ImportLegacyProject(path));
 
-        Assert.StartsWith(shownError, Assert.Single(dialogs.Texts));
+        Assert.StartsWith(shownError, Assert.Single(modals.Messages));
         Assert.Same(project, FileManager.ActiveProject);
         Assert.Equal(current, FileManager.ActiveProjectPath);
     }
@@ -249,51 +253,8 @@ public class ProjectTests : IDisposable
 
         Assert.False(FileManager.SaveProject(Path.Combine(blocker, "line.vslgx")));
 
-        Assert.StartsWith("Error saving the project", Assert.Single(dialogs.Texts));
+        Assert.StartsWith("Error saving the project", Assert.Single(modals.Messages));
         Assert.Equal(current, FileManager.ActiveProjectPath);
         Assert.True(FileManager.SaveRequired);
-    }
-
-    /// <summary>
-    /// Closes the message boxes the program shows, as a user pressing their close button would,
-    /// and keeps their texts, so the tests run without a user. It looks for them from a thread of
-    /// its own and closes them on their own thread.
-    /// </summary>
-    sealed class DialogCatcher : IDisposable
-    {
-        readonly List<string> texts = [];
-        readonly System.Threading.Timer timer;
-
-        public string[] Texts
-        {
-            get { lock (texts) return [.. texts]; }
-        }
-
-        public DialogCatcher()
-        {
-            timer = new(_ =>
-            {
-                // The form list is read off its thread; a read that meets a change is retried on
-                // the next tick.
-                try
-                {
-                    foreach (var box in Application.OpenForms.Cast<Form>().Where(f => f.GetType().Name == "MessageBoxForm").ToArray())
-                        box.BeginInvoke(() => Close(box));
-                }
-                catch (Exception) { }
-            }, null, 50, 50);
-        }
-
-        void Close(Form box)
-        {
-            if (!box.Visible)
-                return;
-            // Mono's message box form keeps its message in this field.
-            var text = box.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance)?.GetValue(box);
-            lock (texts) texts.Add(text as string ?? box.Text);
-            box.Close();
-        }
-
-        public void Dispose() => timer.Dispose();
     }
 }

@@ -97,7 +97,9 @@ namespace MelsaVio
 				// toward it.
 				progressBar.Value = progressBar.Maximum - 1;
 				Thread.Sleep(200);
-				Close();
+				// Dispose, not Close: Mono ignores Close on a form while another modal form (the
+				// connect dialog) is active, which left this window open.
+				Dispose();
 			});
 		}
 		#endregion
