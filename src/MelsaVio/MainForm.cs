@@ -44,10 +44,6 @@ namespace MelsaVio
             // Creating these windows also makes them the Debugger's output and build windows.
             OutputWindow.Instance.Show(dockPanel);
             DebugWindow.Instance.Show(dockPanel);
-            // The ladder editors bring the toolbox up when they are activated, so it exists from
-            // the start.
-            if (Toolbox.Instance == null)
-                _ = new Toolbox();
             // The output window drops lines while it has no handle, and an auto-hidden window gets
             // none until it is first slid out, so it is given one now.
             _ = OutputWindow.Instance.Handle;
@@ -341,7 +337,7 @@ namespace MelsaVio
                 MenuItem("&Conveyor Layout", (s, e) => IDE.GetInterlockEditorWindow()),
                 MenuItem("&Device List...", OnShowDeviceList),
                 new ToolStripSeparator(),
-                MenuItem("&Toolbox", (s, e) => (Toolbox.Instance ?? new Toolbox()).Show(dockPanel, DockState.DockRight)),
+                MenuItem("&Toolbox", (s, e) => Toolbox.Instance.Show(dockPanel, DockState.DockRight)),
                 MenuItem("&Output", (s, e) => ShowToolWindow(OutputWindow.Instance)),
                 MenuItem("De&bug", (s, e) => ShowToolWindow(DebugWindow.Instance)),
                 MenuItem("Device &Status", (s, e) => IDE.GetStatusView()),
