@@ -86,7 +86,6 @@ namespace MelsaVio
         /// </summary>
         public static bool OpenProject(string path)
         {
-            path = NormalizePath(path);
             var xmlProject = GetXMLObjFromPath<XMLProject>(path, out var err);
             if (xmlProject == null)
             {
@@ -128,7 +127,7 @@ namespace MelsaVio
         public static bool ImportLegacyProject(string path)
         {
             // Load reports its own errors.
-            var legacyProject = Legacy.LegacyProject.Load(NormalizePath(path));
+            var legacyProject = Legacy.LegacyProject.Load(path);
             if (legacyProject == null)
                 return false;
 
@@ -166,7 +165,6 @@ namespace MelsaVio
             if (ActiveProject == null)
                 return false;
 
-            path = NormalizePath(path);
             try
             {
                 var xml = ObjToXML(new XMLProject(ActiveProject), out var err);
@@ -227,7 +225,7 @@ namespace MelsaVio
         {
             try
             {
-                WriteText(NormalizePath(path), text);
+                WriteText(path, text);
                 return true;
             }
             catch (Exception e)
@@ -261,14 +259,6 @@ namespace MelsaVio
             if (!string.IsNullOrEmpty(dir))
                 Directory.CreateDirectory(dir);
             File.WriteAllText(path, text);
-        }
-
-        /// <summary>
-        /// Callers build paths with '\'; on systems with another separator it is swapped.
-        /// </summary>
-        static string NormalizePath(string path)
-        {
-            return Path.DirectorySeparatorChar == '\\' ? path : path.Replace('\\', Path.DirectorySeparatorChar);
         }
 
         /// <summary>
