@@ -1,4 +1,3 @@
-using System.ComponentModel;
 using System.Reflection;
 using System.Windows.Forms;
 using MelsaVio.Ladder;
@@ -15,21 +14,24 @@ namespace MelsaVio.Tests;
 public class CompilerTests : IDisposable
 {
     readonly Modals modals = new();
+    readonly MainForm main;
 
     public CompilerTests()
     {
         FileManager.CloseProject();
         // A main window closed by another test in this process takes the tool windows with it;
-        // fresh ones take their place.
+        // fresh ones take their place, shown by a main window as at start.
         ResetWindows();
-        // Shown as the main window shows it at start.
-        DebugWindow.Instance.Show();
+        main = new MainForm(null);
+        main.Show();
     }
 
     public void Dispose()
     {
         // Closing the project closes its editors too.
         FileManager.CloseProject();
+        main.Close();
+        main.Dispose();
         modals.Dispose();
         // The windows are shared by the tests in this process.
         OutputWindow.Instance.Clear();
@@ -71,22 +73,16 @@ public class CompilerTests : IDisposable
 
     /// <summary>
     /// Compiles as the Compile menu does. Once the C is written, the binary step starts build.bat
-    /// for the Windows PIC32 toolchain, which these machines lack; starting it fails here.
+    /// for the Windows PIC32 toolchain, which these machines lack; the compile reports that it
+    /// could not start it.
     /// </summary>
-    static void CompileToC(Project project)
-    {
-        try
-        {
-            Compiler.Instance.CompileLadders(project);
-        }
-        catch (Win32Exception)
-        {
-        }
-    }
+    static void CompileToC(Project project) => Compiler.Instance.CompileLadders(project);
 
     static string WorkingFile(string name) => Path.Combine(FileManager.WorkingPath, name);
 
     static ListViewItem[] DebugItems => ((ListView)DebugWindow.Instance.Controls.Find("debugListView", true).Single()).Items.Cast<ListViewItem>().ToArray();
+
+    static string[] OutputLines => ((ListView)OutputWindow.Instance.Controls.Find("outputListView", true).Single()).Items.Cast<ListViewItem>().Select(x => x.SubItems[1].Text).ToArray();
 
     [Fact]
     public void EachLadderIsWrittenAsC()
@@ -112,6 +108,8 @@ public class CompilerTests : IDisposable
         Assert.Contains(expectedSubstring: "void Ladder1(LadderInstance* inst)", actualString: conveyor);
         Assert.Contains(expectedSubstring: "//REG: 7->0", actualString: conveyor);
         Assert.Contains(expectedSubstring: "rungState = (!GetBool(TC, 0, 0) && (GetInt(REG, 0) == 5));\n\tif(rungState)\n\t\tSetFloat(FLT, 0, GetInt(REG, 0));", actualString: conveyor);
+        // The toolchain is not there to start: the compile says so and ends.
+        Assert.Equal(["Could not start build process", "Build Error."], OutputLines.SkipWhile(x => x != "Could not start build process").Take(2));
     }
 
     /// <summary>

@@ -515,11 +515,7 @@ public class Session : IDisposable
     /// </summary>
     public void DownloadAll(Project project, Action<int> callback)
     {
-        // A build tool that cannot be started counts as a failed build.
-        bool built;
-        try { built = Compiler.Instance.CompileLadders(project); }
-        catch (Win32Exception) { built = false; }
-        if (!built || !BuildBlocks(project, out var blocks))
+        if (!Compiler.Instance.CompileLadders(project) || !BuildBlocks(project, out var blocks))
         {
             callback(Compiler.ERROR_BUILD);
             return;

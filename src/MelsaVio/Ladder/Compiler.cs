@@ -319,7 +319,11 @@ public class Compiler
         };
 
         int exitCode = -1;
-        using (var buildProcess = Process.Start(startInfo))
+        Process? started = null;
+        // A build tool that cannot be started is the same start failure as a null process.
+        try { started = Process.Start(startInfo); }
+        catch (Win32Exception) { }
+        using (var buildProcess = started)
         {
             // A null process is treated the same as a start failure.
             if (buildProcess != null)
