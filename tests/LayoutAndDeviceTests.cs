@@ -246,7 +246,8 @@ public class LayoutAndDeviceTests : IDisposable
 
     /// <summary>
     /// A new section with a taken name gets a free one and leaves the old section alone; a copy
-    /// gets the "Copy" names; a rename to a taken name is refused with a message.
+    /// gets the "Copy" names; a rename to a taken name is refused with a message, and a rename or
+    /// a delete marks the project changed.
     /// </summary>
     [Fact]
     public void DuplicateSectionNames()
@@ -284,9 +285,16 @@ public class LayoutAndDeviceTests : IDisposable
         Assert.Equal("Infeed", infeed.Name);
         Assert.EndsWith("Instance with name \"Conveyor-1\" already exists within the project.", Assert.Single(modals.Messages));
         sectionName = "Outfeed";
+        FileManager.SaveRequired = false;
         editor.GetInstanceComponent("Infeed").ContextMenu.Items["menuRename"].PerformClick();
         Assert.Equal("Outfeed", infeed.Name);
         Assert.NotNull(editor.GetInstanceComponent("Outfeed"));
+        // The rename and a delete from the section's menu are changes to save.
+        Assert.True(FileManager.SaveRequired);
+        FileManager.SaveRequired = false;
+        editor.GetInstanceComponent("Outfeed").ContextMenu.Items["menuDelete"].PerformClick();
+        Assert.Null(Project.InstanceLibrary["Outfeed"]);
+        Assert.True(FileManager.SaveRequired);
     }
 
     /// <summary>

@@ -123,6 +123,62 @@ public class ProjectTests : IDisposable
     }
 
     /// <summary>
+    /// The explorer's ladder menu and rename: a copy, a delete and a rename each mark the project
+    /// changed, and the editor of a ladder that is gone, or that was renamed, is closed; the
+    /// renamed ladder then opens once under its new name.
+    /// </summary>
+    [Fact]
+    public void LadderChangesFromTheExplorerAreSavedAndCloseTheirEditors()
+    {
+        var path = Path.Combine(dir, "line.vslgx");
+        var project = Project.Create();
+        project.LadderLibrary.Add(new LadderProgram { Name = "Conveyor" });
+        Assert.True(FileManager.NewProject(project, path));
+        FileManager.CloseProject();
+        var form = new MainForm(path);
+        try
+        {
+            form.Show();
+            Pump(() => FileManager.ActiveProject != null);
+            project = FileManager.ActiveProject!;
+            var tree = Find<TreeView>(ProjectExplorer.Instance, "treeView");
+            ExplorerNode Select(string ladder)
+            {
+                Pump(() => tree.Nodes.Find(ladder, true).Length > 0);
+                return (ExplorerNode)(tree.SelectedNode = tree.Nodes.Find(ladder, true).Single());
+            }
+            void Menu(string ladder, string item)
+            {
+                FileManager.SaveRequired = false;
+                Select(ladder).ContextMenuStrip.Items.Cast<ToolStripItem>().Single(x => x.Text == item).PerformClick();
+                Assert.True(FileManager.SaveRequired);
+            }
+
+            Menu("Conveyor", "Copy");
+            var copy = project.LadderLibrary["Conveyor-1"]!;
+            var editor = LadderView.GetLadderEditor(project, project.LadderLibrary["Conveyor"]!, true);
+            Menu("Conveyor", "Delete");
+            Assert.Null(project.LadderLibrary["Conveyor"]);
+            Assert.True(editor.IsDisposed);
+
+            editor = LadderView.GetLadderEditor(project, copy, true);
+            FileManager.SaveRequired = false;
+            Select("Conveyor-1").LabelChange(new NodeLabelEditEventArgs(tree.SelectedNode, "Feeder"));
+            Assert.True(FileManager.SaveRequired);
+            Assert.True(editor.IsDisposed);
+            var renamed = LadderView.GetLadderEditor(project, copy, true);
+            Assert.False(LadderView.DisplayedDocuments.ContainsKey("Conveyor-1"));
+            Assert.Same(renamed, Assert.Single(LadderView.DisplayedDocuments["Feeder"]).Value);
+        }
+        finally
+        {
+            FileManager.SaveRequired = false;
+            form.Close();
+            form.Dispose();
+        }
+    }
+
+    /// <summary>
     /// A small legacy project, written with the element and attribute names LegacyProject reads:
     /// one program with a rung of a normally open contact, a timer and an output, and an empty rung.
     /// </summary>

@@ -71,10 +71,19 @@ namespace MelsaVio
         private void OnLaddersChanged(object? sender, PropertyChangedEventArgs e)
         {
             if (e.PropertyName == nameof(LadderLibrary.Ladders))
-                QueueRebuild();
+                LaddersUpdated();
         }
 
-        private void OnLadderRenamed(string oldName, string newName) => QueueRebuild();
+        private void OnLadderRenamed(string oldName, string newName) => LaddersUpdated();
+
+        /// <summary>
+        /// The views of a ladder that is gone, or that are kept under its old name, are closed.
+        /// </summary>
+        private void LaddersUpdated()
+        {
+            LadderView.ProjectLaddersUpdated(project!.LadderLibrary.Ladders);
+            QueueRebuild();
+        }
 
         private void OnInstancesUpdated(IEnumerable<LadderInstance> instances) => QueueRebuild();
 
@@ -205,10 +214,15 @@ namespace MelsaVio
             FileManager.SaveRequired = true;
         }
 
+        private void treeView_MouseDown(object? sender, MouseEventArgs e)
+        {
+            // Selected before the node's menu opens, which reads the selection.
+            if (e.Button == MouseButtons.Right)
+                treeView.SelectedNode = treeView.GetNodeAt(e.Location) ?? treeView.SelectedNode;
+        }
+
         private void treeView_NodeMouseClick(object? sender, TreeNodeMouseClickEventArgs e)
         {
-            if (e.Button == MouseButtons.Right)
-                treeView.SelectedNode = e.Node;
             (e.Node as ExplorerNode)?.Click(e);
         }
 
@@ -259,6 +273,7 @@ namespace MelsaVio
             treeView.ImageList = imageList;
             treeView.LabelEdit = true;
             treeView.Name = "treeView";
+            treeView.MouseDown += treeView_MouseDown;
             treeView.NodeMouseClick += treeView_NodeMouseClick;
             treeView.NodeMouseDoubleClick += treeView_NodeMouseDoubleClick;
             treeView.BeforeLabelEdit += treeView_BeforeLabelEdit;

@@ -33,7 +33,9 @@ namespace MelsaVio.Views
 
         private void okButton_Click(object? sender, EventArgs e)
         {
-            byte macID = (byte)macIDUpDown.Value;
+            // The typed text is read first: Mono's NumericUpDown does not commit a typed value to
+            // Value when its text was last set to what it already showed (a MacID of 0).
+            byte macID = byte.TryParse(macIDUpDown.Text, out var typed) ? typed : (byte)macIDUpDown.Value;
             InterlockProtocol protocol = protocolComboBox.SelectedItem is InterlockProtocol selected ? selected : remoteDevice.Protocol;
 
             // Only a real change marks the project dirty.

@@ -104,6 +104,7 @@ namespace MelsaVio
         {
             // This uses the project given to the constructor, not ladderInstance.InstanceLibrary.
             project.InstanceLibrary.RemoveInstance(ladderInstance);
+            FileManager.SaveRequired = true;
         }
 
         public void RenameInstance(object sender, EventArgs e)
@@ -117,11 +118,12 @@ namespace MelsaVio
             // changes.
             if (ladderInstance.InstanceLibrary != null)
             {
-                ladderInstance.InstanceLibrary.RenameInstance(ladderInstance, name);
+                FileManager.SaveRequired |= ladderInstance.InstanceLibrary.RenameInstance(ladderInstance, name);
             }
             else
             {
                 ladderInstance.Name = name;
+                FileManager.SaveRequired = true;
             }
         }
 

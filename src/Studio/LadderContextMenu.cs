@@ -154,6 +154,7 @@ namespace MelsaVio {
             }
 
             project.LadderLibrary.DuplicateLadder(project, program);
+            FileManager.SaveRequired = true;
         }
 
         private void OnDeleteClicked(object sender, EventArgs e) {
@@ -170,6 +171,7 @@ namespace MelsaVio {
             }
 
             project.LadderLibrary.RemoveLadder(program);
+            FileManager.SaveRequired = true;
         }
 
         private void OnCrossReferenceClicked(object sender, EventArgs e) {

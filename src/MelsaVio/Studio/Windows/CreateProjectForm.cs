@@ -183,7 +183,7 @@ namespace MelsaVio.Studio.Windows
             // 
             // CreateProjectForm
             // 
-            AutoScaleDimensions = new System.Drawing.SizeF(7F, 15F);
+            AutoScaleDimensions = new System.Drawing.SizeF(6F, 13F);
             AutoScaleMode = AutoScaleMode.Font;
             ClientSize = new System.Drawing.Size(437, 122);
             Controls.Add(tableLayoutPanel1);
