@@ -43,15 +43,21 @@ public class DeviceLinkTests : IClassFixture<StandInController>, IDisposable
     static int? Global(FileType type, byte index) => Register(x => x == FileScope.Implicit, type, index);
 
     /// <summary>
-    /// A new project on the platform's default content (one section, Main), opened and downloaded
-    /// block by block through the session the way DownloadAll does after its build. The ladder
-    /// image is the one thing the missing cross compiler would make; a stand-in image takes its
-    /// place.
+    /// A new project on the platform's default content (one section, Main) and the sections
+    /// given, each running a ladder of its own name, opened and downloaded block by block through
+    /// the session the way DownloadAll does after its build. The ladder image is the one thing the
+    /// missing cross compiler would make; a stand-in image takes its place.
     /// </summary>
-    static Project Download(Session session)
+    static Project Download(Session session, params (string Section, string Ladder)[] sections)
     {
         var create = typeof(MainForm).GetMethod("CreateProject", BindingFlags.NonPublic | BindingFlags.Static)!;
         var project = (Project)create.Invoke(null, ["Intellecat"])!;
+        foreach (var (section, name) in sections)
+        {
+            if (project.LadderLibrary[name] is not LadderProgram ladder)
+                project.LadderLibrary.Add(ladder = new LadderProgram { Name = name });
+            new LadderInstance(section, ladder, project.InstanceLibrary);
+        }
         project.LadderLibrary.BinaryConfig = new BinaryConfig { binaryFormatID = 0x97320001, LadderCount = (uint)project.LadderLibrary.Count };
 
         var config = Environment.GetEnvironmentVariable("XDG_CONFIG_HOME");
@@ -214,6 +220,55 @@ public class DeviceLinkTests : IClassFixture<StandInController>, IDisposable
         }
     }
 
+    /// <summary>
+    /// The monitor views of two sections of one ladder stay open side by side, and opening the
+    /// ladder's editor leaves them; an edit in the editor closes them.
+    /// </summary>
+    [Fact]
+    public void OnlyAnEditClosesTheMonitorViewsOfItsLadder()
+    {
+        Download(Connect(), ("Infeed", "Conveyor"), ("Outfeed", "Conveyor"));
+        var project = Connect().Device.Project!;
+        LadderView.CloseMonitorViews();
+        var views = new[] { "Infeed", "Outfeed" }.Select(x => LadderView.GetMonitorView(project, project.InstanceLibrary[x]!, true)!).ToArray();
+        var editor = LadderView.GetLadderEditor(project, project.LadderLibrary["Conveyor"]!, true);
+        try
+        {
+            Assert.All(views, x => Assert.False(x.IsDisposed));
+            editor.rungList.Add(new LadderRung(editor));
+            Assert.All(views, x => Assert.True(x.IsDisposed));
+        }
+        finally
+        {
+            editor.Close();
+            LadderView.CloseMonitorViews();
+        }
+    }
+
+    /// <summary>
+    /// Device Status opened while a section runs shows it running.
+    /// </summary>
+    [Fact]
+    public void StatusViewShowsTheSectionsState()
+    {
+        Download(Connect());
+        var session = Connect();
+        Session.RunPrograms(1, true);
+        Assert.True(Pump(() => session.Device.Instances[0].Running));
+        var view = IDE.GetStatusView();
+        try
+        {
+            var rows = Find<ListView>(view, "listviewInstances").Items;
+            Assert.True(Pump(() => rows.Count == 1));
+            Assert.Equal(["Main", "Running"], rows[0].SubItems.Cast<ListViewItem.ListViewSubItem>().Take(2).Select(x => x.Text));
+        }
+        finally
+        {
+            view.Close();
+            Session.RunPrograms(1, false);
+        }
+    }
+
     [Fact]
     public void OverridesFromTheOverrideWindowForceTheSlavesOutputs()
     {
@@ -234,6 +289,15 @@ public class DeviceLinkTests : IClassFixture<StandInController>, IDisposable
             Assert.True(Pump(() => (Outputs() & 1 << 2) != 0));
             outputs.EditRegister(2 + 4);
             Assert.True(Pump(() => Outputs() == 0));
+            // A second slave's tab removed leaves the first one's working.
+            SlaveOverrideWindow.AddOverride(2, 0);
+            var tabs = window.Controls.Find("slaveTabs", true).OfType<TabControl>().Single();
+            tabs.SelectedIndex = 1;
+            // A click gives the button the focus first.
+            var remove = tabs.SelectedTab!.Controls.OfType<Button>().Single(x => x.Text == "Remove");
+            remove.Focus();
+            remove.PerformClick();
+            Assert.Equal("1A", Assert.Single(tabs.TabPages.Cast<TabPage>()).Text);
             outputs.EditRegister(1);
             Assert.True(Pump(() => Outputs() == 1 << 1));
 

@@ -451,8 +451,9 @@ namespace MelsaVio
                 // save the project, so the project's flag is never cleared here.
                 base.SaveRequired = LadderProgram.saveRequired = value;
                 // Editing a program makes its running instances out of date. Every monitor view of
-                // this program is closed and monitoring is stopped.
-                if (value && DisplayedDocuments.TryGetValue(LadderProgram.Name, out var dict))
+                // this program is closed and monitoring is stopped; the rungs a view adds while it
+                // is built are no edit.
+                if (value && EditMode != EditMode.Loading && DisplayedDocuments.TryGetValue(LadderProgram.Name, out var dict))
                 {
                     foreach (var editor in dict.Values.Where(x => x.LadderInstance is not null).ToArray()) editor.Close();
                     MelsaVio.Device.Monitor.ToggleMonitoring(false);
@@ -1287,6 +1288,8 @@ namespace MelsaVio
         {
             // Any open inline edit is committed before the click changes the selection.
             QuickEditEnd(false, true);
+            // Activate does not move the keyboard focus under Mono; the click takes it.
+            Focus();
             if (DockPanel?.ActiveAutoHideContent is not null)
             {
                 DockPanel.ActiveAutoHideContent = null;

@@ -507,6 +507,10 @@ namespace MelsaVio
                 });
             }
             catch (InvalidOperationException) { }
+
+            // The rebuilt rows show the state the device reports now; the update event only fires
+            // on later changes.
+            OnInstanceStatusUpdated(deviceStatus?.Instances);
         }
 
         public void OnInstanceStatusUpdated(InstanceStatus[] statuses)
@@ -681,7 +685,7 @@ namespace MelsaVio
                     if (listviewInstances.Items[index].SubItems[1].Text.Replace("\0", string.Empty) != "--")
                     {
                         // Display the interlock for the view device
-                        string instanceName = listviewInstances.Items[index].SubItems[2].Text.Replace("\0", string.Empty);
+                        string instanceName = listviewInstances.Items[index].SubItems[0].Text.Replace("\0", string.Empty);
                         var control = IDE.GetInterlockEditorWindow()?.GetInstanceComponent(instanceName);
                         if (control != null)
                         {

@@ -72,6 +72,10 @@ namespace MelsaVio
             {
                 if (Session.Get(out var session))
                     session.SetSlaveOverride(FileType.BIN, slaveID, uint.MaxValue, uint.MaxValue);
+                // The focus leaves the page first: Mono moves it on while the page is being
+                // removed, before the tab control has let go of the page's index.
+                _instance.slaveTabs.Focus();
+                _instance.slaveTabs.TabPages.Remove(tab);
                 tab.Dispose();
             };
 

@@ -8,11 +8,12 @@ namespace MelsaVio
     {
         public static void SafeInvoke(this Control control, Action action)
         {
-            if (control.InvokeRequired)
+            var owner = Owner(control);
+            if (owner.InvokeRequired)
             {
-                control.Invoke(new MethodInvoker(() => { if (!(control.Disposing || control.IsDisposed)) action(); }));
+                owner.Invoke(new MethodInvoker(() => { if (!(control.Disposing || control.IsDisposed)) action(); }));
             }
-            else
+            else if (owner.IsHandleCreated || Application.MessageLoop)
             {
                 if (!(control.Disposing || control.IsDisposed)) action();
             }
@@ -24,14 +25,28 @@ namespace MelsaVio
         /// </summary>
         public static void SafeBeginInvoke(this Control control, Action action)
         {
-            if (control.InvokeRequired)
+            var owner = Owner(control);
+            if (owner.InvokeRequired)
             {
-                control.BeginInvoke(new MethodInvoker(() => { if (!(control.Disposing || control.IsDisposed)) action(); }));
+                owner.BeginInvoke(new MethodInvoker(() => { if (!(control.Disposing || control.IsDisposed)) action(); }));
             }
-            else
+            else if (owner.IsHandleCreated || Application.MessageLoop)
             {
                 if (!(control.Disposing || control.IsDisposed)) action();
             }
+        }
+
+        /// <summary>
+        /// The control whose thread runs the action. Mono answers InvokeRequired with false for a
+        /// control that has no handle yet, whatever the thread; as on .NET, the nearest parent with
+        /// a handle is asked instead. Where none has one, the action runs only on a thread with a
+        /// message loop, so a poll thread never draws it.
+        /// </summary>
+        static Control Owner(Control control)
+        {
+            while (!control.IsHandleCreated && control.Parent is Control parent)
+                control = parent;
+            return control;
         }
     }
 }
