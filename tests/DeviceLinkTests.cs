@@ -289,26 +289,44 @@ public class DeviceLinkTests : IClassFixture<StandInController>, IDisposable
             Assert.True(Pump(() => (Outputs() & 1 << 2) != 0));
             outputs.EditRegister(2 + 4);
             Assert.True(Pump(() => Outputs() == 0));
-            // A second slave's tab removed leaves the first one's working.
+
+            // Remove on the last of two tabs leaves the first one shown and working.
             SlaveOverrideWindow.AddOverride(2, 0);
-            var tabs = window.Controls.Find("slaveTabs", true).OfType<TabControl>().Single();
-            tabs.SelectedIndex = 1;
-            // A click gives the button the focus first.
-            var remove = tabs.SelectedTab!.Controls.OfType<Button>().Single(x => x.Text == "Remove");
-            remove.Focus();
-            remove.PerformClick();
-            Assert.Equal("1A", Assert.Single(tabs.TabPages.Cast<TabPage>()).Text);
+            Remove(window, 1, "1A");
             outputs.EditRegister(1);
             Assert.True(Pump(() => Outputs() == 1 << 1));
 
             // Closing the window releases every override.
             window.Close();
             Assert.True(Pump(() => Outputs() == 0));
+
+            // Remove on the first of two tabs leaves the second one shown.
+            SlaveOverrideWindow.AddOverride(2, 0);
+            SlaveOverrideWindow.AddOverride(3, 0);
+            window = Application.OpenForms.OfType<SlaveOverrideWindow>().Single();
+            Remove(window, 0, "3A");
+            window.Close();
         }
         finally
         {
             Monitor.ToggleSlave(slave, false);
         }
+    }
+
+    /// <summary>
+    /// A click on the Remove button of the tab at the index; the one tab left is the one named,
+    /// and it is shown.
+    /// </summary>
+    static void Remove(SlaveOverrideWindow window, int index, string left)
+    {
+        var tabs = window.Controls.Find("slaveTabs", true).OfType<TabControl>().Single();
+        tabs.SelectedIndex = index;
+        // A click gives the button the focus first.
+        var remove = tabs.SelectedTab!.Controls.OfType<Button>().Single(x => x.Text == "Remove");
+        remove.Focus();
+        remove.PerformClick();
+        Assert.Equal(left, Assert.Single(tabs.TabPages.Cast<TabPage>()).Text);
+        Assert.True(tabs.SelectedTab!.Visible);
     }
 
     /// <summary>

@@ -72,9 +72,9 @@ namespace MelsaVio
             {
                 if (Session.Get(out var session))
                     session.SetSlaveOverride(FileType.BIN, slaveID, uint.MaxValue, uint.MaxValue);
-                // The focus leaves the page first: Mono moves it on while the page is being
-                // removed, before the tab control has let go of the page's index.
-                _instance.slaveTabs.Focus();
+                // Another page is shown first: Mono shows none after the selected page is
+                // removed, and moves the focus on before it lets go of the page's index.
+                _instance.slaveTabs.DeselectTab(tab);
                 _instance.slaveTabs.TabPages.Remove(tab);
                 tab.Dispose();
             };
