@@ -41,6 +41,19 @@ namespace MelsaVio
             OnActivated(e);
         }
 
+        /// <summary>
+        /// Under Mono a dock pane with nothing active hands the focus to the window itself, and the
+        /// main form keeps the window as its ActiveControl after it has left the pane; Form.WmClose
+        /// then selects the gone window again and throws. The focus goes back to the dock panel
+        /// while the window is still in the main form.
+        /// </summary>
+        protected override void OnFormClosed(FormClosedEventArgs e)
+        {
+            if (DockPanel?.FindForm()?.ActiveControl == this)
+                DockPanel.Select();
+            base.OnFormClosed(e);
+        }
+
         public virtual void Save()
         {
             SaveRequired = false;
