@@ -44,7 +44,7 @@ public class DeviceLinkTests : IClassFixture<StandInController>, IDisposable
 
     /// <summary>
     /// A new project on the platform's default content (one section, Main) and the sections
-    /// given, each running a ladder of its own name, opened and downloaded block by block through
+    /// given, each running the ladder named with it, opened and downloaded block by block through
     /// the session the way DownloadAll does after its build. The ladder image is the one thing the
     /// missing cross compiler would make; a stand-in image takes its place.
     /// </summary>

@@ -217,8 +217,8 @@ namespace MelsaVio
         private void treeView_MouseDown(object? sender, MouseEventArgs e)
         {
             // Selected before the node's menu opens, which reads the selection.
-            if (e.Button == MouseButtons.Right)
-                treeView.SelectedNode = treeView.GetNodeAt(e.Location) ?? treeView.SelectedNode;
+            if (e.Button == MouseButtons.Right && treeView.GetNodeAt(e.Location) is TreeNode node)
+                treeView.SelectedNode = node;
         }
 
         private void treeView_NodeMouseClick(object? sender, TreeNodeMouseClickEventArgs e)
