@@ -222,7 +222,8 @@ public class DeviceLinkTests : IClassFixture<StandInController>, IDisposable
 
     /// <summary>
     /// The monitor views of two sections of one ladder stay open side by side, and opening the
-    /// ladder's editor leaves them; an edit in the editor closes them.
+    /// ladder's editor leaves them; an edit in the editor closes them. An update the poll thread
+    /// was already handing to a closed view costs that update, and polling goes on.
     /// </summary>
     [Fact]
     public void OnlyAnEditClosesTheMonitorViewsOfItsLadder()
@@ -232,14 +233,23 @@ public class DeviceLinkTests : IClassFixture<StandInController>, IDisposable
         LadderView.CloseMonitorViews();
         var views = new[] { "Infeed", "Outfeed" }.Select(x => LadderView.GetMonitorView(project, project.InstanceLibrary[x]!, true)!).ToArray();
         var editor = LadderView.GetLadderEditor(project, project.LadderLibrary["Conveyor"]!, true);
+        var late = (Action<PLCUpdate>)Delegate.CreateDelegate(typeof(Action<PLCUpdate>), views[0], "OnPLCUpdate");
+        int updates = 0;
+        Action<PLCUpdate> count = _ => updates++;
         try
         {
             Assert.All(views, x => Assert.False(x.IsDisposed));
             editor.rungList.Add(new LadderRung(editor));
             Assert.All(views, x => Assert.True(x.IsDisposed));
+
+            Monitor.PLCUpdated += late;
+            Monitor.PLCUpdated += count;
+            Assert.True(Pump(() => updates >= 3));
         }
         finally
         {
+            Monitor.PLCUpdated -= late;
+            Monitor.PLCUpdated -= count;
             editor.Close();
             LadderView.CloseMonitorViews();
         }

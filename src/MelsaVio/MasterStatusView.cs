@@ -689,7 +689,7 @@ namespace MelsaVio
                         var control = IDE.GetInterlockEditorWindow()?.GetInstanceComponent(instanceName);
                         if (control != null)
                         {
-                            control.ContextMenu.Show(PointToScreen(new Point(e.X, e.Y)));
+                            control.ContextMenu.Show(listviewInstances.PointToScreen(new Point(e.X, e.Y)));
                         }
                     }
                 }

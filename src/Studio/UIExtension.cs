@@ -9,7 +9,7 @@ namespace MelsaVio
         public static void SafeInvoke(this Control control, Action action)
         {
             var owner = Owner(control);
-            if (owner.InvokeRequired)
+            if (owner.IsHandleCreated && owner.InvokeRequired)
             {
                 owner.Invoke(new MethodInvoker(() => { if (!(control.Disposing || control.IsDisposed)) action(); }));
             }
@@ -26,7 +26,7 @@ namespace MelsaVio
         public static void SafeBeginInvoke(this Control control, Action action)
         {
             var owner = Owner(control);
-            if (owner.InvokeRequired)
+            if (owner.IsHandleCreated && owner.InvokeRequired)
             {
                 owner.BeginInvoke(new MethodInvoker(() => { if (!(control.Disposing || control.IsDisposed)) action(); }));
             }
@@ -38,9 +38,10 @@ namespace MelsaVio
 
         /// <summary>
         /// The control whose thread runs the action. Mono answers InvokeRequired with false for a
-        /// control that has no handle yet, whatever the thread; as on .NET, the nearest parent with
-        /// a handle is asked instead. Where none has one, the action runs only on a thread with a
-        /// message loop, so a poll thread never draws it.
+        /// control that has no handle yet, whatever the thread, and with true for one whose handle
+        /// was destroyed; as on .NET, the nearest parent with a handle is asked instead. Where none
+        /// has one, nothing is invoked on it and the action runs only on a thread with a message
+        /// loop, so a poll thread never draws it.
         /// </summary>
         static Control Owner(Control control)
         {
