@@ -15,28 +15,16 @@ namespace MelsaVio.Tests;
 /// slaves: GX20 at 1, GX20-ZPA at 2, ECIO 4x4 at 3, aliases equal to their positions).
 /// </summary>
 [Collection("Controller")]
-public class EtherCATTests : IClassFixture<StandInController>, IDisposable
+public class EtherCATTests : FolderTest, IClassFixture<StandInController>
 {
     static readonly SdoObject FirmwareMode = new() { Name = "Firmware Mode", Index = 0xB001, SubIndex = 0, Access = AccessType.ReadWrite, BitCount = 8, DataType = ECATDataType.INTEGER8 };
     static readonly Session.FirmwareSign[] Signs = [new() { Name = "GxZPA", BootSign = "##BL_SIGN##", RevSign = "GD32++EC30", DateSign = "DCO_HP+EC30", BootKey = "EC30A5A5" }];
 
     readonly Session session;
-    readonly string dir = Path.Combine(Path.GetTempPath(), "melsavio-ecat-" + Guid.NewGuid().ToString("N"));
-    // A message box would wait forever under Xvfb; one that comes up anyway is closed.
-    readonly Modals modals = new();
 
     public EtherCATTests(StandInController controller)
     {
         session = controller.Session;
-        Directory.CreateDirectory(dir);
-        ResetWindows();
-    }
-
-    public void Dispose()
-    {
-        modals.Dispose();
-        FileManager.CloseProject();
-        Directory.Delete(dir, true);
     }
 
     /// <summary>

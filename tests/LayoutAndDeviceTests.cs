@@ -15,10 +15,8 @@ namespace MelsaVio.Tests;
 /// its own project from a temporary folder and drives the windows the way the program opens them;
 /// the modal dialogs they raise are answered from a timer, so no test waits on a user.
 /// </summary>
-public class LayoutAndDeviceTests : IDisposable
+public class LayoutAndDeviceTests : FolderTest
 {
-    readonly string dir = Path.Combine(Path.GetTempPath(), "melsavio-tests-" + Guid.NewGuid().ToString("N"));
-    readonly Modals modals = new();
     readonly string path;
     /// <summary>
     /// The name typed into the section name dialog, and the rows entered in the init parameter
@@ -75,24 +73,18 @@ public class LayoutAndDeviceTests : IDisposable
 
     public LayoutAndDeviceTests()
     {
-        Directory.CreateDirectory(dir);
-        // The dialogs are shown over the application form; one closed by another test is dropped.
-        ResetWindows();
         modals.Answering = AnswerDialog;
-        FileManager.CloseProject();
         path = Path.Combine(dir, "line.vslgx");
         File.WriteAllText(path, ProjectXml);
         Assert.True(FileManager.OpenProject(path));
     }
 
-    public void Dispose()
+    public override void Dispose()
     {
         foreach (var form in Application.OpenForms.Cast<Form>().Where(f => f is SlaveReport or SlaveEditor).ToArray())
             form.Close();
         // Closing the project closes the layout editor with it.
-        FileManager.CloseProject();
-        modals.Dispose();
-        Directory.Delete(dir, true);
+        base.Dispose();
     }
 
     static Project Project => FileManager.ActiveProject!;

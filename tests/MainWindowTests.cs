@@ -9,25 +9,8 @@ namespace MelsaVio.Tests;
 /// Issue 4: the program's start. Program.Main builds the main window with the project path from
 /// its command line; the window opens that project once it is shown.
 /// </summary>
-public class MainWindowTests : IDisposable
+public class MainWindowTests : FolderTest
 {
-    readonly string dir = Path.Combine(Path.GetTempPath(), "melsavio-tests-" + Guid.NewGuid().ToString("N"));
-    // A message box waits forever under Xvfb; one that comes up anyway is closed, and the test
-    // then fails on what the window shows.
-    readonly Modals modals = new();
-
-    public MainWindowTests()
-    {
-        Directory.CreateDirectory(dir);
-        ResetWindows();
-    }
-
-    public void Dispose()
-    {
-        modals.Dispose();
-        FileManager.CloseProject();
-        Directory.Delete(dir, true);
-    }
 
     [Fact]
     public void StartBuildsTheMainWindowAndOpensTheProjectGivenByPath()

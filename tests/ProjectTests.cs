@@ -13,26 +13,8 @@ namespace MelsaVio.Tests;
 /// window's menus make. Each test works in its own temporary folder and closes the project it
 /// leaves active.
 /// </summary>
-public class ProjectTests : IDisposable
+public class ProjectTests : FolderTest
 {
-    readonly string dir = Path.Combine(Path.GetTempPath(), "melsavio-tests-" + Guid.NewGuid().ToString("N"));
-    readonly Modals modals = new();
-
-    public ProjectTests()
-    {
-        Directory.CreateDirectory(dir);
-        // The errors are shown without an owner, so no main window closed by another test stands
-        // in the way.
-        ResetWindows();
-        FileManager.CloseProject();
-    }
-
-    public void Dispose()
-    {
-        FileManager.CloseProject();
-        modals.Dispose();
-        Directory.Delete(dir, true);
-    }
 
     /// <summary>
     /// File > New: the platform the create dialog returns, the project the main window makes for

@@ -293,3 +293,31 @@ public static class TestSupport
         }
     }
 }
+
+/// <summary>
+/// A test that works in its own temporary folder on fresh windows, with the modal windows it
+/// raises answered, and that closes the project it leaves active.
+/// </summary>
+public abstract class FolderTest : IDisposable
+{
+    protected readonly string dir = Path.Combine(Path.GetTempPath(), "melsavio-tests-" + Guid.NewGuid().ToString("N"));
+    // A message box waits forever under Xvfb; one that comes up anyway is closed, and the test
+    // then fails on what the window shows.
+    protected readonly Modals modals = new();
+
+    protected FolderTest()
+    {
+        Directory.CreateDirectory(dir);
+        // Messages are shown without an owner, so no main window closed by another test stands
+        // in the way.
+        TestSupport.ResetWindows();
+        FileManager.CloseProject();
+    }
+
+    public virtual void Dispose()
+    {
+        FileManager.CloseProject();
+        modals.Dispose();
+        Directory.Delete(dir, true);
+    }
+}
