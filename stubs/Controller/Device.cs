@@ -292,9 +292,6 @@ public class Device
         ulong instanceMask = request.Length >= 8 ? U64(request, 0) : ulong.MaxValue;
         ulong[] slaveMasks = request.Length >= 32 ? [U64(request, 8), U64(request, 16), U64(request, 24)] : [ulong.MaxValue, ulong.MaxValue, ulong.MaxValue];
         if (request.Length >= 34) monitorCursor = U16(request, 32);
-        // The control words go out with the other global files: nothing in the IDE sets bit 0
-        // (Monitor.MonitorCW), yet its status window shows them.
-        bool withCW = true;
         if (request.Length >= 35) monitoring = (request[34] & 2) != 0;
 
         var now = DateTime.UtcNow;
@@ -321,7 +318,7 @@ public class Device
         // PLCData: the next 62 registers of the monitored set; StatusID = where the next page starts.
         registers[(SCOPE_GLOBAL, FT_CW, 0)] = (int)(uint)(now - started).TotalMilliseconds;
         registers[(SCOPE_GLOBAL, FT_CW, 80)] = running.Any(r => r) ? 1_000_000 / LADDER_SCAN_US : 0;
-        var records = registers.Where(r => Monitored(r.Key, instanceMask, slaveMasks, withCW)).ToList();
+        var records = registers.Where(r => Monitored(r.Key, instanceMask, slaveMasks)).ToList();
         if (monitorCursor >= records.Count)
             monitorCursor = 0;
         var page = records.Skip(monitorCursor).Take(PLC_DATA_SIZE / 8).ToList();
@@ -340,10 +337,12 @@ public class Device
         return w.ToArray();
     }
 
-    bool Monitored((byte Scope, byte Type, byte Index) key, ulong instanceMask, ulong[] slaveMasks, bool withCW)
+    bool Monitored((byte Scope, byte Type, byte Index) key, ulong instanceMask, ulong[] slaveMasks)
     {
+        // The control words go out with the other global files: nothing in the IDE sets bit 0
+        // (Monitor.MonitorCW), yet its status window shows them.
         if (key.Scope == SCOPE_GLOBAL)
-            return withCW || key.Type != FT_CW;
+            return true;
         if (key.Scope < INSTANCES)
             return monitoring && (instanceMask >> key.Scope & 1) != 0;
         // JALDANIX slot I/O always goes out: nothing in the IDE sets the JALDANIX bits of the
