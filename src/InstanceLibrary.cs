@@ -453,8 +453,9 @@ public class LadderInstance : IEquatable<LadderInstance>, IComparable<LadderInst
                 var mapping = SlaveMappings[i];
                 // Subtracting 64 moves the resolved slave scope into the byte range the controller
                 // expects; for example, a resolved scope of 66 is stored as 2. A null entry
-                // throws.
-                slaveMappings[i] = (byte)(Platform.Current.ResolveScope(mapping.Scope) - 64);
+                // is left at its default value.
+                if (mapping != null)
+                    slaveMappings[i] = (byte)(Platform.Current.ResolveScope(mapping.Scope) - 64);
             }
         }
 
@@ -546,11 +547,12 @@ public class Interlock : ICompilable
         Channel2 = channel2;
     }
     /// <summary>
-    /// The hash adds the two names together, so it does not depend on their order. This matches
+    /// The hash adds the identity hashes of the two instances together, so it does not depend on
+    /// their order or their names. This matches
     /// Equals, which treats A-B and B-A as the same interlock, so the set holds at most one link
     /// for each pair.
     /// </summary>
-    public override int GetHashCode() { return 17 + (23 * Name1.GetHashCode()) + (23 * Name2.GetHashCode()); }
+    public override int GetHashCode() { return 17 + (23 * System.Runtime.CompilerServices.RuntimeHelpers.GetHashCode(Instance1)) + (23 * System.Runtime.CompilerServices.RuntimeHelpers.GetHashCode(Instance2)); }
     public override bool Equals(object obj)
     {
         if (obj is Interlock intlk)
