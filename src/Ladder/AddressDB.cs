@@ -141,20 +141,23 @@ namespace Ladder
                 if (contact.Source2 is FileAddress address && address.Valid)
                 {
                     string comment2 = GetComment(address);
-                    // An empty Source2 comment adds no separator.
-                    if (!string.IsNullOrEmpty(comment2))
+                    // The Source2 separator depends only on the Source1 bit, so an empty Source2
+                    // comment still keeps its segment.
+                    if ((contact.AddressMask & 0x1) != 0)
                     {
-                        comment += "/" + comment2;
+                        comment += "/";
                     }
+
+                    comment += comment2;
                 }
             }
 
             if ((contact.AddressMask & 0x4) != 0 && contact.Dest.Valid)
             {
-                // The Dest separator depends only on the Source1 bit, not on whether Source1 had a
-                // comment. For example, Source1 "Run", an empty Source2 and Dest "Lamp" give
-                // "Run/Lamp".
-                if ((contact.AddressMask & 0x1) != 0)
+                // The Dest separator depends only on the Source1 and Source2 bits, not on whether
+                // they had comments. For example, Source1 "Run", an empty Source2 and Dest "Lamp"
+                // give "Run//Lamp".
+                if ((contact.AddressMask & 0x3) != 0)
                 {
                     comment += "/";
                 }
