@@ -156,7 +156,7 @@ namespace Ladder
 		{
 			return Type switch
 			{
-				FileType.BIN or FileType.GBIN or FileType.CB or FileType.IN or FileType.OUT => $"{Scope}{Type}:{Index * 32 + ((byte)Attribute >= 32 ? 0 : (byte)Attribute)}{(Attribute == FileAttribute.None ? ".FULL" : "")}",
+				FileType.BIN or FileType.GBIN or FileType.CB or FileType.IN or FileType.OUT => $"{Scope}{Type}:{Index * 32 + ((byte)Attribute >= 32 ? 0 : (byte)Attribute)}{((byte)Attribute >= 32 ? ".FULL" : "")}",
 				FileType.STAT => $"{Scope}{Type}.{Attribute}",
 				FileType.XLK => $"{Scope}{Type}:{(byte)Attribute % 16}.{((byte)Attribute < 16 ? FileAttribute.IN : FileAttribute.OUT)}",
 				_ => $"{Scope}{Type}:{Index}{(Attribute == FileAttribute.None ? "" : "." + Attribute.ToString())}",
