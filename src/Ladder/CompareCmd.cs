@@ -112,8 +112,7 @@ namespace Ladder
         [Browsable(false)]
         public override bool Valid { get { return Source1.Valid && Source2.Valid; } }
         /// <summary>
-        /// Evaluates against the monitored values. Equal and not-equal cast both sides to int, so
-        /// 2.4 and 2.6 count as equal. The ordering tests cast to double.
+        /// Evaluates against the monitored values. All tests cast both sides to double.
         /// </summary>
         public override void UpdateContact()
         {
@@ -121,7 +120,7 @@ namespace Ladder
             switch((OpCode)contactData.OpCode)
             {
                 case OpCode.CompareEqualOpCode:
-                    state = (int)MonitorData.Src1 == (int)MonitorData.Src2;                    
+                    state = (double)MonitorData.Src1 == (double)MonitorData.Src2;                    
                     break;
                 case OpCode.CompareGreaterOpCode:
                     state = (double)MonitorData.Src1 > (double)MonitorData.Src2;
@@ -136,7 +135,7 @@ namespace Ladder
                     state = (double)MonitorData.Src1 <= (double)MonitorData.Src2;
                     break;
                 case OpCode.CompareNotEqualOpCode:
-                    state = (int)MonitorData.Src1 != (int)MonitorData.Src2;
+                    state = (double)MonitorData.Src1 != (double)MonitorData.Src2;
                     break;
                 // An unknown opcode always leaves the contact inactive.
                 default:
