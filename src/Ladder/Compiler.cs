@@ -468,11 +468,11 @@ namespace Ladder
                         }
                     case EnumContactType.Math_Contact:
                         {
-                            if (source1Addr is null)
+                            if (source1Addr is null && contactData.MathUOP != (byte)MathUnOp.Random)
                             {
                                 return Compiler.ERROR("Source1 Invalid!");
                             }
-                            if (source2Addr is null)
+                            if (source2Addr is null && contactData.MathBOP != (byte)MathBinOp.NoBOP)
                             {
                                 return Compiler.ERROR("Source2 Invalid!");
                             }
@@ -504,8 +504,8 @@ namespace Ladder
                                     return Compiler.ERROR(contactData.RawSource2, "The arg2 address can only reference a numerical value");
                                 }
                             }
-                            // Random takes no arguments and no destination, so the argument and
-                            // destination checks are skipped for it.
+                            // Random takes no arguments, so the argument and destination field
+                            // checks are skipped for it.
                             if (contactData.MathUOP != (byte)MathUnOp.Random)
                             {
                                 if (contactData.MathUOP != (byte)MathUnOp.NoUOP && source1CType == null)
@@ -544,10 +544,10 @@ namespace Ladder
                             this.compiledCode = "";
                             switch ((MathUnOp)contactData.MathUOP)
                             {
-                                // The return skips the rungState wrapper and the destination
-                                // write, so compiledCode stays the bare "rand()".
+                                // The return skips the operand switch below, so the
+                                // destination is written with "rand()" alone.
                                 case MathUnOp.Random:
-                                    this.compiledCode = "rand()";
+                                    this.compiledCode = "if(rungState)\n" + "		" + destAddr.CompileWrite("rand()") + ";";
                                     return null;
                                 case MathUnOp.Negative:
                                     this.compiledCode += "-";
@@ -737,7 +737,7 @@ namespace Ladder
                     }
                     // Each rung that saves state owns one bit of inst->lastRungStates, chosen by
                     // rungStateCounter. For example, counter 2 reads the mask (1 << 2) = 4.
-                    compiledCode += "	lastRungState = (inst->lastRungStates & (1 << " + rungStateCounter.ToString() + "));\n";
+                    compiledCode += "	lastRungState = ((inst->lastRungStates & (1ULL << " + rungStateCounter.ToString() + ")) != 0);\n";
                 }
                 // A one-shot rung runs its outputs only on the scan where rungState rises from 0
                 // to 1.
@@ -757,7 +757,7 @@ namespace Ladder
                 {
                     // The current rungState is written back into the same bit after the outputs
                     // run. The next scan then sees it as lastRungState for edge detection.
-                    compiledCode += "	" + "inst->lastRungStates = (rungState) ? (inst->lastRungStates | (1 << " + rungStateCounter.ToString() + ")) : (inst->lastRungStates & ~(1 << " + rungStateCounter.ToString() + "));\n";
+                    compiledCode += "	" + "inst->lastRungStates = (rungState) ? (inst->lastRungStates | (1ULL << " + rungStateCounter.ToString() + ")) : (inst->lastRungStates & ~(1ULL << " + rungStateCounter.ToString() + "));\n";
                     rungStateCounter++;
                 }
                 compiledCode += "\n";
@@ -1054,6 +1054,7 @@ namespace Ladder
                 // linked.
                 if (!successfull)
                 {
+                    project.LadderLibrary.Compiled = false;
                     return false;
                 }
 
