@@ -436,7 +436,7 @@ public abstract class LadderCommand : LadderControl
 		// Only when no built-in type matched; the first non-null handler result wins.
 		if (ladderCommand == null && LadderCommand.OnLoadLadderCommand != null)
 		{
-			LoadEventHandler[] array = (LoadEventHandler[])(object)LadderCommand.OnLoadLadderCommand.GetInvocationList();
+			Delegate[] array = LadderCommand.OnLoadLadderCommand.GetInvocationList();
 			foreach (LoadEventHandler loadEventHandler in array)
 			{
 				ladderCommand = loadEventHandler(rung, type, contactData);
