@@ -279,6 +279,7 @@ namespace Ladder
             // The program file's rung array is rebuilt from the view, because rungData now refers
             // to the pasted object.
             this.ladderProgramView.ladderProgramFile.Rungs = list.ToArray();
+            this.ladderProgramView.SaveRequired = true;
             this.ladderProgramView.Redraw = true;
         }
 
