@@ -190,12 +190,12 @@ namespace Ladder.XML
                     case EnumContactType.TC_Contact:
                         {
                             // Must use the same renumbering as TMR/CNT addresses so contacts and
-                            // address references agree. The comment, however, is stored under the
-                            // 0-based legacy index as a byte, not under the renumbered index.
+                            // address references agree. The comment is stored under the
+                            // renumbered index as a byte.
                             contact.TCIndex = data.GetTCIndex(oldContact.TCIndex - 1);
                             if (data.ladder != null)
                             {
-                                FileAddress f = new FileAddress(FileScope.Implicit, FileType.TC, (byte)(oldContact.TCIndex - 1));
+                                FileAddress f = new FileAddress(FileScope.Implicit, FileType.TC, (byte)contact.TCIndex);
                                 data.ladder.AddressDB.AddAddress(f);
                                 data.ladder.AddressDB.SetComment(f, oldContact.Comment);
                             }

@@ -195,9 +195,9 @@ namespace MelsaVio.Ladder.XML
 						// the same legacy timer keeps one new index everywhere.
 						contact.TCIndex = data.GetTCIndex(oldContact.TCIndex - 1);
 						if(data.ladder is not null) {
-							// The AddressDB entry uses the 0-based legacy index truncated to a
-							// byte, not the remapped index.
-							var c_tc = new LogicalAddress(FileScope.Implicit, FileType.TC, (byte)(oldContact.TCIndex - 1), FileAttribute.None, 0);
+							// The AddressDB entry uses the remapped index, like the TC addresses
+							// that ConvertAddress writes.
+							var c_tc = new LogicalAddress(FileScope.Implicit, FileType.TC, (byte)contact.TCIndex, FileAttribute.None, 0);
 							data.ladder.AddressDB.AddAddress(c_tc);
 							data.ladder.AddressDB.SetComment(c_tc, oldContact.Comment);
 						}
