@@ -118,7 +118,7 @@ namespace MelsaVio
                 }
                 finally
                 {
-                    ResumeLayout();
+                    Invoke(new Action(() => ResumeLayout()));
                 }
             });
         }
@@ -141,11 +141,12 @@ namespace MelsaVio
 
             var connected = Session.Connect(adapterIP, deviceIP);
 
-            if (connected && ipTextboxRemoteIP.IPAddress != null)
+            if (connected)
             {
                 this.DialogResult = DialogResult.OK;
                 // The saved address is the text box value, also when connecting from the list.
-                RegistryHelper.SaveString(TelvoTixRegistryFolder.RemoteIP, "RecentDeviceIP", ipTextboxRemoteIP.IPAddress.ToString());
+                if (ipTextboxRemoteIP.IPAddress != null)
+                    RegistryHelper.SaveString(TelvoTixRegistryFolder.RemoteIP, "RecentDeviceIP", ipTextboxRemoteIP.IPAddress.ToString());
                 this.Close();
             }
             else
