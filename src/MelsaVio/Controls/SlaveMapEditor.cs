@@ -137,11 +137,11 @@ namespace MelsaVio.Controls
             if (row.Tag is not MelsaVio.Ladder.FileScope scope || !slaveMappings.TryGetValue(scope.SlaveProtocol, out var indexes))
                 return;
 
-            // A cleared cell stores a default SlaveIndex instead of removing the key. Values that
+            // A cleared cell removes the key. Values that
             // are not XMLSlaveConfig leave the mapping unchanged.
             if (row.Cells[0].Value is null)
             {
-                indexes[new PlaceholderIndex(scope.ID)] = new MelsaVio.Device.SlaveIndex();
+                indexes.Remove(new PlaceholderIndex(scope.ID));
                 return;
             }
             // The picked config is also read from the open picker, for grids that keep the
