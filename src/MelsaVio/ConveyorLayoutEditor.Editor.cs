@@ -473,6 +473,20 @@ namespace MelsaVio
                 Redraw = true;
                 return;
             }
+            // Any link already using the target channel is removed too, as InterlockStart does for
+            // the source channel.
+            if (_selectedComponent is InstanceControl target)
+            {
+                Interlock existing = instanceLibrary.Interlocks.FirstOrDefault(xlk => (xlk.Instance1 == target.LadderInstance && xlk.Channel1 == (byte)channel2) || (xlk.Instance2 == target.LadderInstance && xlk.Channel2 == (byte)channel2));
+                instanceLibrary.Interlocks.Remove(existing);
+                RemoteInterlock existingRemote = instanceLibrary.RemoteInterlocks.FirstOrDefault(xlk => xlk.LadderInstance == target.LadderInstance && xlk.ChannelLocal == (byte)channel2);
+                instanceLibrary.RemoteInterlocks.Remove(existingRemote);
+            }
+            else if (_selectedComponent is RemoteDeviceControl remoteTarget)
+            {
+                RemoteInterlock existingRemote = instanceLibrary.RemoteInterlocks.FirstOrDefault(xlk => xlk.RemoteDevice == remoteTarget.RemoteDevice && xlk.ChannelRemote == (byte)channel2);
+                instanceLibrary.RemoteInterlocks.Remove(existingRemote);
+            }
             if (_interlockSelection is InstanceControl instanceSelection)
             {
                 if (_selectedComponent is InstanceControl instanceSelectedControl)
@@ -858,11 +872,9 @@ namespace MelsaVio
                             SelectedControl.Location = newLocation;
                             if (multiSelection.Count > 0)
                             {
-                                // Group members are moved by their offset from the selected
-                                // control's new spot. The selected control is then moved back to
-                                // its drag start, so only the others shift.
-                                Point prevLoc = SelectedControl.Location;
-                                SelectedControl.Location = mouseDownPosition - new Size(mouseDragOffset);
+                                // Group members keep their offset from the selected control's
+                                // drag start, so the whole group moves together.
+                                Point prevLoc = mouseDownPosition - new Size(mouseDragOffset);
                                 foreach (ConveyorLayoutControl item in multiSelection)
                                 {
                                     var sizeDiff = new Size(
@@ -899,9 +911,9 @@ namespace MelsaVio
 
         private void drawPanel1_MouseDoubleClick(object sender, MouseEventArgs e)
         {
-            // The click point is moved by the scroll values. Bounds are in canvas space, while the
-            // panel's own offset may already be included in e.Location.
-            mouseDownPosition = e.Location + new Size(panelScroller.HorizontalScroll.Value, panelScroller.VerticalScroll.Value);
+            // Bounds are in canvas space, and the panel's own offset is already included in
+            // e.Location.
+            mouseDownPosition = e.Location;
             foreach (var item in instanceControls.Values)
             {
                 if (item.Bound.Contains(mouseDownPosition))
