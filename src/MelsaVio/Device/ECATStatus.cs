@@ -71,7 +71,17 @@ public readonly struct ECATStatus : ISpanObject<ECATStatus>, IEquatable<ECATStat
     /// <inheritdoc/>
     public override int GetHashCode()
     {
-        return HashCode.Combine(ECATOnline, ECATSlaveState, ModeOfOperation);
+        var hash = new HashCode();
+        foreach (var value in (ReadOnlySpan<uint>)ECATOnline)
+        {
+            hash.Add(value);
+        }
+        foreach (var state in (ReadOnlySpan<ECATState>)ECATSlaveState)
+        {
+            hash.Add(state);
+        }
+        hash.Add(ModeOfOperation);
+        return hash.ToHashCode();
     }
 
     /// <inheritdoc/>
