@@ -120,11 +120,15 @@ public class ProjectSettings : ViewModel.BaseVM<ProjectSettings>, IDownloadable,
 
                 var address = project.Platform.LadderSpecs.AddressMappingFunc(project, logicalAddress);
 
-                // When the mapping returns null, nothing is written for that slot, so the
-                // following slots move up by one.
+                // When the mapping returns null, the slot is filled like an unused slot, so the
+                // following slots keep their place.
                 if (address is not null)
                 {
                     writer.Write(FileManager.StructToBytes(new LadderValue(255, address, value)));
+                }
+                else
+                {
+                    writer.Write(Enumerable.Repeat((byte)255, 8).ToArray());
                 }
             }
             else
