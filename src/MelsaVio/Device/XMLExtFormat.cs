@@ -31,6 +31,10 @@ namespace MelsaVio.Device
         /// </summary>
         public static XMLExtFormat Empty { get; } = new("", "", 0, 0, 0, 0);
 
+        public XMLExtFormat() : this("", "", 1, 0, 0, 0)
+        {
+        }
+
         public XMLExtFormat(string name, string units, float multiplier, float offset, float defaultMin, float defaultMax)
         {
             this.name = name;
