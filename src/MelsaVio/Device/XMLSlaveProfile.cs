@@ -82,11 +82,12 @@ namespace MelsaVio.Device
 
         /// <summary>
         /// Appends to Profiles and InitialDefaults. Calling this on a non-empty instance duplicates
-        /// entries. DisplayName is not written.
+        /// entries. DisplayName is written with the name.
         /// </summary>
         public bool ConvertToXML(SlaveProfile obj)
         {
             this.Name = obj.Name;
+            this.DisplayName = obj.DisplayName;
             this.AddressTags = [.. obj.AddressTags.Select(x => new XMLAddressTag(x))];
             this.Protocols = obj.Protocols;
             foreach (var profile in obj.ProtocolProfiles)
