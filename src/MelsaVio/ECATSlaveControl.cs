@@ -350,7 +350,7 @@ public partial class ECATSlaveControl : UserControl
 									// Keeps only the utilized bits. With 12 bits the mask is 0xFFF
 									// and 0x1234 becomes 0x234; binary output is zero-padded to 12
 									// digits. With 0 bits the value is not masked.
-									int mask = (1 << bits) - 1;
+									int mask = bits >= 32 ? -1 : (1 << bits) - 1;
 									val &= mask;
 								}
 								string str = rxPDOs[i].Format switch
@@ -375,7 +375,7 @@ public partial class ECATSlaveControl : UserControl
 								var bits = txPDOs[i].UtilizedBits;
 								if (bits > 0)
 								{
-									int mask = (1 << bits) - 1;
+									int mask = bits >= 32 ? -1 : (1 << bits) - 1;
 									val &= mask;
 								}
 								string str = txPDOs[i].Format switch
@@ -411,7 +411,7 @@ public partial class ECATSlaveControl : UserControl
 				var update = false;
 
 				var online = status.IsECATOnline(SlaveID);
-				var state = status.ECATSlaveState[SlaveID];
+				var state = SlaveID < status.ECATSlaveState.Length ? status.ECATSlaveState[SlaveID] : State;
 				if (Online != online)
 				{
 					update = true;
@@ -513,7 +513,7 @@ public partial class ECATSlaveControl : UserControl
 			{
 				Scope = scope,
 				Type = FileType.OUT,
-				Index = 0,
+				Index = ECATProfile.OutputIndex,
 				BitIndex = (byte)index,
 			};
 			// Sends the inverse of the state the LED reports.
