@@ -61,10 +61,12 @@ namespace MelsaVio
                 value = Math.Max(value, 1);
                 columnCount = value;
                 UpdateSize();
+                CreateGrid();
             }
         }
         protected override void OnResize(EventArgs e)  //when the control is resized, recreate the graphics object
         {
+            base.OnResize(e);
             CreateGrid();
         }
         public virtual Size CellSize
@@ -137,6 +139,7 @@ namespace MelsaVio
         }
         protected override void OnLoad(EventArgs e)
         {
+            base.OnLoad(e);
             // OnLoad can run more than once, so the dispose handler is hooked up only once.
             if (loaded) return;
             loaded = true;
@@ -184,10 +187,12 @@ namespace MelsaVio
             // row 2 with 10 columns gives 23. In reverse order columns are counted from the right
             // edge.
             selectedIndex = Math.Min(CellCount - 1, pt.X + columnCount * pt.Y);
+            base.OnMouseClick(e);
         }
 
         protected override void OnMouseMove(MouseEventArgs e)
         {
+            base.OnMouseMove(e);
             var pt = Point.Empty;
 
             if (!ReverseOrder)
@@ -215,6 +220,7 @@ namespace MelsaVio
         protected override void OnLostFocus(EventArgs e)
         {
             selectedIndex = -1;
+            base.OnLostFocus(e);
         }
 
         #region Draw grid methods
