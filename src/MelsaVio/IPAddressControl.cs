@@ -137,7 +137,7 @@ namespace MelsaVio
             string addressString = $"{(tb == ip3Textbox ? text : ip3Textbox.Text)}." +
                                   $"{(tb == ip2Textbox ? text : ip2Textbox.Text)}." +
                                   $"{(tb == ip1Textbox ? text : ip1Textbox.Text)}." +
-                                  $"{(tb == ip0Textbox ? text : ip0Textbox.Text)}";
+                                  $"{(tb == ip0Textbox ? text : (string.IsNullOrEmpty(ip0Textbox.Text.Trim()) ? "0" : ip0Textbox.Text.Trim().Replace('x', '0').Replace('X', '0')))}";
 
             // This writes the field directly, so later reverts restore this address.
             if (!IPAddress.TryParse(addressString, out ipAddress))
