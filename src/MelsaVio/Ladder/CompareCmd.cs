@@ -146,15 +146,14 @@ public class CompareCmd : LadderCommand
 
   public override void UpdateContact()
   {
-    // Equal and not-equal cast both sides to int, so the fractional part is ignored; the ordered
-    // comparisons use double.
+    // All comparisons cast both sides to double, so the fractional part is kept.
     Active = (OpCode) contactData.OpCode switch {
-        OpCode.CompareEqualOpCode          => (int) MonitorData.Src1 == (int) MonitorData.Src2,
+        OpCode.CompareEqualOpCode          => (double) MonitorData.Src1 == (double) MonitorData.Src2,
         OpCode.CompareGreaterOpCode        => (double) MonitorData.Src1 > (double) MonitorData.Src2,
         OpCode.CompareGreaterOrEqualOpCode => (double) MonitorData.Src1 >= (double) MonitorData.Src2,
         OpCode.CompareLessOpCode           => (double) MonitorData.Src1 < (double) MonitorData.Src2,
         OpCode.CompareLessOrEqualOpCode    => (double) MonitorData.Src1 <= (double) MonitorData.Src2,
-        OpCode.CompareNotEqualOpCode       => (int) MonitorData.Src1 != (int) MonitorData.Src2,
+        OpCode.CompareNotEqualOpCode       => (double) MonitorData.Src1 != (double) MonitorData.Src2,
         _                                  => false
     };
   }
