@@ -146,7 +146,7 @@ namespace MelsaVio.Ladder
                         {
                             if (branch.contacts[0].contactData.Position > this.contacts.Last().contactData.Position)
                             {
-                                pointBMaxPos = branch.contacts[0].contactData.Position;
+                                pointBMaxPos = Math.Min(pointBMaxPos, branch.contacts[0].contactData.Position);
                             }
                         }
                     }
@@ -302,7 +302,7 @@ namespace MelsaVio.Ladder
                         {
                             if (branch.contacts.Last().contactData.Position < this.contacts[0].contactData.Position)
                             {
-                                pointAMinPos = branch.contacts.Last().contactData.Position;
+                                pointAMinPos = Math.Max(pointAMinPos, branch.contacts.Last().contactData.Position);
                             }
                         }
                     }
@@ -562,7 +562,7 @@ namespace MelsaVio.Ladder
                     Value = intResult,
                 };
             }
-            else if (float.TryParse(rawAddress, out float realResult))
+            else if (float.TryParse(rawAddress, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out float realResult))
             {
                 address = new ConstValue
                 {
