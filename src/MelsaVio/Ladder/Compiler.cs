@@ -589,7 +589,9 @@ public class Compiler
             ILadderSymbol? symbol1 = null;
             IReadable? readable1 = null;
             LogicalAddress? logical1 = null;
-            if (sources.Contains(AddressSource.Source1))
+            // A math contact reads no source for Random, and no second source without a binary
+            // operation.
+            if (sources.Contains(AddressSource.Source1) && !(contactData.ContactType == ContactType.Math && contactData.MathUOP == (int)MathUnOp.Random))
             {
                 if (!LadderSymbol.TryParse(contactData.RawSource1, ladderProgram.TagDB, out symbol1, out var error1))
                 {
@@ -622,7 +624,7 @@ public class Compiler
             ILadderSymbol? symbol2 = null;
             IReadable? readable2 = null;
             LogicalAddress? logical2 = null;
-            if (sources.Contains(AddressSource.Source2))
+            if (sources.Contains(AddressSource.Source2) && !(contactData.ContactType == ContactType.Math && contactData.MathBOP == (int)MathBinOp.NoBOP))
             {
                 if (!LadderSymbol.TryParse(contactData.RawSource2, ladderProgram.TagDB, out symbol2, out var error2))
                 {
@@ -1255,9 +1257,9 @@ public class Compiler
             switch ((MathUnOp)ContactData.MathUOP)
             {
                 case MathUnOp.Random:
-                    // Returns early, before the destination write is wrapped around the
+                    // Returns early, with the destination write already wrapped around the
                     // expression.
-                    CompiledCode = "rand()";
+                    CompiledCode = "if(rungState)\n\t\t" + DestAddr.CompileWrite("rand()") + ";";
                     return true;
                 case MathUnOp.Negative:
                     CompiledCode += "-";
@@ -1377,6 +1379,7 @@ public class Compiler
         public bool Interpret()
         {
             interpretSuccess = true;
+            CRung.rungStateCounter = 0;
 
             //<---Code Start Here--->
             foreach (var rung in ladderProgram.Rungs)
@@ -1672,7 +1675,10 @@ public class Compiler
                 foreach (var cContact in path)
                 {
                     if (!cContact.CompileData(out var error))
+                    {
+                        compiledLadder.AddDebugMessage(error.Value, cContact.ContactData, rungData);
                         CompileError = true;
+                    }
                 }
             }
 
