@@ -1,4 +1,5 @@
 using System.Diagnostics.CodeAnalysis;
+using System.Globalization;
 using MelsaVio.Device;
 using MelsaVio.Ladder.XML;
 
@@ -298,8 +299,8 @@ namespace MelsaVio.Ladder
                     return false;
                 }
 
-                // The value is parsed with the current culture's number format.
-                if (double.TryParse(param.Value, out double val))
+                // The value is parsed with the invariant number format, then with the current culture's.
+                if (double.TryParse(param.Value, NumberStyles.Float, CultureInfo.InvariantCulture, out double val) || double.TryParse(param.Value, out val))
                 {
                     initparams[initParamCount++] = new LadderValue(Scope.ID, physical, val);
                 }
@@ -499,7 +500,9 @@ namespace MelsaVio.Ladder
             Channel2 = channel2;
         }
 
-        public override int GetHashCode() => HashCode.Combine(Instance1, Instance2);
+        // Equality can hold through any single shared endpoint in either orientation, so no
+        // field-based hash stays consistent with it.
+        public override int GetHashCode() => 0;
 
         public override bool Equals(object? obj)
         {
