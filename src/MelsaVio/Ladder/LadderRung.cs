@@ -232,7 +232,7 @@ namespace MelsaVio.Ladder
             if (replacementCmd == null)
                 return null;
             OverwriteContact(ladderCommand, replacementCmd);
-            return ladderCommand;
+            return replacementCmd;
         }
 
         public LadderCommand LoadContact(ContactType type, Contact contactData, bool clearParameters = false)
