@@ -28,8 +28,17 @@ namespace MelsaVio.Ladder
             get => rungList[index];
             set
             {
+                var oldRung = rungList[index];
                 this.ladderView.SaveRequired = true;
                 rungList[index] = value;
+                if (ladderView.EditMode != EditMode.Loading)
+                {
+                    value.ladderProgramView = ladderView;
+                    ladderView.LadderProgram.RemoveRung(oldRung.rungData);
+                    ladderView.LadderProgram.InsertRung(index, value.rungData);
+                    ladderView.RefreshAddresses();
+                    CrossRefWindow.Instance?.SearchReferences();
+                }
             }
         }
 
