@@ -150,11 +150,9 @@ namespace MelsaVio
                         if (fltLast != null)
                             fltCount = fltLast.Index + 1;
 
-                        // The cast to byte wraps counts above 255, e.g. a highest index of 299
-                        // gives 300 cells, which becomes 44.
-                        registerGridBIN.CellCount = (byte)(binCount);
-                        registerGridREG.CellCount = (byte)(regCount);
-                        registerGridFLT.CellCount = (byte)(fltCount);
+                        registerGridBIN.CellCount = binCount;
+                        registerGridREG.CellCount = regCount;
+                        registerGridFLT.CellCount = fltCount;
 
                         // Pushes the last known state at once instead of waiting for the next
                         // update.
