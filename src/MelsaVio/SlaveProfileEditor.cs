@@ -53,8 +53,8 @@ namespace MelsaVio
             selected = listProfiles.FocusedItem ?? selected;
             if (selected != null && profiles.TryGetValue(selected.Text, out var profile) && SelectProfile(profile))
             {
-                if (profile.Locked) { gridShortTags.ForeColor = Color.Gray; gridShortTags.AllowUserToAddRows = false; panelOptions.Enabled = false; }
-                else { gridShortTags.ForeColor = Color.Black; gridShortTags.AllowUserToAddRows = true; panelOptions.Enabled = true; }
+                if (profile.Locked) { gridShortTags.ForeColor = Color.Gray; gridShortTags.AllowUserToAddRows = false; gridShortTags.ReadOnly = true; panelOptions.Enabled = false; }
+                else { gridShortTags.ForeColor = Color.Black; gridShortTags.AllowUserToAddRows = true; gridShortTags.ReadOnly = false; panelOptions.Enabled = true; }
             }
         }
         /// <summary>
@@ -84,11 +84,11 @@ namespace MelsaVio
             // header cell is current.
             var first = grid.SelectedCells?.Cast<DataGridViewCell>().OrderBy(x => (x.RowIndex << 16) + x.ColumnIndex).FirstOrDefault(); if (first == null || first.RowIndex == -1 || first.ColumnIndex == -1) { return; }
             if (e.Control && e.KeyCode == Keys.C) { var d = grid.GetClipboardContent(); if (d != null) { Clipboard.SetDataObject(d); } e.Handled = true; return; }
-            if (e.Control && e.KeyCode == Keys.V)
+            if (e.Control && e.KeyCode == Keys.V && !grid.ReadOnly)
             {
                 // CR is stripped so CRLF text splits on LF only. Tab-separated cells land relative
                 // to the top-left cell, and values past the last row or column are dropped.
-                var rows = Clipboard.GetText().Replace("\r", string.Empty).Split('\n');
+                var rows = Clipboard.GetText().Replace("\r", string.Empty).TrimEnd('\n').Split('\n');
                 var vals = new string[rows.Length][]; for (var i = 0; i < rows.Length; i++) { vals[i] = rows[i].Split('\t'); }
                 for (var r = 0; r < vals.Length; r++)
                 {
