@@ -91,10 +91,9 @@ namespace MelsaVio
                 {
                     // Without a project, physical addressing is assumed.
                     var physical = session.Device.Project?.ProjectSettings.PhysicalAddressing ?? true;
-                    var opSlaves = new HashSet<int>(status.ECATSlaveState.Select((x, i) => (x, i)).Where(x => x.x == ECATState.OP).Select(x => x.i) ?? []);
                     // The state slot is the 1-based position under physical addressing, or the
                     // alias minus 1 otherwise.
-                    var slaveCheck = new List<int>(slaves.Where((x, i) => x.VendorID != 0 && opSlaves.Contains(physical ? i + 1 : x.AddressAlias- 1)).Select((x, i) => physical ? i + 1 : x.AddressAlias - 1));
+                    var slaveCheck = new List<int>(slaves.Select((x, i) => (x, i)).Where(t => t.x.VendorID != 0).Select(t => physical ? t.i + 1 : t.x.AddressAlias - 1));
 
                     if (slaveCheck.Count > 0)
                     {
