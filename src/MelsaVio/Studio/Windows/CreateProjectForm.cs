@@ -10,7 +10,7 @@ namespace MelsaVio.Studio.Windows
         /// <summary>
         /// Follows the platform list's selection from the time the form is loaded.
         /// </summary>
-        public string PlatformName { get; private set; } = IntellECAT.IntellECATDef.Name;
+        public string PlatformName { get; private set; } = IntellECAT.IntellECAT256Def.Name;
 
         public CreateProjectForm()
         {
