@@ -78,7 +78,13 @@ namespace MelsaVio
             // Any negative remainder is clamped, so every negative index maps to entry 0.
             i = Math.Max(0, i);
 
-            return Color.FromArgb((int)(UniqueColors[i] * brightness));
+            int c = UniqueColors[i];
+            return Color.FromArgb(255, ScaleChannel(c, 16, brightness), ScaleChannel(c, 8, brightness), ScaleChannel(c, 0, brightness));
+        }
+
+        private static int ScaleChannel(int color, int shift, float brightness)
+        {
+            return Math.Min(255, Math.Max(0, (int)(((color >> shift) & 0xFF) * brightness)));
         }
     }
 }
