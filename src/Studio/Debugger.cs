@@ -70,9 +70,8 @@ namespace Studio
         {
             if (buildWindow == null)
             {
-                // In console mode the message argument is ignored and the second extra argument is
-                // printed, so at least two extra arguments are needed here.
-                Console.Write(messages[1].ToString());
+                // In console mode the message argument is printed, as it is for the build window.
+                Console.Write(message);
                 Console.Write("\n");
                 return;
             }
