@@ -199,7 +199,7 @@ namespace Studio
                             temp += $"OUTPUTS\n";
                             for (int i = 0; i < extendedOutputs.Length; i++)
                             {
-                                if (extendedInputs.Length != 0)
+                                if (extendedOutputs.Length != 0)
                                     temp += $"{i,2}:{outputProf[i].Name,-20} = {extendedOutputs[i],6} {outputProf[i].Units,-3}\n";
                             }
                             temp += $"INPUTS\n";
