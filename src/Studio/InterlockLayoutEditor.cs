@@ -937,13 +937,12 @@ namespace Studio
                         // if more than one component is selected.
                         if (multiSelection.Count > 0)
                         {
-                            // With a multi-selection, the anchor's new location is recorded and
-                            // the anchor is briefly reset to its pre-drag spot. Each other
-                            // component keeps its offset from the recorded location and is placed
-                            // relative to the reset anchor.
-                            var anchorSelectionLoc = SelectedComponent.Location;
+                            // With a multi-selection, the anchor's pre-drag location is recorded.
+                            // Each other component keeps its offset from the recorded location and
+                            // is placed relative to the anchor's new location.
+                            var anchorSelectionLoc = mouseDownPosition - new Size(mouseDragOffset);
 
-                            SelectedComponent.Location = mouseDownPosition - new Size(mouseDragOffset);
+                            SelectedComponent.Location = mouseLoc;
 
                             foreach (var component in multiSelection)
                             {
@@ -976,9 +975,8 @@ namespace Studio
 
         private void drawPanel1_MouseDoubleClick(object sender, MouseEventArgs e)
         {
-            // Double-click hit testing adds the scroll offset to the mouse position, unlike mouse
-            // down, which uses the event location directly.
-            mouseDownPosition = e.Location + new Size(panelScroller.HorizontalScroll.Value, panelScroller.VerticalScroll.Value);
+            // Double-click hit testing uses the event location directly, like mouse down.
+            mouseDownPosition = e.Location;
             foreach (InterlockComponent component in interlockComponents.Values)
             {
                 if (component.Bound.Contains(mouseDownPosition))
