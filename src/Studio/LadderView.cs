@@ -155,6 +155,7 @@ namespace Studio
                 // already active, the view is synced by hand, because StateChanged will not fire
                 // again.
                 Monitor.ToggleMonitoring(true);
+                var handle = editor.Handle;
                 if (Monitor.Monitoring)
                     editor.OnMonitorStateChanged(true);
                 Monitor.StateChanged += editor.OnMonitorStateChanged;
@@ -198,7 +199,7 @@ namespace Studio
         public static void CloseLadderView(string ladderName)
         {
             if (DisplayedDocuments.TryGetValue(ladderName, out var editors))
-                foreach (var editor in editors)
+                foreach (var editor in editors.ToArray())
                     editor.Value.Close();
             // Removes the entry even if it is already gone. Dictionary.Remove on a missing key
             // just returns false.
@@ -433,6 +434,7 @@ namespace Studio
                 if (instances.ContainsKey(XMLInstance?.Name ?? ""))
                 {
                     Load += (sender, args) => Close();
+                    base.OnLoad(e);
                     return;
                 }
             }
@@ -484,6 +486,7 @@ namespace Studio
             // file dirty.
             EditMode = EditMode.Default;
             Redraw = true;
+            base.OnLoad(e);
         }
 
         /// <summary>
