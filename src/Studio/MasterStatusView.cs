@@ -653,7 +653,7 @@ namespace Studio
                 // are ignored.
                 if (listviewInstances.Items[index].SubItems[1].Text.Replace("\0", string.Empty) != "--")
                 {
-                    string instanceName = listviewInstances.Items[index].SubItems[2].Text.Replace("\0", string.Empty);
+                    string instanceName = listviewInstances.Items[index].SubItems[0].Text.Replace("\0", string.Empty);
                     var interlockEditorWindow = IDE.GetInterlockEditorWindow();
                     InterlockComponent ilc = interlockEditorWindow?.GetInterlockComponent(instanceName);
 
