@@ -55,9 +55,21 @@ namespace Studio
             // closes itself when the work is done.
             this.Action = new(() =>
             {
-                action.Invoke();
-                callback?.Invoke();
-                this.Terminate();
+                try
+                {
+                    action.Invoke();
+                }
+                finally
+                {
+                    try
+                    {
+                        callback?.Invoke();
+                    }
+                    finally
+                    {
+                        this.Terminate();
+                    }
+                }
                 return;
             });
             this.progressFunction = progressFunction;
