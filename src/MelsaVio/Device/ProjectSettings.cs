@@ -1,6 +1,7 @@
 using System.Diagnostics.CodeAnalysis;
 using System.Xml.Serialization;
 using System.ComponentModel;
+using System.Globalization;
 
 using MelsaVio.Ladder;
 using MelsaVio.Ladder.XML;
@@ -110,7 +111,7 @@ public class ProjectSettings : ViewModel.BaseVM<ProjectSettings>, IDownloadable,
             // only force 255 on unused params
             if (idx < InitParams.Count)
             {
-                if (!double.TryParse(InitParams[idx].Value, out var value) ||
+                if (!(double.TryParse(InitParams[idx].Value, NumberStyles.Float, CultureInfo.InvariantCulture, out var value) || double.TryParse(InitParams[idx].Value, out value)) ||
                     !LogicalAddress.TryParse(InitParams[idx].Address, out var logicalAddress, out _) ||
                     logicalAddress.RequiresMapping)
                 {
