@@ -213,7 +213,7 @@ namespace MelsaVio
             {
                 // Editors and monitor views of the program are both closed. The entry is removed
                 // even if no view was found.
-                foreach (var (name, view) in value) view.Close();
+                foreach (var (name, view) in value.ToArray()) view.Close();
             }
             DisplayedDocuments.Remove(ladderName);
         }
@@ -565,6 +565,7 @@ namespace MelsaVio
                     // The close is deferred to the Load event because closing inside OnLoad would
                     // happen before the form is fully shown.
                     Load += (object sender, EventArgs args) => Close(); ;
+                    base.OnLoad(e);
                     return;
                 }
             }
@@ -606,6 +607,7 @@ namespace MelsaVio
             MelsaVio.Device.Session.InstancesUpdated += OnInstanceStatusUpdate;
             EditMode = EditMode.Default;
             Redraw = true;
+            base.OnLoad(e);
         }
 
         private int CalculateProgramHeight(System.Drawing.Graphics graphics)
