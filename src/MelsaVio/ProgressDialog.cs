@@ -46,9 +46,15 @@ namespace MelsaVio
 			// after the close has been posted.
 			Action = () =>
 			{
-				action();
-				Terminate();
-				callback?.Invoke();
+				try
+				{
+					action();
+				}
+				finally
+				{
+					Terminate();
+					callback?.Invoke();
+				}
 			};
 			this.progressFunction = progressFunction;
 			ShowInTaskbar = false;
