@@ -1,3 +1,4 @@
+using System.ComponentModel;
 using System.Reflection;
 using System.Windows.Forms;
 using MelsaVio.Ladder;
@@ -90,6 +91,9 @@ public class CompilerTests : IDisposable
         var project = NewProject("Conveyor");
         Edit(project, "Main", 1, 1, ContactType.NO, "BIN:1");
         Edit(project, "Main", 1, 6, ContactType.Output, "BIN:4");
+        // A random number takes no arguments; the property grid picks the operation.
+        var random = Edit(project, "Main", 2, 6, ContactType.Math, "", "", "REG:2");
+        TypeDescriptor.GetProperties(random)["UnaryOp"].SetValue(random, "[Random, rand]");
         Edit(project, "Conveyor", 1, 1, ContactType.NC, "TMR:3.DN");
         Edit(project, "Conveyor", 1, 2, ContactType.Compare, "REG:7", "5");
         Edit(project, "Conveyor", 1, 6, ContactType.Move, "REG:7", "FLT:2");
@@ -104,6 +108,7 @@ public class CompilerTests : IDisposable
         var main = File.ReadAllText(WorkingFile("Main.c"));
         Assert.Contains(expectedSubstring: "void Ladder0(LadderInstance* inst)", actualString: main);
         Assert.Contains(expectedSubstring: "rungState = (GetBool(BIN, 0, 0));\n\tSetBool(BIN, 0, 1, rungState);", actualString: main);
+        Assert.Contains(expectedSubstring: "rungState = 1;\n\tif(rungState)\n\t\tSetInt(REG, 0, (int)rand());", actualString: main);
         var conveyor = File.ReadAllText(WorkingFile("Conveyor.c"));
         Assert.Contains(expectedSubstring: "void Ladder1(LadderInstance* inst)", actualString: conveyor);
         Assert.Contains(expectedSubstring: "//REG: 7->0", actualString: conveyor);
@@ -120,6 +125,7 @@ public class CompilerTests : IDisposable
     [InlineData("REG:300", "Source1 Error: 300 is not a valid Index!")]
     [InlineData("XLK:20", "Source1 Error: [ XLK:20 ]     Invalid Interlock Channel")]
     [InlineData("MOTOR:1", "Source1 Error: MOTOR is not a valid Type!")]
+    [InlineData("REG:1", "[ REG:1 ]     The source address is an incompatible type")]
     public void BadAddressIsListedAtItsContact(string address, string error)
     {
         var project = NewProject("Conveyor");
