@@ -212,6 +212,13 @@ public class LayoutAndDeviceTests : FolderTest
         Key(editor, Keys.L);
         var interlock = Assert.Single(library.Interlocks);
         Assert.Equal(("A", "C"), (interlock.Name1, interlock.Name2));
+        // So does linking onto a channel that holds a link.
+        Click(editor, "B");
+        Key(editor, Keys.R);
+        Click(editor, "C");
+        Key(editor, Keys.L);
+        interlock = Assert.Single(library.Interlocks);
+        Assert.Equal(("B", "C"), (interlock.Name1, interlock.Name2));
 
         // The second key on the same section cancels instead of linking.
         Click(editor, "B");
