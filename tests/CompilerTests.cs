@@ -8,7 +8,7 @@ using static MelsaVio.Tests.TestSupport;
 namespace MelsaVio.Tests;
 
 /// <summary>
-/// Issue 6: compiling the project's ladders to C through the program's compiler, and the checks
+/// Compiling the project's ladders to C through the program's compiler, and the checks
 /// it makes first. Ladders are edited in the ladder editor as a user does: a contact's type is
 /// set, then its addresses typed in. Errors are read from the debug window.
 /// </summary>

@@ -13,7 +13,7 @@ using static MelsaVio.Tests.TestSupport;
 namespace MelsaVio.Tests;
 
 /// <summary>
-/// Issue 8: connect, status, download, run/stop, monitoring, register writes and slave overrides
+/// Connect, status, download, run/stop, monitoring, register writes and slave overrides
 /// through Session against the stand-in controller, and the reply framing rules of Comms.
 /// </summary>
 [Collection("Controller")]

@@ -11,7 +11,7 @@ using static MelsaVio.Tests.TestSupport;
 namespace MelsaVio.Tests;
 
 /// <summary>
-/// Issue 9: the EtherCAT tools and the network diagnostics against the stand-in controller (three
+/// The EtherCAT tools and the network diagnostics against the stand-in controller (three
 /// slaves: GX20 at 1, GX20-ZPA at 2, ECIO 4x4 at 3, aliases equal to their positions).
 /// </summary>
 [Collection("Controller")]

@@ -10,7 +10,7 @@ using static MelsaVio.Tests.TestSupport;
 namespace MelsaVio.Tests;
 
 /// <summary>
-/// Issue 7: the conveyor layout (sections, remote devices, interlocks), section init parameters,
+/// The conveyor layout (sections, remote devices, interlocks), section init parameters,
 /// the device list with its section map and report, and the slave profile editor. Each test opens
 /// its own project from a temporary folder and drives the windows the way the program opens them;
 /// the modal dialogs they raise are answered from a timer, so no test waits on a user.

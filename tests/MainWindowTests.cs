@@ -6,7 +6,7 @@ using static MelsaVio.Tests.TestSupport;
 namespace MelsaVio.Tests;
 
 /// <summary>
-/// Issue 4: the program's start. Program.Main builds the main window with the project path from
+/// The program's start. Program.Main builds the main window with the project path from
 /// its command line; the window opens that project once it is shown.
 /// </summary>
 public class MainWindowTests : FolderTest

@@ -9,7 +9,7 @@ using static MelsaVio.Tests.TestSupport;
 namespace MelsaVio.Tests;
 
 /// <summary>
-/// Issue 3: new, open, save, save as and legacy import of projects, through the calls the main
+/// New, open, save, save as and legacy import of projects, through the calls the main
 /// window's menus make. Each test works in its own temporary folder and closes the project it
 /// leaves active.
 /// </summary>
