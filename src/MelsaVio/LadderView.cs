@@ -564,7 +564,7 @@ namespace MelsaVio
                 {
                     // The close is deferred to the Load event because closing inside OnLoad would
                     // happen before the form is fully shown.
-                    Load += (object sender, EventArgs args) => Close(); ;
+                    Load += (object sender, EventArgs args) => Close();
                     base.OnLoad(e);
                     return;
                 }

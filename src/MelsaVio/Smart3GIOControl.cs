@@ -46,10 +46,8 @@ public class Smart3GIOControl : UserControl
         // LogicalToPhysical can return null; then that LED row is never refreshed and, for
         // outputs, clicks write nothing.
         InputAddress = profile.LogicalToPhysical(project, fileScope, FileType.IN, 1, FileAttribute.FULL, 0);
-        InputAddress = InputAddress ?? null;
 
         OutputAddress = profile.LogicalToPhysical(project, fileScope, FileType.OUT, 1, FileAttribute.FULL,0);
-        OutputAddress = OutputAddress ?? null;
     }
 
     protected override void OnLoad(EventArgs e)

@@ -70,7 +70,7 @@ namespace MelsaVio.Ladder
 
                 // Writes and notifies only when the parsed operator differs, so reselecting the
                 // same entry raises no change.
-                if (Enum.TryParse(str.ToString(), out index) && contactData.MathUOP != (byte)index)
+                if (Enum.TryParse(str, out index) && contactData.MathUOP != (byte)index)
                 {
                     contactData.MathUOP = (byte)index;
 
@@ -119,7 +119,7 @@ namespace MelsaVio.Ladder
 
                 string str = value.Substring(1, value.IndexOf(',') - 1);
 
-                if (Enum.TryParse(str.ToString(), out index) && contactData.MathBOP != (byte)index)
+                if (Enum.TryParse(str, out index) && contactData.MathBOP != (byte)index)
                 {
                     contactData.MathBOP = (byte)index;
 
