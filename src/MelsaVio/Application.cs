@@ -201,10 +201,10 @@ namespace MelsaVio
                 NotifyUser(NotifyType.ERROR_MISC, e);
             }
         }
-        public static MasterStatusView GetStatusView(bool displayInEnvironemnt = true)
+        public static MasterStatusView GetStatusView(bool displayInEnvironment = true)
         {
             MasterStatusView retval = MasterStatusView.Instance;
-            if (displayInEnvironemnt)
+            if (displayInEnvironment)
             {
                 if (!retval.Visible)
                 {
@@ -228,10 +228,10 @@ namespace MelsaVio
 
             return retval;
         }
-        public static ProjectExplorer GetProjectExplorer(bool displayInEnvironemnt = true)
+        public static ProjectExplorer GetProjectExplorer(bool displayInEnvironment = true)
         {
             ProjectExplorer retval = ProjectExplorer.Instance;
-            if (displayInEnvironemnt)
+            if (displayInEnvironment)
             {
                 if (!retval.Visible)
                 {

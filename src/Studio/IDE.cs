@@ -75,13 +75,13 @@ namespace Studio
         #endregion
         #region Edit Environemnts Members
 
-        public static MasterStatusView GetStatusView(bool displayInEnvironemnt = true)
+        public static MasterStatusView GetStatusView(bool displayInEnvironment = true)
         {
             MasterStatusView window = MasterStatusView.Instance;
 
             // Hidden windows are shown only on request; a window already visible is returned as
             // is.
-            if (displayInEnvironemnt && !window.Visible)
+            if (displayInEnvironment && !window.Visible)
             {
                 // The first show docks the window on the right and then sets the right dock
                 // portion to the window's previous width, so the panel keeps that size instead of
@@ -103,11 +103,11 @@ namespace Studio
             return window;
         }
 
-        public static ProjectExplorer GetProjectExplorer(bool displayInEnvironemnt = true)
+        public static ProjectExplorer GetProjectExplorer(bool displayInEnvironment = true)
         {
             ProjectExplorer window = ProjectExplorer.Instance;
 
-            if (displayInEnvironemnt && !window.Visible)
+            if (displayInEnvironment && !window.Visible)
             {
                 if (window.DockPanel == null && MainForm.Instance?.dockPanel != null)
                 {
