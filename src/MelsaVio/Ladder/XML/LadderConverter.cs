@@ -146,7 +146,7 @@ namespace MelsaVio.Ladder.XML
 						contact.RawSource1 = ConvertAddress(oldContact.Source, data);
 						// An address that fails to parse (for example one ending in "?") is still
 						// stored on the contact but is not added to the AddressDB.
-						if(LogicalAddress.TryParse(contact.RawSource1,out var con_source, out var con_source_message) && data.ladder is not null) {
+						if(LogicalAddress.TryParse(contact.RawSource1,out var con_source, out _) && data.ladder is not null) {
 							data.ladder.AddressDB.AddAddress(con_source);
 							data.ladder.AddressDB.SetComment(con_source, oldContact.Comment);
 						}
@@ -154,9 +154,9 @@ namespace MelsaVio.Ladder.XML
 					case ContactType.Output:
 					case ContactType.Reset:
 						contact.RawDestination = ConvertAddress(oldContact.Destination, data);
-						if (LogicalAddress.TryParse(contact.RawDestination, out var c_addy, out var c_error) && data.ladder is not null){
-							data.ladder.AddressDB.AddAddress(c_addy);
-							data.ladder.AddressDB.SetComment(c_addy, oldContact.Comment);
+						if (LogicalAddress.TryParse(contact.RawDestination, out var outputDestination, out _) && data.ladder is not null){
+							data.ladder.AddressDB.AddAddress(outputDestination);
+							data.ladder.AddressDB.SetComment(outputDestination, oldContact.Comment);
 						}
 						break;
 					case ContactType.Move:
@@ -164,30 +164,30 @@ namespace MelsaVio.Ladder.XML
 						contact.RawDestination = ConvertAddress(oldContact.Destination, data);
                         // Only the destination is registered, so the contact comment attaches to
                         // the written address.
-                        if (LogicalAddress.TryParse(contact.RawDestination, out var c_addrs, out var c_addr2) && data.ladder is not null)
+                        if (LogicalAddress.TryParse(contact.RawDestination, out var moveDestination, out _) && data.ladder is not null)
                         {
-							data.ladder.AddressDB.AddAddress(c_addrs);
-							data.ladder.AddressDB.SetComment(c_addrs, oldContact.Comment);
+							data.ladder.AddressDB.AddAddress(moveDestination);
+							data.ladder.AddressDB.SetComment(moveDestination, oldContact.Comment);
 						}
 						break;
 					case ContactType.Compare:
 						contact.RawSource1 = ConvertAddress(oldContact.Arg1, data);
 						contact.RawSource2 = ConvertAddress(oldContact.Arg2, data);
                         // Only the first compared operand receives the contact comment.
-                        if (LogicalAddress.TryParse(contact.RawSource1, out var c_addre, out var c_addr) && data.ladder is not null)
+                        if (LogicalAddress.TryParse(contact.RawSource1, out var compareSource, out _) && data.ladder is not null)
                         {
-							data.ladder.AddressDB.AddAddress(c_addre);
-							data.ladder.AddressDB.SetComment(c_addre, oldContact.Comment);
+							data.ladder.AddressDB.AddAddress(compareSource);
+							data.ladder.AddressDB.SetComment(compareSource, oldContact.Comment);
 						}
 						break;
 					case ContactType.Math:
 						contact.RawSource1 = ConvertAddress(oldContact.Arg1, data);
 						contact.RawSource2 = ConvertAddress(oldContact.Arg2, data);
 						contact.RawDestination = ConvertAddress(oldContact.Destination, data);
-                        if (LogicalAddress.TryParse(contact.RawDestination, out var c_addrrs, out var c_addr2s) && data.ladder is not null)
+                        if (LogicalAddress.TryParse(contact.RawDestination, out var mathDestination, out _) && data.ladder is not null)
                         {
-							data.ladder.AddressDB.AddAddress(c_addrrs);
-							data.ladder.AddressDB.SetComment(c_addrrs, oldContact.Comment);
+							data.ladder.AddressDB.AddAddress(mathDestination);
+							data.ladder.AddressDB.SetComment(mathDestination, oldContact.Comment);
 						}
 						break;
 					case ContactType.TC:
