@@ -90,7 +90,7 @@ namespace Device
         public List<XMLAddressTag> AddressTags { get; set; } = new List<XMLAddressTag>();
 
         [XmlElement("Profile")]
-        public List<XMlProtocolEntry> Profiles { get; set; } = new List<XMlProtocolEntry>();
+        public List<XMLProtocolEntry> Profiles { get; set; } = new List<XMLProtocolEntry>();
 
         public XMLSlaveProfile() { }
 
@@ -113,7 +113,7 @@ namespace Device
             // Entries are appended to Profiles, while AddressTags is replaced.
             foreach (var pair in obj.ProtocolProfiles)
             {
-                Profiles.Add(new XMlProtocolEntry(pair.Key, pair.Value));
+                Profiles.Add(new XMLProtocolEntry(pair.Key, pair.Value));
             }
 
             return true;
@@ -152,7 +152,7 @@ namespace Device
             return true;
         }
 
-        public class XMlProtocolEntry
+        public class XMLProtocolEntry
         {
 
             [XmlAttribute("PROTO")]
@@ -161,9 +161,9 @@ namespace Device
             [XmlElement("Profile")]
             public ProtocolProfile? Profile;
 
-            private XMlProtocolEntry() { }
+            private XMLProtocolEntry() { }
 
-            public XMlProtocolEntry(SlaveProtocol protocol, ProtocolProfile? profile)
+            public XMLProtocolEntry(SlaveProtocol protocol, ProtocolProfile? profile)
             {
                 Protocol = protocol;
                 Profile = profile;

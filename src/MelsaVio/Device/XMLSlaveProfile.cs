@@ -28,7 +28,7 @@ namespace MelsaVio.Device
         /// <summary>
         /// Equality compares only the protocol and ignores the profile contents.
         /// </summary>
-        public class XMlProtocolEntry
+        public class XMLProtocolEntry
         {
             [XmlAttribute("PROTO")]
             public SlaveProtocol Protocol;
@@ -39,9 +39,9 @@ namespace MelsaVio.Device
             /// <summary>
             /// Parameterless constructor for XmlSerializer only.
             /// </summary>
-            private XMlProtocolEntry() {}
+            private XMLProtocolEntry() {}
 
-            public XMlProtocolEntry(SlaveProtocol protocol, ProtocolProfile profile)
+            public XMLProtocolEntry(SlaveProtocol protocol, ProtocolProfile profile)
             {
                 this.Protocol = protocol;
                 this.Profile = profile;
@@ -50,7 +50,7 @@ namespace MelsaVio.Device
             /// <inheritdoc/>
             public override bool Equals(object? obj)
             {
-                return obj is XMlProtocolEntry entry &&
+                return obj is XMLProtocolEntry entry &&
                        this.Protocol == entry.Protocol;
             }
         }
@@ -62,7 +62,7 @@ namespace MelsaVio.Device
         public List<XMLInitialDefaultValue> InitialDefaults { get; set; } = [];
 
         [XmlElement("Profile")]
-        public List<XMlProtocolEntry> Profiles { get; set; } = [];
+        public List<XMLProtocolEntry> Profiles { get; set; } = [];
 
         public XMLSlaveProfile() {}
 
