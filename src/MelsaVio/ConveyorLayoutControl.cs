@@ -28,7 +28,7 @@ namespace MelsaVio
         protected Pen selectionPen = new (Color.Lime, 4);
         protected SolidBrush backDropBrush = new SolidBrush(Color.DarkGray);
 
-        private bool hl = false;
+        private bool hovered = false;
         private volatile bool redraw = true;
 
         [Browsable(false)]
@@ -64,12 +64,12 @@ namespace MelsaVio
         [Browsable(false)]
         public bool Hovered
         {
-            get => hl;
+            get => hovered;
             set
             {
-                if (hl != value)
+                if (hovered != value)
                 {
-                    hl = value;
+                    hovered = value;
 
                     // Hover changes go through Redraw, so the editor repaints only when the hover
                     // state actually flips.

@@ -228,9 +228,9 @@ namespace MelsaVio
         {
             // LadderLibrary
             LadderLibrary ladderLibrary;
-            if (LadderLibrary != null && LadderLibrary.ConvertFromXML(out var libLibrary))
+            if (LadderLibrary != null && LadderLibrary.ConvertFromXML(out var convertedLibrary))
             {
-                ladderLibrary = libLibrary;
+                ladderLibrary = convertedLibrary;
             }
             else
             {
@@ -261,11 +261,11 @@ namespace MelsaVio
             {
                 foreach (var ladder in ladders)
                 {
-                    if (ladder.AddressDB is { } xmladdressdb && xmladdressdb.ConvertFromXML(out var db))
+                    if (ladder.AddressDB is { } xmlAddressDB && xmlAddressDB.ConvertFromXML(out var db))
                     {
-                        if (obj.LadderLibrary[ladder.Name] is LadderProgram lladder)
+                        if (obj.LadderLibrary[ladder.Name] is LadderProgram program)
                         {
-                            lladder.AddCommentsFromDB(db);
+                            program.AddCommentsFromDB(db);
                         }
                     }
                 }

@@ -111,7 +111,7 @@ public readonly struct ECATStatus : ISpanObject<ECATStatus>, IEquatable<ECATStat
         try
         {
             // Only bit 0 of the first word is kept.
-            var overlapFDetected = (spanReader.ReadUInt() & 0x01) != 0;
+            var overlapDetected = (spanReader.ReadUInt() & 0x01) != 0;
             var ecatOnline = spanReader.ReadUInts(4).ToArray();
 
             // 64 bytes of 4-bit states fill exactly 128 slots, one per slave covered by the four
@@ -134,7 +134,7 @@ public readonly struct ECATStatus : ISpanObject<ECATStatus>, IEquatable<ECATStat
                 ECATOnline = ecatOnline,
                 ECATSlaveState = ecatSlaveState,
                 ModeOfOperation = modeOfOperation,
-                OverlapDetected = overlapFDetected,
+                OverlapDetected = overlapDetected,
                 Reserved = reserved
             };
         }

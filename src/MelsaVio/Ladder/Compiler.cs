@@ -124,7 +124,7 @@ public class Compiler
     public bool CompileLadders(Project project)
     {
         bool success = true;
-        var slns = new List<string>();
+        var ladderNames = new List<string>();
 
         try
         {
@@ -181,7 +181,7 @@ public class Compiler
 
                         // The name is queued for the batch build even if Interpret throws. success
                         // then stops the build before it runs.
-                        slns.Add(ladder.Name);
+                        ladderNames.Add(ladder.Name);
 
                         try
                         {
@@ -216,7 +216,7 @@ public class Compiler
             //Compile
             List<DebugMessage> logMessages = [];
 
-            success = CompileBinary(slns, logMessages) == 0;
+            success = CompileBinary(ladderNames, logMessages) == 0;
 
             foreach (var message in logMessages)
                 Debugger.WriteOutputLine(message);

@@ -24,9 +24,9 @@ namespace MelsaVio.Ladder
         {
             foreach (var contact in rung.Contacts)
             {
-                var comd = ladderRung.LoadContact(contact.ContactType, contact, false);
-                if (comd != null)
-                    Add(comd);
+                var command = ladderRung.LoadContact(contact.ContactType, contact, false);
+                if (command != null)
+                    Add(command);
             }
         }
 
@@ -101,9 +101,9 @@ namespace MelsaVio.Ladder
         {
             var cmd = new LadderCommand[ladderCommands.Count];
             int i = 0;
-            foreach (var comd in ladderCommands)
+            foreach (var command in ladderCommands)
             {
-                cmd[i++] = (LadderCommand)comd;
+                cmd[i++] = (LadderCommand)command;
             }
             return cmd;
         }

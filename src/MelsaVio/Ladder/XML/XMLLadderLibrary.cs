@@ -43,9 +43,9 @@ public class XMLLadderLibrary : IXMLFormat<LadderLibrary>
         {
             foreach (var item in Ladders)
             {
-                if (item.ConvertFromXML(out LadderProgram sect))
+                if (item.ConvertFromXML(out LadderProgram ladder))
                 {
-                    obj.Add(sect);
+                    obj.Add(ladder);
                 }
             }
         }
