@@ -117,7 +117,7 @@ namespace MelsaVio
 			// The fraction is scaled to Maximum 10000, so 0.25 gives 2500. Values above Maximum
 			// are clamped.
 			progressValue = (uint)(progressFunction.Invoke() * progressBar.Maximum);
-			progressBar.Value = progressValue > progressBar.Maximum ? (int)progressBar.Maximum : (int)progressValue;
+			progressBar.Value = progressValue > progressBar.Maximum ? progressBar.Maximum : (int)progressValue;
 		}
 		#endregion
 	}

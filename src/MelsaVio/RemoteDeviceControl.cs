@@ -55,7 +55,7 @@ namespace MelsaVio
                     InvalidateParentForm();
                     Redraw = true;
                 }
-                Bound = new Rectangle(value, new Size((int)ScaledControlSize.Width, (int)ScaledControlSize.Height));
+                Bound = new Rectangle(value, new Size(ScaledControlSize.Width, ScaledControlSize.Height));
 
                 // Position is written after the comparison above, which needs the old value.
                 RemoteDevice.Position = newPosition;

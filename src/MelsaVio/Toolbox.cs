@@ -307,7 +307,7 @@ public partial class Toolbox : ToolWindow
 			EditAction = item.OnLadderViewEdit;
 			// Nodes with no Tag give FunctionType.NONE, because GetValueOrDefault returns the
 			// enum's zero value.
-			ActionType = (FunctionType)(item.Tag as FunctionType?).GetValueOrDefault();
+			ActionType = (item.Tag as FunctionType?).GetValueOrDefault();
 		}
 	}
 

@@ -56,7 +56,7 @@ namespace MelsaVio.Device
                 // uses the index itself as the word number, not divided by 32.
                 case FileType.STAT:
                     return (byte)attribute <= (byte)FileAttribute.BIT31 ? new BoolAddress { Scope = scope, Type = FileType.STAT, Index = unchecked((byte)(index / 32)), BitIndex = unchecked((byte)(index % 32)) }
-                                     : new IntAddress { Scope = scope, Type = FileType.STAT, Index = unchecked((byte)(index)) };
+                                     : new IntAddress { Scope = scope, Type = FileType.STAT, Index = index };
                 case FileType.IN:
                 case FileType.OUT:
                     {

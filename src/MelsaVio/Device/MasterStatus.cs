@@ -88,9 +88,8 @@ public readonly struct MasterStatus : ISpanObject<MasterStatus>, IEquatable<Mast
     } = null;
 
     /// <inheritdoc/>
-    public bool Equals(MasterStatus obj)
+    public bool Equals(MasterStatus other)
     {
-        var other = (MasterStatus)obj;
         if (Running != other.Running)
         {
             return false;

@@ -271,8 +271,7 @@ namespace MelsaVio.Ladder
                 case FileType.TC:
                 case FileType.TC_PR:
                 case FileType.TC_AC:
-                    var mapping = new LogicalAddress(address.RawAddress, address.Scope, FileType.TC, address.Index, FileAttribute.None, 0);
-                    return mapping;
+                    return new LogicalAddress(address.RawAddress, address.Scope, FileType.TC, address.Index, FileAttribute.None, 0);
                 default:
                     return address;
             }

@@ -103,7 +103,7 @@ namespace MelsaVio.Ladder
             int i = 0;
             foreach (var command in ladderCommands)
             {
-                cmd[i++] = (LadderCommand)command;
+                cmd[i++] = command;
             }
             return cmd;
         }

@@ -106,8 +106,7 @@ namespace MelsaVio.Ladder
         {
             // The copy gets its own copied Contact and keeps the same rung; false keeps the copied
             // parameters.
-            SendMessageCommand tempContact = new(Rung, contactData.Copy(), false);
-            return tempContact;
+            return new SendMessageCommand(Rung, contactData.Copy(), false);
         }
 
         public SendMessageCommand(LadderRung ladderRung, Contact contactFile, bool clearParameters) : base(ladderRung, contactFile, clearParameters)

@@ -97,8 +97,7 @@ namespace MelsaVio.Ladder
 
         public override LadderControl Copy()
         {
-            TimerCmd tempContact = new(Rung, contactData.Copy(), false);
-            return tempContact;
+            return new TimerCmd(Rung, contactData.Copy(), false);
         }
 
         public TimerCmd(LadderRung ladderRung, Contact contactFile, bool clearParameters)
