@@ -1202,7 +1202,7 @@ namespace MelsaVio
                 var contextMenuStrip = new ContextMenuStrip();
                 // Position 6 offers only output-type commands; every other position offers only
                 // input types.
-                if (selectedContact.contactData.Position == 6)
+                if (selectedContact.contactData.Position == (int)LadderPosition.Output)
                 {
                     contextMenuStrip.Items.AddRange(
                     [
@@ -1331,7 +1331,7 @@ namespace MelsaVio
                 foreach (var branch in SelectedRung.branches)
                 {
                     // Output branches are selected through their first contact at position 6.
-                    if (branch.contacts[0].contactData.Position == 6 && branch.contacts[0].IsMouseOver(TranslatedMousePosition))
+                    if (branch.contacts[0].contactData.Position == (int)LadderPosition.Output && branch.contacts[0].IsMouseOver(TranslatedMousePosition))
                     {
                         contextMenuType = ContextMenuType.Contact;
                         selectedBranch = branch;
@@ -1896,7 +1896,7 @@ namespace MelsaVio
             {
                 // An output-column contact that starts a branch is deleted by removing the whole
                 // branch.
-                if (SelectedContact.contactData.Position == 6 && selectedBranch is not null)
+                if (SelectedContact.contactData.Position == (int)LadderPosition.Output && selectedBranch is not null)
 
                 {
                     SelectedContact.Rung.RemoveBranch(selectedBranch);

@@ -251,7 +251,7 @@ namespace MelsaVio.Ladder
         public void UpdateFromLeft(int newFirstPosition, bool rootOfUpdate = true)
         {
             // A target of 6 is ignored and leaves the branch unchanged.
-            if (newFirstPosition == 6)
+            if (newFirstPosition == (int)LadderPosition.Output)
             {
                 return;
             }

@@ -1541,7 +1541,7 @@ public class Compiler
 
                 // Column 6 is the output column. Output contacts are compiled here, and input
                 // columns are compiled later through path walking.
-                if (contact.Position == 6)
+                if (contact.Position == OUTPUT_CONTACT_POS)
                 {
                     if (!CContact.Create(contact, compiledLadder.project, compiledLadder.ladderProgram, out var cContact, out var error1))
                     {

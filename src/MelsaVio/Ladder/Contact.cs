@@ -187,7 +187,7 @@ namespace MelsaVio.Ladder
         {
             // Position 6 resets to an output block and every other position resets to a plain
             // short contact, so the last grid column stays an output after clearing.
-            ContactType = Position == 6 ? ContactType.ShortOutput : ContactType.Short;
+            ContactType = Position == (int)LadderPosition.Output ? ContactType.ShortOutput : ContactType.Short;
             TCType = -1;
             TCIndex = 0;
             TCPreset = 0;

@@ -540,7 +540,7 @@ namespace MelsaVio.Ladder
             DrawBody(graphics, printerDraw ? PrinterPen : VectorPen);
             // Position 6 is the coil column. Disabled instructions elsewhere get a line drawn
             // through them.
-            if (!contactData.Enabled && contactData.Position != 6)
+            if (!contactData.Enabled && contactData.Position != (int)LadderPosition.Output)
             {
                 graphics.DrawLine(colorDefaultPen, Bound.X, Bound.Y + 9, Bound.X + INPUT_WIDTH, Bound.Y + 9);
             }
@@ -749,12 +749,12 @@ namespace MelsaVio.Ladder
 
             // Coil and non-coil positions can't be swapped. A mismatched paste quietly does
             // nothing.
-            if (contactData.Position == 6 && copyContact.Position != 6)
+            if (contactData.Position == (int)LadderPosition.Output && copyContact.Position != (int)LadderPosition.Output)
             {
                 return; // Dont allow pasting contact into coil position
             }
 
-            if (contactData.Position != 6 && copyContact.Position == 6)
+            if (contactData.Position != (int)LadderPosition.Output && copyContact.Position == (int)LadderPosition.Output)
             {
                 return; // Dont allow pasting coil into non-coil position
             }
