@@ -438,28 +438,36 @@ namespace MelsaVio
         }
         /// <summary>
         /// Any link already using this channel on the selected control is removed first, so a
-        /// channel holds at most one link. Remove is handed null when no link exists.
+        /// channel holds at most one link.
         /// </summary>
         private void InterlockStart(InterlockChannel channelStart)
         {
             if (SelectedControl == null) return;
-            if (SelectedControl is InstanceControl control)
-            {
-                Interlock interlock = instanceLibrary.Interlocks.FirstOrDefault(xlk => (xlk.Instance1 == control.LadderInstance && xlk.Channel1 == (byte)channelStart) || (xlk.Instance2 == control.LadderInstance && xlk.Channel2 == (byte)channelStart));
-                instanceLibrary.Interlocks.Remove(interlock);
-                RemoteInterlock remoteInterlock = instanceLibrary.RemoteInterlocks.FirstOrDefault(xlk => xlk.LadderInstance == control.LadderInstance && xlk.ChannelLocal == (byte)channelStart);
-                instanceLibrary.RemoteInterlocks.Remove(remoteInterlock);
-            }
-            else if (SelectedControl is RemoteDeviceControl remoteDeviceControl)
-            {
-                RemoteInterlock remoteInterlock = instanceLibrary.RemoteInterlocks.FirstOrDefault(xlk => xlk.RemoteDevice == remoteDeviceControl.RemoteDevice && xlk.ChannelRemote == (byte)channelStart);
-                instanceLibrary.RemoteInterlocks.Remove(remoteInterlock);
-            }
+            ClearChannel(SelectedControl, channelStart);
             interlockChannel1 = channelStart;
             _interlockSelection = SelectedControl;
             SelectedControl.Redraw = true;
             lastSelectedControl = SelectedControl;
             Redraw = true;
+        }
+        /// <summary>
+        /// Removes the link that uses this channel of a section or a device, if there is one.
+        /// Remove is handed a default link when there is none.
+        /// </summary>
+        private void ClearChannel(ConveyorLayoutControl control, InterlockChannel channel)
+        {
+            if (control is InstanceControl instanceControl)
+            {
+                Interlock interlock = instanceLibrary.Interlocks.FirstOrDefault(xlk => (xlk.Instance1 == instanceControl.LadderInstance && xlk.Channel1 == (byte)channel) || (xlk.Instance2 == instanceControl.LadderInstance && xlk.Channel2 == (byte)channel));
+                instanceLibrary.Interlocks.Remove(interlock);
+                RemoteInterlock remoteInterlock = instanceLibrary.RemoteInterlocks.FirstOrDefault(xlk => xlk.LadderInstance == instanceControl.LadderInstance && xlk.ChannelLocal == (byte)channel);
+                instanceLibrary.RemoteInterlocks.Remove(remoteInterlock);
+            }
+            else if (control is RemoteDeviceControl remoteDeviceControl)
+            {
+                RemoteInterlock remoteInterlock = instanceLibrary.RemoteInterlocks.FirstOrDefault(xlk => xlk.RemoteDevice == remoteDeviceControl.RemoteDevice && xlk.ChannelRemote == (byte)channel);
+                instanceLibrary.RemoteInterlocks.Remove(remoteInterlock);
+            }
         }
         /// <summary>
         /// Called with no channel, with no selection, or with the source control still selected, it
@@ -473,20 +481,8 @@ namespace MelsaVio
                 Redraw = true;
                 return;
             }
-            // Any link already using the target channel is removed too, as InterlockStart does for
-            // the source channel.
-            if (_selectedComponent is InstanceControl target)
-            {
-                Interlock existing = instanceLibrary.Interlocks.FirstOrDefault(xlk => (xlk.Instance1 == target.LadderInstance && xlk.Channel1 == (byte)channel2) || (xlk.Instance2 == target.LadderInstance && xlk.Channel2 == (byte)channel2));
-                instanceLibrary.Interlocks.Remove(existing);
-                RemoteInterlock existingRemote = instanceLibrary.RemoteInterlocks.FirstOrDefault(xlk => xlk.LadderInstance == target.LadderInstance && xlk.ChannelLocal == (byte)channel2);
-                instanceLibrary.RemoteInterlocks.Remove(existingRemote);
-            }
-            else if (_selectedComponent is RemoteDeviceControl remoteTarget)
-            {
-                RemoteInterlock existingRemote = instanceLibrary.RemoteInterlocks.FirstOrDefault(xlk => xlk.RemoteDevice == remoteTarget.RemoteDevice && xlk.ChannelRemote == (byte)channel2);
-                instanceLibrary.RemoteInterlocks.Remove(existingRemote);
-            }
+            // Any link already using the target channel is removed too, as for the source channel.
+            ClearChannel(_selectedComponent, channel2);
             if (_interlockSelection is InstanceControl instanceSelection)
             {
                 if (_selectedComponent is InstanceControl instanceSelectedControl)
