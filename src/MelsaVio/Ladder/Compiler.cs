@@ -1379,6 +1379,7 @@ public class Compiler
         public bool Interpret()
         {
             interpretSuccess = true;
+            // Bit numbering restarts for each ladder, also after a ladder that failed.
             CRung.rungStateCounter = 0;
 
             //<---Code Start Here--->
@@ -1402,10 +1403,6 @@ public class Compiler
             // this and marks the build as failed.
             if (!interpretSuccess)
                 throw new Exception("At least one contact/rung failed to compile!");
-
-            // Bit numbering restarts for each ladder. The CRung constructors above have already
-            // consumed the counter, so this reset only affects the next ladder.
-            CRung.rungStateCounter = 0;
 
             //Write Code
             compiledCode += "\n#include \"" + FileManager.AppDataPath + "\\CLadderTypes.h\"\n";
