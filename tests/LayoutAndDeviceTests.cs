@@ -172,9 +172,11 @@ public class LayoutAndDeviceTests : FolderTest
 
         Assert.True(editor.SaveRequired);
         Assert.True(FileManager.SaveProject(path));
+        var saved = new XMLProject(Project).InstanceLibrary;
         FileManager.CloseProject();
         Assert.Null(ConveyorLayoutEditor.Instance);
         Assert.True(FileManager.OpenProject(path));
+        Assert.Equal(saved, new XMLProject(Project).InstanceLibrary);
 
         var library = Project.InstanceLibrary;
         var interlock = Assert.Single(library.Interlocks);
@@ -422,8 +424,8 @@ public class LayoutAndDeviceTests : FolderTest
             Assert.True(xml!.ConvertFromXML(out var profiles));
             Assert.Equal(SlaveLibrary.SlaveProfiles.Keys.OrderBy(x => x), profiles.Select(x => x.Name).OrderBy(x => x));
             var gx20 = profiles.Single(x => x.Name == "GX20");
-            Assert.Equal(SlaveLibrary.SlaveProfiles["GX20"].AddressTags.Select(x => (x.SearchText, x.Type, x.Index, x.Attribute)),
-                gx20.AddressTags.Select(x => (x.SearchText, x.Type, x.Index, x.Attribute)));
+            Assert.Equal(SlaveLibrary.SlaveProfiles["GX20"].AddressTags.Select(x => (x.SearchText, x.Type, x.Index, x.Attribute, x.Bitmask)),
+                gx20.AddressTags.Select(x => (x.SearchText, x.Type, x.Index, x.Attribute, x.Bitmask)));
             Assert.Empty(modals.Messages);
         }
         finally

@@ -233,6 +233,10 @@ namespace MelsaVio.Ladder
         public FileAttribute Attribute { get; set; }
         [XmlIgnore]
         public bool AttributeSpecified { get; set; }
+        [XmlAttribute("Bitmask")]
+        public uint Bitmask { get; set; }
+        [XmlIgnore]
+        public bool BitmaskSpecified { get; set; }
 
         public bool ConvertFromXML([System.Diagnostics.CodeAnalysis.NotNullWhen(true)] out AddressTag? obj)
         {
@@ -249,6 +253,7 @@ namespace MelsaVio.Ladder
                 Type = TypeSpecified ? Type : null,
                 Index = IndexSpecified ? Index : null,
                 Attribute = AttributeSpecified? Attribute : null,
+                Bitmask = BitmaskSpecified ? Bitmask : null,
             };
             return true;
         }
@@ -262,6 +267,8 @@ namespace MelsaVio.Ladder
             IndexSpecified = obj.Index.HasValue;
             Attribute = obj.Attribute.GetValueOrDefault();
             AttributeSpecified = obj.Attribute.HasValue;
+            Bitmask = obj.Bitmask.GetValueOrDefault();
+            BitmaskSpecified = obj.Bitmask.HasValue;
             return true;
         }
 
@@ -274,7 +281,8 @@ namespace MelsaVio.Ladder
             return obj is XMLAddressTag other && SearchText == other.SearchText &&
                    Type == other.Type && TypeSpecified == other.TypeSpecified &&
                    Index == other.Index && IndexSpecified == other.IndexSpecified &&
-                   Attribute == other.Attribute && AttributeSpecified == other.AttributeSpecified;
+                   Attribute == other.Attribute && AttributeSpecified == other.AttributeSpecified &&
+                   Bitmask == other.Bitmask && BitmaskSpecified == other.BitmaskSpecified;
         }
     }
 }

@@ -76,5 +76,14 @@ namespace MelsaVio.Ladder
             return true;
         }
         #endregion
+
+        public override bool Equals(object? obj)
+        {
+            return obj is XMLInterlock o &&
+                Name1 == o.Name1 &&
+                Name2 == o.Name2 &&
+                Channel1 == o.Channel1 &&
+                Channel2 == o.Channel2;
+        }
     }
 }
