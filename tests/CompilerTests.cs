@@ -207,4 +207,16 @@ public class CompilerTests : IDisposable
         Assert.Equal([0, 1, 1, 0, 0, 0, 0, 0, 0, 0, 0, 0], config.fileCounts.Skip(12).Take(12).Select(x => (int)x));
         Assert.All(config.fileCounts.Skip(24), x => Assert.Equal(0, x));
     }
+
+    /// <summary>
+    /// A bitmask typed in an address, in the form the address prints, reads back as the address
+    /// built from its parts: the bitmask and no attribute.
+    /// </summary>
+    [Fact]
+    public void BitmaskAddressReadsBackAsItPrints()
+    {
+        var built = new LogicalAddress(FileScope.Implicit, FileType.REG, 1, bitmask: 5);
+        Assert.True(LogicalAddress.TryParse(built.ReconstructAddress(), out var parsed, out _));
+        Assert.Equal(built, parsed);
+    }
 }

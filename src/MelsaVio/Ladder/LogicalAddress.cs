@@ -248,6 +248,8 @@ namespace MelsaVio.Ladder
                 // becomes an attribute value. Only other text falls through to a bitmask.
                 if (!isAttr)
                 {
+                    // The failed parse left the attribute at 0 (BIT0); a bitmask has none.
+                    _attribute = FileAttribute.None;
                     // if not attribute, is it bitmask?
                     char bitType = char.ToLowerInvariant(tokens[3][0]);
                     // The address was upper-cased, so the prefix is lowered here to match. "B101"
