@@ -37,10 +37,9 @@ namespace MelsaVio.Ladder
             get => ladderCommands[index];
             set
             {
-                // Without a view, the assignment is dropped completely, not just the save flag.
+                ladderCommands[index] = value;
                 if (ladderRung.ladderProgramView != null)
                 {
-                    ladderCommands[index] = value;
                     ladderRung.ladderProgramView.SaveRequired = true;
                 }
             }
