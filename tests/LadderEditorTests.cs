@@ -200,6 +200,8 @@ public class LadderEditorTests : IDisposable
 		Assert.True(At(view.rungList[0], 2).IsShort);
 		view.SelectedContact = null;
 		view.SelectedRung = view.rungList[2];
+		Assert.Single(modals.During(() => Key(view, Keys.Delete)));
+		Assert.Equal(3, program.Rungs.Length);
 		Assert.Single(modals.During(() => Key(view, Keys.Delete), DialogResult.Yes));
 		Assert.Equal(2, program.Rungs.Length);
 
@@ -339,6 +341,7 @@ public class LadderEditorTests : IDisposable
 		var window = CrossRefWindow.GetCrossRefWindow(null, true);
 		try
 		{
+			Assert.Same(window, CrossRefWindow.GetCrossRefWindow(null));
 			var files = Find<ListView>(window, "fileUsageListView");
 			var references = Find<ListView>(window, "rungReferenceListView");
 			string Usage() => string.Join("; ", files.Items.Cast<ListViewItem>().OrderBy(i => i.Text).Select(i => $"{i.Text}: {i.SubItems[1].Text}"));

@@ -139,7 +139,10 @@ public class ProjectTests : FolderTest
             Menu("Conveyor", "Copy");
             var copy = project.LadderLibrary["Conveyor-1"]!;
             var editor = LadderView.GetLadderEditor(project, project.LadderLibrary["Conveyor"]!, true);
-            Menu("Conveyor", "Delete");
+            // Closing the confirmation keeps the ladder; Yes deletes it.
+            Assert.Single(modals.During(() => Select("Conveyor").ContextMenuStrip.Items.Cast<ToolStripItem>().Single(x => x.Text == "Delete").PerformClick()));
+            Assert.NotNull(project.LadderLibrary["Conveyor"]);
+            modals.During(() => Menu("Conveyor", "Delete"), DialogResult.Yes);
             Assert.Null(project.LadderLibrary["Conveyor"]);
             Assert.True(editor.IsDisposed);
 
@@ -201,6 +204,11 @@ public class ProjectTests : FolderTest
         // The import is a new project that no file holds yet.
         Assert.True(FileManager.IsNewProject && FileManager.SaveRequired);
         Assert.Null(FileManager.ActiveProjectPath);
+
+        // A tag is replaced only where its whole name stands, not inside a longer name.
+        File.WriteAllText(path, LegacyFile.Replace("<TagDB />", "<TagDB><Tags Nm=\"PE1\" Val=\"BIN:3\" /><Tags Nm=\"PE10\" Val=\"BIN:8\" /></TagDB>").Replace("BIN:2", "PE10"));
+        Assert.True(FileManager.ImportLegacyProject(path));
+        Assert.Equal("BIN:7", FileManager.ActiveProject!.LadderLibrary["Conveyor"]!.Rungs[0].Contacts[0].RawSource1);
     }
 
     /// <summary>

@@ -24,8 +24,8 @@ namespace MelsaVio
         public string FileTypeFilter => selectedFilter;
 
         /// <summary>
-        /// Returns null when no project is open. An existing window is reused only when a program
-        /// is passed; otherwise a new one is constructed.
+        /// Returns null when no project is open. An open window is reused; otherwise a new one is
+        /// constructed.
         /// </summary>
         public static CrossRefWindow GetCrossRefWindow(LadderProgram ladderProgram, bool displayInEnvironment = false)
         {
@@ -33,7 +33,7 @@ namespace MelsaVio
 
             CrossRefWindow crossRefWindow = null;
 
-            if (ladderProgram is not null && Instance is not null)
+            if (Instance is not null)
             {
                 crossRefWindow = Instance;
             }

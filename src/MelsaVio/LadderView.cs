@@ -1933,7 +1933,7 @@ namespace MelsaVio
         {
             // A missing rung still shows the prompt. Once confirmed, the selection is cleared
             // whether or not a rung was removed.
-            if (MessageBox.Show("Delete Rung[" + SelectedRung?.RungNumber + "] permanently?", "Confirm Rung Delete", MessageBoxButtons.YesNo, MessageBoxIcon.Warning) is DialogResult.No) return;
+            if (MessageBox.Show("Delete Rung[" + SelectedRung?.RungNumber + "] permanently?", "Confirm Rung Delete", MessageBoxButtons.YesNo, MessageBoxIcon.Warning) is not DialogResult.Yes) return;
 
             if (SelectedRung is not null)
                 rungList.Remove(SelectedRung);

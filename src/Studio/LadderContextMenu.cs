@@ -165,8 +165,7 @@ namespace MelsaVio {
 
             // Deletion is permanent, so the user must confirm first.
             DialogResult result = (DialogResult)IDE.NotifyUser(NotifyType.REQUEST_MISC, "Permanently delete " + program.Name + "?");
-            // Only an explicit No cancels, so any other dialog result goes ahead with the delete.
-            if (result == DialogResult.No) {
+            if (result != DialogResult.Yes) {
                 return;
             }
 

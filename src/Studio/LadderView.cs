@@ -2089,7 +2089,7 @@ namespace Studio
             // The prompt is shown even when no rung is selected. With nothing selected, the number
             // is blank and only the list is unchanged.
             DialogResult result = MessageBox.Show("Delete Rung[" + SelectedRung?.RungNumber + "] permanently?", "Confirm Rung Delete", MessageBoxButtons.YesNo, MessageBoxIcon.Warning);
-            if (result == DialogResult.No)
+            if (result != DialogResult.Yes)
                 return;
 
             if(SelectedRung != null)

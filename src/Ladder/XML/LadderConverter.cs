@@ -310,10 +310,9 @@ namespace Ladder.XML
                 {
                     foreach(var data in tagDB.TagList)
                     {
-                        // Tag names are used as case-insensitive regex patterns and replace any
-                        // match, including inside longer text. Tags are applied in list order, so
-                        // an earlier substitution can feed a later one.
-                        tagSubbedMessage = System.Text.RegularExpressions.Regex.Replace(tagSubbedMessage, data.Name, data.Value, System.Text.RegularExpressions.RegexOptions.IgnoreCase);
+                        // Whole tag names are replaced, case-insensitively. Tags are applied in
+                        // list order, so an earlier substitution can feed a later one.
+                        tagSubbedMessage = System.Text.RegularExpressions.Regex.Replace(tagSubbedMessage, $@"(?<!\w){System.Text.RegularExpressions.Regex.Escape(data.Name)}(?!\w)", data.Value, System.Text.RegularExpressions.RegexOptions.IgnoreCase);
                     }
                 }
 

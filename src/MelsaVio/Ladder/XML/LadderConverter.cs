@@ -321,9 +321,9 @@ namespace MelsaVio.Ladder.XML
 				var tagAddress = address;
 				if (tagDB?.TagList is not null) {
 					foreach (var tag in tagDB.TagList) {
-						// Tag names are used as regular expressions, case-insensitively, and
-						// replaced in list order, so an earlier replacement can feed a later one.
-						tagAddress = System.Text.RegularExpressions.Regex.Replace(tagAddress, tag.Name, tag.Value, System.Text.RegularExpressions.RegexOptions.IgnoreCase);
+						// Whole tag names are replaced, case-insensitively, in list order, so an
+						// earlier replacement can feed a later one.
+						tagAddress = System.Text.RegularExpressions.Regex.Replace(tagAddress, $@"(?<!\w){System.Text.RegularExpressions.Regex.Escape(tag.Name)}(?!\w)", tag.Value, System.Text.RegularExpressions.RegexOptions.IgnoreCase);
 					}
 				}
 				if (float.TryParse(tagAddress,out _)) {
