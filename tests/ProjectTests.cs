@@ -129,10 +129,11 @@ public class ProjectTests : FolderTest
                 Pump(() => tree.Nodes.Find(ladder, true).Length > 0);
                 return (ExplorerNode)(tree.SelectedNode = tree.Nodes.Find(ladder, true).Single());
             }
+            void Click(string ladder, string item) => Select(ladder).ContextMenuStrip.Items.Cast<ToolStripItem>().Single(x => x.Text == item).PerformClick();
             void Menu(string ladder, string item)
             {
                 FileManager.SaveRequired = false;
-                Select(ladder).ContextMenuStrip.Items.Cast<ToolStripItem>().Single(x => x.Text == item).PerformClick();
+                Click(ladder, item);
                 Assert.True(FileManager.SaveRequired);
             }
 
@@ -140,7 +141,7 @@ public class ProjectTests : FolderTest
             var copy = project.LadderLibrary["Conveyor-1"]!;
             var editor = LadderView.GetLadderEditor(project, project.LadderLibrary["Conveyor"]!, true);
             // Closing the confirmation keeps the ladder; Yes deletes it.
-            Assert.Single(modals.During(() => Select("Conveyor").ContextMenuStrip.Items.Cast<ToolStripItem>().Single(x => x.Text == "Delete").PerformClick()));
+            Assert.Single(modals.During(() => Click("Conveyor", "Delete")));
             Assert.NotNull(project.LadderLibrary["Conveyor"]);
             modals.During(() => Menu("Conveyor", "Delete"), DialogResult.Yes);
             Assert.Null(project.LadderLibrary["Conveyor"]);
